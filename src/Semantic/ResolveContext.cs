@@ -1,0 +1,30 @@
+using Dorlalix.Fore.Ast;
+using System.Collections.Generic;
+
+namespace Dorlalix.Fore.Semantic
+{
+	internal class ResolveContextItem
+	{
+		public Node visitNode;
+		public bool isArrayAccess;
+		public List<TypeDescriptor> indexerTypes = new List<TypeDescriptor>();
+		public ResolveContextItem(Node nd)
+		{
+			visitNode = nd;
+		}
+	}
+
+	/// <summary>
+	/// The stack of nodes being visited while names are resolved.
+	/// </summary>
+	internal class ResolveContext : List<ResolveContextItem>
+	{
+		/// <summary>
+		/// Builds an item for the node but does not append it to this list.
+		/// </summary>
+		public ResolveContextItem Add(Node nd)
+		{
+			return new ResolveContextItem(nd);
+		}
+	}
+}
