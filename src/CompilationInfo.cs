@@ -216,9 +216,9 @@ namespace Dorlalix.Fore
 
 		public void AddWarningMessage(string code, FileRange relatedLocation, params string[] messageParams)
 		{
-            // A warning upgrades only Success; it never downgrades a build that already has
+            // A warning upgrades only BuildOk; it never downgrades a build that already has
             // errors.
-            if (compilationResult.ResultType == ResultType.Success)
+            if (compilationResult.ResultType == ResultType.BuildOk)
             {
                 compilationResult.ResultType = ResultType.BuildWithWarnings;
             }

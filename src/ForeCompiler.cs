@@ -6,9 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Security;
 using Dorlalix.Fore.Ast;
-using Dorlalix.Fore.Compiler;
 using Dorlalix.Fore.Lexer;
-using Dorlalix.Fore.Parser;
 using Dorlalix.Fore.Util;
 using Dorlalix.Fore.Semantic;
 

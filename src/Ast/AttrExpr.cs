@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 
 using Dorlalix.Fore.Ast.Visitors;
-using Dorlalix.Fore.Ast.Descriptors;
 
 namespace Dorlalix.Fore.Ast
 {

@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Reflection.Emit;
 using Dorlalix.Fore.Ast.Visitors;
-using Dorlalix.Fore.Compiler;
 
 namespace Dorlalix.Fore.Ast
 {

@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using System.Collections.Generic;
 
-using Dorlalix.Fore.Ast.Descriptors;
 using Dorlalix.Fore.Ast.Visitors;
 
 

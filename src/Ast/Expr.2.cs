@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic; 
 using System.Reflection;
 using System.Reflection.Emit;
-using Dorlalix.Fore.Ast.Convertions;
-using Dorlalix.Fore.Ast.Errors;
 using Dorlalix.Fore.Ast.Visitors;
 using System.Linq;
-using Dorlalix.Fore.Services;
 
 namespace Dorlalix.Fore.Ast
 {

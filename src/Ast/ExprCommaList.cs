@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 using Dorlalix.Fore.Ast.Visitors;
-using Dorlalix.Fore.Ast.Descriptors;
 
 namespace Dorlalix.Fore.Ast
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 
-using Dorlalix.Fore.Ast.Descriptors;
 using Dorlalix.Fore.Ast.Visitors;
 
 namespace Dorlalix.Fore.Ast

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Reflection.Emit;
 using Dorlalix.Fore.Ast.Visitors;
-using Dorlalix.Fore.Compiler;
 using Dorlalix.Fore.Semantic;
 
 namespace Dorlalix.Fore.Ast

@@ -8,6 +8,8 @@ namespace Dorlalix.Fore.Ast
     [FlagsAttribute()]
     public enum Modifers: int
     {
+        None = 0,
+
         New = 0x0001,
 
         Public = 0x0002,

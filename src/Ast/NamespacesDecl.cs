@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection.Emit;
 using Dorlalix.Fore.Ast.Visitors;
-using Dorlalix.Fore.Backends;
 
 namespace Dorlalix.Fore.Ast
 {

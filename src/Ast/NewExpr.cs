@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.ComponentModel;
 
-using Dorlalix.Fore.Ast.Descriptors;
 using Dorlalix.Fore.Ast.Visitors;
 
 namespace Dorlalix.Fore.Ast

@@ -441,11 +441,11 @@ namespace Dorlalix.Fore.Ast
             // the given return type.
             this.name.Names.Add(name);
             foreProperty = new PropertyDecl();
-            foreProperty.Name = new Identifier(name);
+            foreProperty.Name = new Identifier(name, FileRange.Empty());
             for (int index = 0; index < paramTypes.Length; index++)
             {
                 VarDecl param = new VarDecl();
-                param.Name = new Identifier("p" + index);
+                param.Name = new Identifier("p" + index, FileRange.Empty());
                 param.VarType = paramTypes[index];
                 foreProperty.Indexers.Add(param);
             }

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 
-using Dorlalix.Fore.Ast.Descriptors;
 using Dorlalix.Fore.Ast.Visitors;
 
 

@@ -13,6 +13,8 @@ namespace Dorlalix.Fore.Ast
 		/// <summary>
 		/// Поле класса
 		/// </summary>
+		None = 0,
+
 		Field = 0x0001,
 
 		/// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 
 using Dorlalix.Fore.Ast.Visitors;
-using Dorlalix.Fore.Ast.Descriptors;
 
 namespace Dorlalix.Fore.Ast
 {

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 
 using Dorlalix.Fore.Ast.Visitors;
-using Dorlalix.Fore.Ast.Descriptors;
 
 namespace Dorlalix.Fore.Ast
 {

@@ -544,11 +544,11 @@ namespace Dorlalix.Fore.CodeGen
                     }
                 }
             }
-            // Targets the bitness of the current process: an 8-byte pointer gives PE32+ for AMD64,
-            // otherwise 32-bit for I386.
+            // Targets the bitness of the current process: an 8-byte pointer gives an IL-only
+            // image that runs as 64-bit (Mono cannot write PE32+), otherwise 32-bit for I386.
             if (System.IntPtr.Size == 8)//64 bit machine
             {
-                context.BldAssembly.Save(modName, PortableExecutableKinds.PE32Plus, ImageFileMachine.AMD64);
+                context.BldAssembly.Save(modName, PortableExecutableKinds.ILOnly, ImageFileMachine.I386);
             }
             else
             {

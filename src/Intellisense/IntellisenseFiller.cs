@@ -5,7 +5,6 @@ using System.Reflection;
 
 using Dorlalix.Fore.Ast;
 using Dorlalix.Fore.Semantic;
-using Dorlalix.Fore.ErrorHandling;
 using Dorlalix.Fore.Intellisense;
 using Dorlalix.Fore.Util;
 

@@ -40,7 +40,7 @@ namespace Dorlalix.Fore.Semantic
 				{
 					// This throws rather than adding a message, so analysis of the enclosing
 					// expression statement stops here.
-					throw new Dorlalix.Fore.ErrorMessageException("ConstDivByZero", expr.Location, currentExprStmt);
+					throw new ErrorMessageException("ConstDivByZero", expr.Location, currentExprStmt);
 				}
 			}
 		}
@@ -67,7 +67,7 @@ namespace Dorlalix.Fore.Semantic
 		{
 			if (!compilationInfo.Resolver.ResolveType(currentNamespace.ImportNames, node.Descriptor, currentNamespace.Name))
 			{
-				throw new Dorlalix.Fore.ErrorMessageException("UnknownId", node.Location, currentExprStmt);
+				throw new ErrorMessageException("UnknownId", node.Location, currentExprStmt);
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace Dorlalix.Fore.Semantic
 				// Self is rejected inside a Shared method unless this is a utility call.
 				if (!CompilationInfo.isUtilCall && (currentMethod.TotalModificators & Modifers.Shared) == Modifers.Shared)
 				{
-					throw new Dorlalix.Fore.ErrorMessageException("StaticSelfUsing", currentLocation, currentExprStmt);
+					throw new ErrorMessageException("StaticSelfUsing", currentLocation, currentExprStmt);
 				}
 				return true;
 			}
@@ -475,12 +475,12 @@ namespace Dorlalix.Fore.Semantic
 			// A method group is published in LastResolvedExpr. In address mode, when no call
 			// follows, it is returned at once. Otherwise processing continues, and a single item
 			// may still be resolved as a descriptor below.
-			if (items != null && items.Count >= 1 && this.isMethodGroup(items))
+			if (items != null && items.Count >= 1 && isMethodGroup(items))
 			{
 				isSelfContext = true;
-				if (this.isMethodGroup(items))
+				if (isMethodGroup(items))
 				{
-					LastResolvedExpr = new MethodGroup(null, this.IdentToMethodDecl(items));
+					LastResolvedExpr = new MethodGroup(null, IdentToMethodDecl(items));
 					LastResolvedExpr.Location = node.Location;
 					if (!nextCall && resolveExprMode == ExprResolveMode.Addr)
 						return true;
@@ -608,7 +608,7 @@ namespace Dorlalix.Fore.Semantic
 				return false;
 
 			if (currentClass.BaseList == null || currentClass.BaseList.Count == 0)
-				throw new Dorlalix.Fore.ErrorMessageException("WrongInhereted", expr.Location, currentExprStmt);
+				throw new ErrorMessageException("WrongInhereted", expr.Location, currentExprStmt);
 
 			TypeDescriptor baseTypeDescr = currentClass.BaseList[0];
 

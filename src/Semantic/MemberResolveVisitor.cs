@@ -348,7 +348,7 @@ namespace Dorlalix.Fore.Semantic
 			staticCallExpr.Location = expr.Location;
 			// Combine and Remove return Delegate, so the result is cast back to the event's
 			// delegate type before it is assigned to the field.
-			Expr right = CastUtil.TryGetCast(expr.Descriptor, canExplicit: false, staticCallExpr);
+			Expr right = CastUtil.TryGetCast(expr.Descriptor, false, staticCallExpr);
 			Statement item = new AssignStmt(expr, right, Expr.AssignOP.Assign);
 			methodDecl.FullBody.Body.Opers.Add(item);
 			methodDecl.TotalModificators = node.TotalModificators;
@@ -751,7 +751,7 @@ namespace Dorlalix.Fore.Semantic
 					node.BaseType.ClrType = typeof(object);
 				}
 			}
-			if (!node.BaseType.IsDerivedFrom(TypeDescriptorManager.DelegateType, allowInterface: true))
+			if (!node.BaseType.IsDerivedFrom(TypeDescriptorManager.DelegateType, false))
 			{
 				compilationInfo.AddErrorMessage("WrongEventType", node.Location, node.BaseType);
 			}

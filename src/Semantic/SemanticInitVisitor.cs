@@ -78,7 +78,7 @@ namespace Dorlalix.Fore.Semantic
                         if (isShared)
                         {
                             if (hasSharedConstructor)
-                                compilationInfo.AddErrorMessage(Errors.MoreThenOneSharedConstructor, ctor.Location, ctor);
+                                compilationInfo.AddErrorMessage("MoreThenOneSharedConstructor", ctor.Location, ctor);
                             hasSharedConstructor = true;
                         }
                         else
@@ -104,7 +104,7 @@ namespace Dorlalix.Fore.Semantic
                         if (isShared)
                         {
                             if (hasSharedConstructor)
-                                compilationInfo.AddErrorMessage(Errors.MoreThenOneSharedConstructor, ctor.Location, ctor);
+                                compilationInfo.AddErrorMessage("MoreThenOneSharedConstructor", ctor.Location, ctor);
                             hasSharedConstructor = true;
                         }
                         else
@@ -398,13 +398,13 @@ namespace Dorlalix.Fore.Semantic
                             if (unitItems != null && unitItems.Count > 0)
                             {
                                 List<string> list = new List<string>(); list.Add(node.Name.Names[node.Name.Names.Count - 1]);
-                                compilationInfo.AddErrorMessage(Errors.MemberAlreadyDefine, list, node.Name.Location, node);
+                                compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Name.Location, node);
                             }
                             IList<IdentifierItem> symbol = rootNode.SymbolTable.LookUp(tempNs ?? "");
                             if ((symbol != null) && (symbol.Count > 0))
                             {
                                 // error 
-                                compilationInfo.AddErrorMessage(Errors.TypeAlreadyDefined, node.Location, node, tempNs);
+                                compilationInfo.AddErrorMessage("TypeAlreadyDefined", node.Location, node, tempNs);
                             }
                             else
                             {
@@ -476,7 +476,7 @@ namespace Dorlalix.Fore.Semantic
                 {
                     // error 
                     List<string> list = new List<string>(); list.Add(node.Name.ToString() ?? "");
-                    compilationInfo.AddErrorMessage(Errors.TypeAlreadyDefined, list, node.Name.Location, node);
+                    compilationInfo.AddErrorMessage("TypeAlreadyDefined", list, node.Name.Location, node);
                 }
                 else
                 {
@@ -541,7 +541,7 @@ namespace Dorlalix.Fore.Semantic
                                     if ((ctor.Modificators[i].Modifiers & Modifers.Shared) == Modifers.Shared)
                                     {
                                         if (hasSharedConstructor)
-                                            compilationInfo.AddErrorMessage(Errors.MoreThenOneSharedConstructor, ctor.Location, ctor);
+                                            compilationInfo.AddErrorMessage("MoreThenOneSharedConstructor", ctor.Location, ctor);
                                         else
                                             hasSharedConstructor = true;
 
@@ -575,7 +575,7 @@ namespace Dorlalix.Fore.Semantic
                                                 if ((ctor.Modificators[i].Modifiers & Modifers.Shared) == Modifers.Shared)
                                                 {
                                                     if (hasSharedConstructor)
-                                                        compilationInfo.AddErrorMessage(Errors.MoreThenOneSharedConstructor, ctor.Location, ctor);
+                                                        compilationInfo.AddErrorMessage("MoreThenOneSharedConstructor", ctor.Location, ctor);
                                                     else
                                                         hasSharedConstructor = true;
 
@@ -599,7 +599,7 @@ namespace Dorlalix.Fore.Semantic
                             if (node.IsStruct)
                             {
                                 if (hasDefaultConstructor)
-                                    compilationInfo.AddErrorMessage(Errors.ExampleCTORinStruct,defaultConstructorRange);
+                                    compilationInfo.AddErrorMessage("ExampleCTORinStruct",defaultConstructorRange);
                             }
 
                             // A public parameterless constructor is generated for a non-partial
@@ -676,7 +676,7 @@ namespace Dorlalix.Fore.Semantic
                                     }
                                 }
                                 if (isShared && ctor.Parameters.Count != 0)
-                                    compilationInfo.AddErrorMessage(Errors.SharedConstructorHaveParams, ctor.Location);
+                                    compilationInfo.AddErrorMessage("SharedConstructorHaveParams", ctor.Location);
 
 
 
@@ -735,7 +735,7 @@ namespace Dorlalix.Fore.Semantic
             if (symbol != null && symbol.Count > 0)
             {
                 List<string> list = new List<string>(); list.Add(node.Name.Names[node.Name.Names.Count - 1]);
-                compilationInfo.AddErrorMessage(Errors.MemberAlreadyDefine, list, node.Name.Location, node);
+                compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Name.Location, node);
             }
 
 
@@ -751,7 +751,7 @@ namespace Dorlalix.Fore.Semantic
                 {
                     // error 
                     List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
-                    compilationInfo.AddErrorMessage(Errors.TypeAlreadyDefined, list, node.Name.Location, node);
+                    compilationInfo.AddErrorMessage("TypeAlreadyDefined", list, node.Name.Location, node);
                 }
                 else
                 {
@@ -935,7 +935,7 @@ namespace Dorlalix.Fore.Semantic
                 if ((symbol != null) && (symbol.Count > 0))
                 {
                     List<string> list = new List<string>(); list.Add(node.Id.OriginalValue ?? "");
-                    compilationInfo.AddErrorMessage(Errors.VarAlredyDefined, list, node.Location, node);
+                    compilationInfo.AddErrorMessage("VarAlredyDefined", list, node.Location, node);
                 }
 
                 node.Var = new VarDecl();
@@ -962,7 +962,7 @@ namespace Dorlalix.Fore.Semantic
                 {
                     if (node.Name.ToString().StartsWith(currentType.Name.ToString()))
                     {
-                        compilationInfo.AddErrorMessage(Errors.WrongUsingMogifiersInInterface, node.Location);
+                        compilationInfo.AddErrorMessage("WrongUsingMogifiersInInterface", node.Location);
                         node.Modificators = new List<ModifierDecl>();
                     }
                     else
@@ -974,7 +974,7 @@ namespace Dorlalix.Fore.Semantic
                         {
                             matrix.Add(md.Modifiers.ToString());
                         }
-                        compilationInfo.AddErrorMessage(Errors.WrongMethodModifier, matrix, node.Location);
+                        compilationInfo.AddErrorMessage("WrongMethodModifier", matrix, node.Location);
                         node.Modificators = new List<ModifierDecl>();
                     }
                 }
@@ -991,7 +991,7 @@ namespace Dorlalix.Fore.Semantic
             if (!node.IsProperty)
                 node.TotalModificators = mergeModificator.MergeMethod(node.Modificators);
             if (((node.TotalModificators & Modifers.Final) == Modifers.Final) && (node.TotalModificators & Modifers.Override) != Modifers.Override)
-                compilationInfo.AddErrorMessage(Errors.CantUseFinal, node.Location);
+                compilationInfo.AddErrorMessage("CantUseFinal", node.Location);
 
 
 
@@ -1023,13 +1023,13 @@ namespace Dorlalix.Fore.Semantic
             {
                 if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
                 {
-                    compilationInfo.AddErrorMessage(Errors.MemberNamedAsClassError, null, node.Location, node);
+                    compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
                 }
                 else
                 {
                     if (isNotEmptyNameMethod)
                     {
-                        compilationInfo.AddErrorMessage(Errors.DoubleNamedMethod, node.Location, node, node.Name.OriginalValue);
+                        compilationInfo.AddErrorMessage("DoubleNamedMethod", node.Location, node, node.Name.OriginalValue);
                         // A duplicate method returns early, so its body and local variables are
                         // never entered.
                         return;
@@ -1037,7 +1037,7 @@ namespace Dorlalix.Fore.Semantic
                     else
                     {
                         List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
-                        compilationInfo.AddErrorMessage(Errors.MethodAlreadyDefined, list, node.Location, node);
+                        compilationInfo.AddErrorMessage("MethodAlreadyDefined", list, node.Location, node);
                         return;
                     }
 
@@ -1062,19 +1062,19 @@ namespace Dorlalix.Fore.Semantic
             {
                 if ((node.TotalModificators & Modifers.Protected) == Modifers.Protected)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "protected", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "protected", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.ProtectedFrend) == Modifers.ProtectedFrend)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "protected friend", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "protected friend", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.Virtual) == Modifers.Virtual)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "virtual", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "virtual", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.Abstract) == Modifers.Abstract)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "abstract", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "abstract", node.Name.ToString());
                 }
             }
 
@@ -1100,7 +1100,7 @@ namespace Dorlalix.Fore.Semantic
             if (symbol != null && ((int)(node.TotalModificators & Modifers.Shared)) == ((int)(symbol.ForeConstructor.TotalModificators & Modifers.Shared)))
             {
                 List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
-                compilationInfo.AddErrorMessage(Errors.ConstructorAlreadyDefined, list, node.Location, node);
+                compilationInfo.AddErrorMessage("ConstructorAlreadyDefined", list, node.Location, node);
                 return;
             }
 
@@ -1133,11 +1133,11 @@ namespace Dorlalix.Fore.Semantic
                 if (node.ParamName.Text != "VALUE")
                 {
                     List<string> list = new List<string>(); list.Add(node.OriginalValue ?? "");
-                    compilationInfo.AddErrorMessage(Errors.VarAlredyDefined, list, node.ParamName.Location, node);
+                    compilationInfo.AddErrorMessage("VarAlredyDefined", list, node.ParamName.Location, node);
                 }
                 else
                 {
-                    compilationInfo.AddErrorMessage(Errors.DoublingIdentValue, node.ParamName.Location, node);
+                    compilationInfo.AddErrorMessage("DoublingIdentValue", node.ParamName.Location, node);
                 }
             }
 
@@ -1156,14 +1156,14 @@ namespace Dorlalix.Fore.Semantic
             if ((symbol != null) && (symbol.Count > 0))
             {
                 List<string> list = new List<string>(); list.Add(node.OriginalValue ?? "");
-                compilationInfo.AddErrorMessage(Errors.VarAlredyDefined, list, node.Name.Location, node);
+                compilationInfo.AddErrorMessage("VarAlredyDefined", list, node.Name.Location, node);
             }
 
             // Each body local is checked against the simple name of the enclosing type, so a local
             // named like the class is reported even though it lives only in the method scope.
             if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
             {
-                compilationInfo.AddErrorMessage(Errors.MemberNamedAsClassError, null, node.Name.Location, node);
+                compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Name.Location, node);
             }
             LocalDescriptor decl = new LocalDescriptor(node);
             currentMethod.SymbolTable.AddSymbol(node.Name.Text ?? "", decl);
@@ -1186,7 +1186,7 @@ namespace Dorlalix.Fore.Semantic
             if (symbol != null && symbol.Count > 0)
             {
                 List<string> list = new List<string>(); list.Add(node.Name.Names[node.Name.Names.Count - 1]);
-                compilationInfo.AddErrorMessage(Errors.MemberAlreadyDefine, list, node.Name.Location, node);
+                compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Name.Location, node);
             }
             node.Name.AppendNamespace(currentNamespace);
 
@@ -1196,7 +1196,7 @@ namespace Dorlalix.Fore.Semantic
             if ((symbol2 != null) && (symbol2.Count > 0))
             {
                 List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
-                compilationInfo.AddErrorMessage(Errors.MethodAlreadyDefined, list, node.Location, node);
+                compilationInfo.AddErrorMessage("MethodAlreadyDefined", list, node.Location, node);
             }
             else
             {
@@ -1212,7 +1212,7 @@ namespace Dorlalix.Fore.Semantic
             if (symbol != null && symbol.Count > 0)
             {
                 List<string> list = new List<string>(); list.Add(node.Name.Names[node.Name.Names.Count - 1]);
-                compilationInfo.AddErrorMessage(Errors.MemberAlreadyDefine, list, node.Name.Location, node);
+                compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Name.Location, node);
             }
 
 
@@ -1225,7 +1225,7 @@ namespace Dorlalix.Fore.Semantic
             if ((symbol2 != null) && (symbol2.Count > 0))
             {
                 List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
-                compilationInfo.AddErrorMessage(Errors.TypeAlreadyDefined, list, node.Name.Location, node);
+                compilationInfo.AddErrorMessage("TypeAlreadyDefined", list, node.Name.Location, node);
             }
             // The enum is added to the root table even after a duplicate is reported, so later
             // lookups of that name find more than one entry.
@@ -1246,11 +1246,11 @@ namespace Dorlalix.Fore.Semantic
             if ((symbol != null) && (symbol.Count > 0))
             {
                 List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
-                compilationInfo.AddErrorMessage(Errors.MemberAlreadyDefine, list, node.Location, node);
+                compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Location, node);
             }
             if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
             {
-                compilationInfo.AddErrorMessage(Errors.MemberNamedAsClassError, null, node.Location, node);
+                compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
             }
             currentType.SymbolTable.AddSymbol(node.Name.Text ?? "", new FieldDescriptor(node));
         }
@@ -1269,11 +1269,11 @@ namespace Dorlalix.Fore.Semantic
             if ((symbol2 != null && symbol2.Count > 0) || symbol != null && symbol.Count > 0)
             {
                 List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
-                compilationInfo.AddErrorMessage(Errors.MemberAlreadyDefine, list, node.Location, node);
+                compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Location, node);
             }
             if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
             {
-                compilationInfo.AddErrorMessage(Errors.MemberNamedAsClassError, null, node.Location, node);
+                compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
             }
             currentType.SymbolTable.AddSymbol(node.Name.Text ?? "", new ConstantDescriptor(node));
 
@@ -1283,19 +1283,19 @@ namespace Dorlalix.Fore.Semantic
             {
                 if ((node.TotalModificators & Modifers.Protected) == Modifers.Protected)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "protected", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "protected", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.ProtectedFrend) == Modifers.ProtectedFrend)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "protected friend", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "protected friend", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.Virtual) == Modifers.Virtual)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "virtual", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "virtual", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.Abstract) == Modifers.Abstract)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "abstract", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "abstract", node.Name.ToString());
                 }
             }
         }
@@ -1462,13 +1462,13 @@ namespace Dorlalix.Fore.Semantic
             if (symbol != null)
             {
                 List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
-                compilationInfo.AddErrorMessage(Errors.MemberAlreadyDefine, list, node.Location, node);
+                compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Location, node);
                 return;
             }
 
             if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
             {
-                compilationInfo.AddErrorMessage(Errors.MemberNamedAsClassError, null, node.Location, node);
+                compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
                 return;
             }
 
@@ -1530,24 +1530,24 @@ namespace Dorlalix.Fore.Semantic
             {
                 if ((node.TotalModificators & Modifers.Protected) == Modifers.Protected)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "protected", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "protected", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.ProtectedFrend) == Modifers.ProtectedFrend)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "protected friend", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "protected friend", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.Virtual) == Modifers.Virtual)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "virtual", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "virtual", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.Abstract) == Modifers.Abstract)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "abstract", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "abstract", node.Name.ToString());
                 }
             }
 
             if ((node.TotalModificators & Modifers.Final) == Modifers.Final && (node.TotalModificators & Modifers.Override) != Modifers.Override)
-                compilationInfo.AddErrorMessage(Errors.CantUseFinal, node.Location);
+                compilationInfo.AddErrorMessage("CantUseFinal", node.Location);
 
         }
 
@@ -1557,11 +1557,11 @@ namespace Dorlalix.Fore.Semantic
             if ((symbol != null) && (symbol.Count > 0))
             {
                 List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
-                compilationInfo.AddErrorMessage(Errors.MemberAlreadyDefine, list, node.Location, node);
+                compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Location, node);
             }
             if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
             {
-                compilationInfo.AddErrorMessage(Errors.MemberNamedAsClassError, null, node.Location, node);
+                compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
             }
 
             currentType.SymbolTable.AddSymbol(node.Name.Text ?? "", new EventDescriptor(node));
@@ -1584,14 +1584,14 @@ namespace Dorlalix.Fore.Semantic
             if ((symbol2 != null && symbol2.Count > 0) || (symbol != null && symbol.Count > 0))
             {
                 List<string> list = new List<string>(); list.Add(node.FieldVar.Name.OriginalValue ?? "");
-                compilationInfo.AddErrorMessage(Errors.MemberAlreadyDefine, list, node.Location, node);
+                compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Location, node);
             }
 
             // A field named like its type is reported and not entered, so its modifiers are never
             // merged and the struct checks below read the default value.
             if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.FieldVar.Name.Text)
             {
-                compilationInfo.AddErrorMessage(Errors.MemberNamedAsClassError, null, node.Location, node);
+                compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
             }
             else
             {
@@ -1602,19 +1602,19 @@ namespace Dorlalix.Fore.Semantic
             {
                 if ((node.TotalModificators & Modifers.Protected) == Modifers.Protected)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "protected", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "protected", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.ProtectedFrend) == Modifers.ProtectedFrend)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "protected friend", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "protected friend", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.Virtual) == Modifers.Virtual)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "virtual", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "virtual", node.Name.ToString());
                 }
                 if ((node.TotalModificators & Modifers.Abstract) == Modifers.Abstract)
                 {
-                    compilationInfo.AddErrorMessage(Errors.WrongStructConstructor, node.Location, "abstract", node.Name.ToString());
+                    compilationInfo.AddErrorMessage("WrongStructConstructor", node.Location, "abstract", node.Name.ToString());
                 }
             }
         }

@@ -343,7 +343,7 @@ namespace Dorlalix.Fore.Semantic
       {
         foreach (AttribDecl attribute in node.Attributes)
         {
-          if (attribute.Target == Targets.Undefined)
+          if (attribute.Target == Targets.None)
           {
             attribute.Target = Targets.Type;
           }
@@ -352,7 +352,6 @@ namespace Dorlalix.Fore.Semantic
       }
     }
 
-    private static Dictionary<Expr.UnaryOP, String> unaryOperatorMap = null;
     private static Dictionary<Expr.BinaryOper, String> binaryOperatorMap = initOperatorMap();
     private static readonly ResourceManager resxReader = new ResourceManager("Dorlalix.Fore.Message.Messages", typeof(Messages).Assembly);
 
@@ -387,7 +386,7 @@ namespace Dorlalix.Fore.Semantic
       {
         foreach (AttribDecl attribute in node.Attributes)
         {
-          if (attribute.Target == Targets.Undefined)
+          if (attribute.Target == Targets.None)
           {
             attribute.Target = Targets.Type;
           }
@@ -441,7 +440,7 @@ namespace Dorlalix.Fore.Semantic
       {
         foreach (AttribDecl attribute in node.Attributes)
         {
-          if (attribute.Target == Targets.Undefined)
+          if (attribute.Target == Targets.None)
           {
             attribute.Target = Targets.Field;
           }
@@ -456,7 +455,7 @@ namespace Dorlalix.Fore.Semantic
       {
         foreach (AttribDecl attribute in node.Attributes)
         {
-          if (attribute.Target == Targets.Undefined)
+          if (attribute.Target == Targets.None)
           {
             attribute.Target = Targets.Param;
           }
@@ -490,7 +489,7 @@ namespace Dorlalix.Fore.Semantic
       {
         foreach (AttribDecl attribute in node.Attributes)
         {
-          if (attribute.Target == Targets.Undefined)
+          if (attribute.Target == Targets.None)
           {
             attribute.Target = Targets.Event;
           }

@@ -285,7 +285,7 @@ namespace Dorlalix.Fore.Semantic
 					return;
 				}
 
-				throw new ErrorMessageException("CastUnavailable", node.Location, this.currentExprStmt, toType.Descriptor.Name.ToString(), node.Left.Descriptor.Name.ToString());
+				throw new ErrorMessageException("CastUnavailable", node.Location, this.currentExprStmt, node.Left.Descriptor.Name.ToString(), toType.Descriptor.Name.ToString());
 			}
 			else if(node.OP == BinarExpr.BinaryOper.Is)
 			{

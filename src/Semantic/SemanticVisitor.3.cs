@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dorlalix.Fore.Ast;
-using Dorlalix.Fore.Ast.Reflection;
 using Dorlalix.Fore.Ast.Visitors;
 using Dorlalix.Fore.CodeGen;
 
@@ -10,8 +9,6 @@ using MethodDescriptor = Dorlalix.Fore.Ast.MethodDescriptor;
 using PropertyDescriptor = Dorlalix.Fore.Ast.PropertyDescriptor;
 using FieldDescriptor = Dorlalix.Fore.Ast.FieldDescriptor;
 using EventDescriptor = Dorlalix.Fore.Ast.EventDescriptor;
-using Dorlalix.Fore.Ast.Helpers;
-using Dorlalix.Fore.Ast.Nodes;
 
 namespace Dorlalix.Fore.Semantic
 {
@@ -408,7 +405,7 @@ namespace Dorlalix.Fore.Semantic
 						else
 						{
                             BindMemberAttr =
-							this.GetUseBindAttr(node.LValue.Descriptor.IsInternal,
+							GetUseBindAttr(node.LValue.Descriptor.IsInternal,
 							TypeDescriptorManager.GetTypeDescriptor(this.currentClass).IsDerivedFrom(node.LValue.Descriptor));
 						}
 						Descriptor memberDescr = node.LValue.Descriptor.GetMember(symbol, BindMemberAttr);

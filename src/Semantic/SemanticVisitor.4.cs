@@ -6,8 +6,8 @@ using System.Collections.Generic;
 using Dorlalix.Fore.Ast;
 using Dorlalix.Fore.Ast.Visitors;
 using Dorlalix.Fore.CodeGen;
-using Dorlalix.Fore.ResourceManager;
 using Dorlalix.Fore.Semantic.Rules;
+using MethodBase = Dorlalix.Fore.Ast.MethodBase;
 
 namespace Dorlalix.Fore.Semantic
 {
@@ -434,7 +434,7 @@ namespace Dorlalix.Fore.Semantic
 				// recorded and LastResolvedExpr keeps the plain EventAccessExpr.
 				if (exprDescr.IsDelegate() && this.resolveExprMode == ExprResolveMode.Right && !this.nextCall)
 				{
-					MethodDescriptor invokeMethod = GetInvokeMethod(exprDescr);
+					MethodDescriptor invokeMethod = GetInvokeMethod(exprDescr, new TypeDescriptor[0]);
                     if (invokeMethod == null)
                     {
                         compilationInfo.AddErrorMessage("WrongDelegateCall", currentLocation, node);
@@ -575,7 +575,7 @@ namespace Dorlalix.Fore.Semantic
 							&& crc.Left.Descriptor.GenericParams.Count > 0
 							&& crc.Left.Descriptor.ClrType != null)
 					{
-						List<TypeDescriptor> genericParams = crc.Left.Descriptor.GenericParams;
+						IList<TypeDescriptor> genericParams = crc.Left.Descriptor.GenericParams;
 						int index = -1;
 						bool found = false;
 						foreach (TypeDescriptor child in genericParams)

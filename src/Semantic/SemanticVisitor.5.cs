@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Dorlalix.Fore.Ast;
 using Dorlalix.Fore.Ast.Visitors;
-using Dorlalix.Fore.ReflectionEmit.ObjectBuild;
 using System.Reflection;
 using Dorlalix.Fore.Semantic.Rules;
-using Dorlalix.Fore.ReflectionEmit;
 using System.Globalization;
 
 namespace Dorlalix.Fore.Semantic
@@ -631,7 +629,7 @@ namespace Dorlalix.Fore.Semantic
                                 node.HiddenMethod = overrMthd;
                             }
 
-                            if (!this.CheckOverloadModificators(node, overrMthd))
+                            if (!CheckOverloadModificators(node, overrMthd))
                             {
                                 // For event accessors the modifier error names the event and is
                                 // reported once per event, using IsErrorNode as the marker.
@@ -717,7 +715,7 @@ namespace Dorlalix.Fore.Semantic
                                 // A class method matching a base signature becomes virtual. An
                                 // interface method doing the same gets a warning unless it is
                                 // marked new.
-                                if (!this.CheckOverloadModificators(node, baseMethod) && !baseMethod.ReturnType().Equals(node.RetType))
+                                if (!CheckOverloadModificators(node, baseMethod) && !baseMethod.ReturnType().Equals(node.RetType))
                                 {
                                     this.compilationInfo.AddErrorMessage("CantOverrideVirt", node.Location, node.Name.OriginalValue);
                                 }
@@ -822,7 +820,7 @@ namespace Dorlalix.Fore.Semantic
                 {
                     node.TotalModificators |= Modifers.Virtual;
 
-                    if (!this.CheckOverloadModificators(node, baseMethod) && !baseMethod.ReturnType().Equals(node.RetType))
+                    if (!CheckOverloadModificators(node, baseMethod) && !baseMethod.ReturnType().Equals(node.RetType))
                     {
                         this.compilationInfo.AddErrorMessage("CantOverrideVirt", node.Location, node.Name.OriginalValue);
                     }

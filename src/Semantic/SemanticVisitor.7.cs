@@ -77,7 +77,7 @@ namespace Dorlalix.Fore.Semantic
 			// does not fit. It fails when there are fewer arguments than parameters and no param
 			// array. Each non-Nothing argument must cast to its parameter, or, for a system
 			// parameter, match that parameter's element type exactly.
-			MethodDescriptor result = delegateType.GetMember("INVOKE", BindAttr.PublicOnly) as MethodDescriptor;
+			MethodDescriptor result = delegateType.GetMember("INVOKE", BindAttr.Public) as MethodDescriptor;
 			if (result != null)
 			{
 				if(result.ParametersCount > callParams.Length
@@ -166,7 +166,7 @@ namespace Dorlalix.Fore.Semantic
 				for(int i = 0 ; i < node.Parametres.EList.Count ; ++i)
 				{
 					// Если есть модификация параметра. устанавливаем рижим адреса.
-					ExprResolveMode mode = node.Parametres.ArgumentModifiers[i] == ExprCommaList.ArgumentModifier.None ? ExprResolveMode.Value : ExprResolveMode.Addr;
+					ExprResolveMode mode = node.Parametres.ArgumentModifiers[i] == ExprCommaList.ArgumentModifier.None ? ExprResolveMode.Right : ExprResolveMode.Addr;
 
 					node.Parametres.EList[i] = ResolveExprAs (node.Parametres.EList[i], mode);
 					

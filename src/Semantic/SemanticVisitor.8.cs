@@ -6,8 +6,6 @@ using System.Reflection;
 using Dorlalix.Fore.Ast;
 using Dorlalix.Fore.CodeGen;
 using Dorlalix.Fore.Ast.Visitors;
-using Dorlalix.Fore.Verbalize.Resolve;
-using Dorlalix.Fore.Library;
 
 namespace Dorlalix.Fore.Semantic
 {
@@ -112,7 +110,7 @@ namespace Dorlalix.Fore.Semantic
 
             // The constructor is looked up by the name taken from the last segment. With CREATE,
             // the preceding segment is used instead.
-            node.Constructor = node.ObjectType.GetConstructor(constructorName, types, false, Modifers.Default, false);
+            node.Constructor = node.ObjectType.GetConstructor(constructorName, types, false, Modifers.None, false);
 
             if (node.Constructor != null)
             {

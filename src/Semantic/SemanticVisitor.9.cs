@@ -4,7 +4,6 @@ namespace Dorlalix.Fore.Semantic
     using Dorlalix.Fore.Ast;
     using Dorlalix.Fore.Ast.Visitors;
     using Dorlalix.Fore.CodeGen;
-    using Dorlalix.Fore.Semantic.ForeStandartLibrary;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -58,7 +57,7 @@ namespace Dorlalix.Fore.Semantic
             }
             if (methodGroup != null)
             {
-                MethodDescriptor invokeMethod = dlg.GetMember("INVOKE", BindAttr.DeclaredOnly) as MethodDescriptor;
+                MethodDescriptor invokeMethod = dlg.GetMember("INVOKE", BindAttr.Public) as MethodDescriptor;
                 if (invokeMethod != null)
                 {
                     // The first candidate whose signature matches the delegate's INVOKE method is
@@ -94,7 +93,7 @@ namespace Dorlalix.Fore.Semantic
             LocalAccessExpr localAccess = callExpr as LocalAccessExpr;
             if (((localAccess != null) && localAccess.Descriptor.IsDelegate()) && localAccess.Descriptor.IsDerivedFrom(dlg))
             {
-                MethodDescriptor localInvoke = localAccess.LocalDescriptor.Type.GetMember("INVOKE", BindAttr.DeclaredOnly) as MethodDescriptor;
+                MethodDescriptor localInvoke = localAccess.LocalDescriptor.Type.GetMember("INVOKE", BindAttr.Public) as MethodDescriptor;
                 method = new MethodPtrExpr(localInvoke);
                 obj = callExpr;
                 return true;
@@ -102,7 +101,7 @@ namespace Dorlalix.Fore.Semantic
             FieldAccessExpr fieldAccess = callExpr as FieldAccessExpr;
             if (((fieldAccess != null) && fieldAccess.Descriptor.IsDelegate()) && fieldAccess.Descriptor.IsDerivedFrom(dlg))
             {
-                MethodDescriptor fieldInvoke = fieldAccess.FieldDescriptor.FieldType.GetMember("INVOKE", BindAttr.DeclaredOnly) as MethodDescriptor;
+                MethodDescriptor fieldInvoke = fieldAccess.FieldDescriptor.FieldType.GetMember("INVOKE", BindAttr.Public) as MethodDescriptor;
                 method = new MethodPtrExpr(fieldInvoke);
                 obj = callExpr;
                 return true;
@@ -194,7 +193,7 @@ namespace Dorlalix.Fore.Semantic
             this.nextCall = false;
             // When the target is a delegate, the right side is resolved as a method group, so a
             // bare method name can later be wrapped in a delegate constructor.
-            node.RValue = this.ResolveExprAs(node.RValue, isDelegate ? ExprResolveMode.TypeMethodGroup : ExprResolveMode.TypedValue);
+            node.RValue = this.ResolveExprAs(node.RValue, isDelegate ? ExprResolveMode.Addr : ExprResolveMode.Right);
             node.NeedAdditionalCheck = this.needAdditionalCheck;
             this.needAdditionalCheck = false;
             this.CheckIsType(node.RValue);
@@ -225,7 +224,7 @@ namespace Dorlalix.Fore.Semantic
             {
                 throw new ErrorMessageException("WrongAssigmentOP", node.Location, node, new string[0]);
             }
-            if (this.IsSubCall(node.RValue) && !isDelegate)
+            if (IsSubCall(node.RValue) && !isDelegate)
             {
                 throw new ErrorMessageException("SubUsedAsFunction", node.Location, node, new string[0]);
             }
@@ -573,7 +572,7 @@ namespace Dorlalix.Fore.Semantic
                 ConstantUtil.ExprState exprState = ConstantUtil.GetExprState(node.Step);
                 bool isConstantStep = false;
                 bool isPositiveStep = true;
-                if ((exprState == ConstantUtil.ExprState.ZeroConstant) || (exprState == ConstantUtil.ExprState.NegConstant))
+                if ((exprState == ConstantUtil.ExprState.PosConstant) || (exprState == ConstantUtil.ExprState.NegConstant))
                 {
                     isConstantStep = true;
                     isPositiveStep = exprState == ConstantUtil.ExprState.PosConstant;
@@ -588,7 +587,7 @@ namespace Dorlalix.Fore.Semantic
                 {
                     // With a constant step, the end test is a single comparison whose direction
                     // comes from the step's sign, so no sign check is evaluated on each pass.
-                    node.EndExpr = new BinarExpr(node.IdExpr, node.EndExpr, isPositiveStep ? Dorlalix.Fore.Ast.Expr.BinaryOper.Lt : Dorlalix.Fore.Ast.Expr.BinaryOper.Gt, node.Location);
+                    node.EndExpr = new BinarExpr(node.IdExpr, node.EndExpr, isPositiveStep ? Dorlalix.Fore.Ast.Expr.BinaryOper.Lte : Dorlalix.Fore.Ast.Expr.BinaryOper.Gte, node.Location);
                     node.EndExpr.Location = node.Location;
                 }
                 else

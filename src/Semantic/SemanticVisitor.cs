@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using Dorlalix.Fore.Ast.Visitors;
 using Dorlalix.Fore.Ast;
-using Dorlalix.Fore.Attributes;
 using Dorlalix.Fore.CodeGen;
 using Dorlalix.Fore.Util;
 
@@ -16,7 +15,7 @@ namespace Dorlalix.Fore.Semantic
     public partial class SemanticVisitor : AbstractAstVisitor, IContextCloning
     {
         private const string SelfId = "SELF";
-        private ExprResolveMode resolveExprMode = ExprResolveMode.None;
+        private ExprResolveMode resolveExprMode = ExprResolveMode.Left;
         private bool isSelfContext;
         private Expr leftExpr;
 
@@ -33,7 +32,7 @@ namespace Dorlalix.Fore.Semantic
 
         private bool inexcept = false;
 
-        private FileRange currentLocation = null;
+        private FileRange currentLocation;
         private bool isFirst;
         private Program rootNode;
         private InterfaceDecl visitInterface;

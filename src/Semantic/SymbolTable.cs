@@ -543,7 +543,7 @@ namespace Dorlalix.Fore.Semantic
         /// </summary>
         public MethodDescriptor LookUp(MethodDescriptor function, bool seeInParent)
         {
-            return LookUp( function, Modifers.none, seeInParent );
+            return LookUp( function, Modifers.None, seeInParent );
         }
 
         public ConstructorDescriptor LookUp(ConstructorDescriptor constructor)
@@ -628,7 +628,7 @@ namespace Dorlalix.Fore.Semantic
         public PropertyDescriptor LookUp(PropertyDescriptor property, bool seeInParent)
         {
             // seeInParent is ignored; parents are never searched from this overload.
-            return LookUp( property, Modifers.none, false );
+            return LookUp( property, Modifers.None, false );
         }
 
         /// <summary>

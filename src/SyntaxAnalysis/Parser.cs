@@ -1334,7 +1334,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                       methodDecl.LocalVariables = varDeclSection.Variables;
                     }
                     InlineAccessor inlineAccessor = new InlineAccessor();
-                    inlineAccessor.MethodOwner = (Node) propertyDecl;
+                    inlineAccessor.MethodOwner = (MemberDecl) propertyDecl;
                     FileLocation fileLocation = this.lex.PeekToken().Location.Begin;
                     inlineAccessor.Body.Attributes = currentAttribs;
                     inlineAccessor.Body.Body = this.ParseStatementBlock();
@@ -1621,7 +1621,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
             {
               flag2 = true;
               this.currentRestoreState = Parser.RestoreStates.StatementState;
-              methodBase.FullBody.Body = (Statement) this.ParseStatementBlock();
+              methodBase.FullBody.Body = this.ParseStatementBlock();
               this.currentRestoreState = Parser.RestoreStates.MethodState;
               flag1 = false;
             }
@@ -3235,7 +3235,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ReadExpectedToken(Token.Type.Comma);
         ArrayInitializerExpr init = this.ParseArrayInit();
         this.ReadExpectedToken(Token.Type.RParen);
-        return new NewExpr(Type, (Expr) init);
+        return new NewExpr(Type, init);
       }
       else
       {
@@ -3262,20 +3262,20 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           this.ConsumeNextToken();
           ExprCommaList InitValue = this.ParseCallParams();
           this.TryReadExpectedToken(Token.Type.RParen);
-          return new NewExpr(typeDescriptor, (Expr) InitValue);
+          return new NewExpr(typeDescriptor, InitValue);
         }
         else if (token4.TokenType == Token.Type.Equ)
         {
           this.ConsumeNextToken();
           ArrayInitializerExpr init = this.ParseArrayInit();
-          return new NewExpr(typeDescriptor, (Expr) init);
+          return new NewExpr(typeDescriptor, init);
         }
         else
         {
           if (rankSpecifier == null)
             this.compilationInfo.AddErrorMessage("NewExprRequires", token1.Location);
           Expr[] exprArray = new Expr[0];
-          return new NewExpr(typeDescriptor, (Expr) new ExprCommaList((IList<Expr>) exprArray));
+          return new NewExpr(typeDescriptor, new ExprCommaList((IList<Expr>) exprArray));
         }
       }
     }

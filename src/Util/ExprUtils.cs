@@ -11,6 +11,7 @@ using Dorlalix.Fore.Lexer;
 using Dorlalix.Fore.Semantic;
 using Dorlalix.Fore.Message;
 using Dorlalix.Fore.SyntaxAnalysis;
+using MethodBase = Dorlalix.Fore.Ast.MethodBase;
 
 namespace Dorlalix.Fore.Util
 {
@@ -941,7 +942,7 @@ namespace Dorlalix.Fore.Util
             
             TypeDescriptor classDescr = new TypeDescriptor(classDecl);
 
-            IList<MethodDescriptor> methods = classDescr.GetMethods(analysedMethodName, false, Modifers.Any);
+            IList<MethodDescriptor> methods = classDescr.GetMethods(analysedMethodName, false, Modifers.None);
 
             MethodDescriptor[] accMeth = null;
 
@@ -952,7 +953,7 @@ namespace Dorlalix.Fore.Util
                 return accMeth[0].ForeMethod;
             }
 
-            IList<ConstructorDescriptor> ctors = classDescr.GetConstructors(methodName, false, Modifers.Any);
+            IList<ConstructorDescriptor> ctors = classDescr.GetConstructors(methodName, false, Modifers.None);
 
             ConstructorDescriptor[] accCtors = AcceptableConstructors(paramTypes, ctors);
 

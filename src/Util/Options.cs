@@ -168,6 +168,21 @@ namespace Dorlalix.Fore.Util
 			return tmp;
 		}
 
+		/// <summary>
+		/// One line for each declared option: its name, its short names and its default.
+		/// </summary>
+		public static IEnumerable<String> Describe()
+		{
+			foreach (var pair in optDesc)
+			{
+				String line = "/" + pair.Key;
+				foreach (var alias in optAliases)
+					if (alias.Value == pair.Key)
+						line += ", /" + alias.Key;
+				yield return line + "  (" + pair.Value.ReadType() + ", default: " + (pair.Value.ReadType() == OptionDescription.Type.BoolOption ? pair.Value.ReadDefBool().ToString() : pair.Value.ReadDefString() ?? "none") + ")";
+			}
+		}
+
 		private Dictionary<String, String> optStrings
 			= new Dictionary<String, String>();
 		private Dictionary<String, int> optInts

@@ -57,10 +57,10 @@ namespace Dorlalix.Fore.Ast.Visitors
         void Visit(ForStmt node);
 
         /// <summary>
-        /// This takes a symbol from the Semantic namespace, not a syntax node, so descriptors can
+        /// This takes a descriptor, not a syntax node, so descriptors can
         /// be walked with the same visitor.
         /// </summary>
-        void Visit(Semantic.Symbol.MethodDescriptor node);
+        void Visit(MethodDescriptor node);
         void Visit(FunctionBody node);
 
         void Visit(IfStmt node);

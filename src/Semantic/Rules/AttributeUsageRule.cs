@@ -272,7 +272,7 @@ namespace Dorlalix.Fore.Semantic.Rules
 				for (int i = 0; i < NamedParams.Length; i++)
 				{
 					BindingFlags bindinfFlags = BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public;
-					PropertyDescriptor propertyDescriptor = node.AttributeType.GetProperty(NamedParams[i].ParamName, bindinfFlags);
+					PropertyDescriptor propertyDescriptor = node.AttributeType.GetProperty(NamedParams[i].ParamName, bindinfFlags, Modifers.None, null);
 					if (propertyDescriptor != null)
 					{						
 						// A named argument needs a property with both get and set; only this case
