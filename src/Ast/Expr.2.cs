@@ -219,6 +219,9 @@ namespace Dorlalix.Fore.Ast
             uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.UInt16Type }] = OpCodes.Conv_U2;
             uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.Int32Type }] = OpCodes.Nop;
             uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.CharType }] = OpCodes.Conv_U2;
+            // Widening an unsigned value zero-extends: 3000000000 stays 3000000000.
+            uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.Int64Type }] = OpCodes.Conv_U8;
+            uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.UInt64Type }] = OpCodes.Conv_U8;
             uncheckedConvertionsMap[new Type[] { TypeManager.Int64Type, TypeManager.SByteType }] = OpCodes.Conv_I1;
             uncheckedConvertionsMap[new Type[] { TypeManager.Int64Type, TypeManager.ByteType }] = OpCodes.Conv_U1;
             uncheckedConvertionsMap[new Type[] { TypeManager.Int64Type, TypeManager.Int16Type }] = OpCodes.Conv_I2;

@@ -508,13 +508,15 @@ namespace Dorlalix.Fore.CodeGen
 						mg = cexpr.Left as MethodGroup;
 					}
 				}
-				// Only temporaries need a copy. Locals, fields and self already have storage, and
-				// copying them would make the method change the copy instead of the original.
+				// Only temporaries need a copy. Locals, fields, array elements and self already
+				// have storage, and copying them would make the method change the copy instead of
+				// the original.
 				if (mg != null &&
 					mg.Left != null &&
 					mg.Left.Descriptor.IsValueType() &&
 					!(mg.Left is LocalAccessExpr) && 
 					!(mg.Left is FieldAccessExpr) && 
+					!(mg.Left is ArrayAccessExpr) && 
 					!(mg.Left is SelfExpr) && 
 					CompilationInfo.isUtilCall == false)
 				{

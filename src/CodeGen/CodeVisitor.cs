@@ -2084,11 +2084,8 @@ namespace Dorlalix.Fore.CodeGen
 			if (node != null)
 			{
 				Label next = ilGen.DefineLabel();
-				Label breakLbl2 = next;
-				// The switch pushes a frame whose break and continue labels are both the end
-				// label, so a break inside a case leaves the switch.
-				LoopFrame lf = new LoopFrame(next, breakLbl2);
-				PushLoopFrame(lf);
+				// The switch pushes no loop frame of its own, so Break and Continue inside a case
+				// act on the enclosing loop.
 
 				Label endswitch = ilGen.DefineLabel();
 
@@ -2120,8 +2117,6 @@ namespace Dorlalix.Fore.CodeGen
 				ilGen.MarkLabel(next);
 
 				ilGen.MarkLabel(endswitch);
-
-				PopLoopFrame();
 			}
 		}
 
@@ -2687,15 +2682,15 @@ namespace Dorlalix.Fore.CodeGen
 			// For reference types this acts as a cast.
 			ilGen.Emit(OpCodes.Unbox_Any, context.GetTypeFromObjSig(node.Descriptor, node));
 			// An array element has no address that can be passed by reference. The value is
-			// therefore copied into a temp, its address is passed, and the element is recorded in
-			// tempArrExpr so that the enclosing call can write the temp back afterwards.
+			// therefore copied into a temp of its own, its address is passed, and the element is
+			// recorded in tempArrExpr so that the enclosing call can write the temp back afterwards.
 			if (oldMode == ExprGenerateMode.Addr)
 			{
 				idxTmpArray++;
 				ArrayAccessExpr expr = new ArrayAccessExpr(node.ArrExpr, node.Index);
 				expr.Descriptor = node.Descriptor;
 				tempArrExpr.Add(expr);
-				addrArreyVar.Add(GetTmpVar(context.GetTypeFromObjSig(node.ArrExpr.Descriptor.ArrayType, node)));
+				addrArreyVar.Add(ilGen.DeclareLocal(context.GetTypeFromObjSig(node.ArrExpr.Descriptor.ArrayType, node)));
 				ilGen.Emit(OpCodes.Stloc, addrArreyVar[idxTmpArray]);
 				ilGen.Emit(OpCodes.Ldloca, addrArreyVar[idxTmpArray]);
 				// During an assignment to a field of a value-type element, the temp address goes

@@ -112,11 +112,12 @@ namespace Dorlalix.Fore.Semantic
                 {
                     // The declared bounds go into a new specifier, so that open dimensions can be
                     // filled from the initializer before the declared and actual ranks are
-                    // compared.
+                    // compared; the array is then created with the filled bounds.
                     RankSpecifier tmpRanks = new RankSpecifier(node.VarType.ArrayRank.LowerBounds, node.VarType.ArrayRank.UpperBounds,
                       node.VarType.ArrayRank.IsSimple, node.VarType.ArrayRank.IsOpen);
                     SetOpenRanks(tmpRanks, newRanks);
                     CheckArrayRanks(tmpRanks, newRanks, ResolveAsConstant, node, "WrongRankArrayInitialization");
+                    node.VarType.ArrayRank = tmpRanks;
                 }
             }
 
@@ -394,9 +395,10 @@ namespace Dorlalix.Fore.Semantic
             {
                 cd = this.currentClass.BaseList[0].GetConstructor(new TypeDescriptor[0], (node.TotalModificators & Modifers.Shared) == Modifers.Shared);
             }
-            // A missing parameterless base constructor is an error when one is needed, except when
-            // the base is System.MultiCastDelegate, compared without regard to case.
-            if (cd == null && node.NeedCtor && string.Compare(currentClass.BaseList[0].Name.ToString(), "System.MultiCastDelegate", true) != 0)
+            // A missing parameterless base constructor is an error when one is needed and no
+            // Inherited constructor is called, except when the base is System.MultiCastDelegate,
+            // compared without regard to case.
+            if (cd == null && node.NeedCtor && !node.HaveInherited && string.Compare(currentClass.BaseList[0].Name.ToString(), "System.MultiCastDelegate", true) != 0)
             {
                 compilationInfo.AddErrorMessage("ErrorDefaultConstructor", visitClass.Location);
             }

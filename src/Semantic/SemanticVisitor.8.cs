@@ -96,7 +96,7 @@ namespace Dorlalix.Fore.Semantic
                 node.Parameters.EList[i] = ResolveExprAsRight(node.Parameters.EList[i]);
             }
 
-            if (node.ObjectType.IsArray() && node.ObjectType.ArrayRank!=null)
+            if (node.ObjectType.IsArray() && node.ObjectType.ArrayRank!=null && node.ArrayInit == null)
                 ResolveArrayRank(node.ObjectType.ArrayRank);
 
             TypeDescriptor[] types = new TypeDescriptor[node.Parameters.EList.Count];
@@ -258,7 +258,11 @@ namespace Dorlalix.Fore.Semantic
                 }
                 else
                 {
+                    // Open dimensions take their sizes from the initializer before the bounds are
+                    // checked.
+                    SetOpenRanks(node.ObjectType.ArrayRank, rank);
                     CheckArrayRanks(node.ObjectType.ArrayRank, rank, ResolveExprAsRight, node, "WrongRankArrayInitialization");
+                    ResolveArrayRank(node.ObjectType.ArrayRank);
                 }
             }
 

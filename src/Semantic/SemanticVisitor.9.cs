@@ -457,7 +457,7 @@ namespace Dorlalix.Fore.Semantic
             if (idExpr != null)
             {
                 // The for-each variable is marked as a loop variable, so the body cannot assign to
-                // it. The mark is not cleared in this method.
+                // it. The mark is cleared after the body, as For does.
                 idExpr.LocalDescriptor.ForeLocal.UsingInFor = true;
             }
             node.InExpr = this.ResolveExprAsRight(node.InExpr);
@@ -479,6 +479,8 @@ namespace Dorlalix.Fore.Semantic
             finally
             {
                 this.inloop = inloop;
+                if (idExpr != null)
+                    idExpr.LocalDescriptor.ForeLocal.UsingInFor = false;
             }
         }
 

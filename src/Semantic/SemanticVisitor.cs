@@ -437,13 +437,19 @@ namespace Dorlalix.Fore.Semantic
                 LastResolvedExpr.Location = node.Location;
 
             }
-            else if (node.OP == Expr.UnaryOP.Negate || node.OP == Expr.UnaryOP.Not)
+            else if (node.OP == Expr.UnaryOP.Negate)
             {
                 // Non-float operands widen to int, and uint to long so that negation keeps the
-                // full range, e.g. -4000000000 fits in long; float types keep their own type.
+                // full range, e.g. -4000000000 fits in long; long and float types keep their own
+                // type.
                 if (!node.Left.Descriptor.IsFloatType)
                     if (node.Left.Descriptor == TypeDescriptorManager.GetTypeDescriptor(TypeManager.UintType))
+                    {
                         node.Descriptor = TypeDescriptorManager.GetTypeDescriptor(TypeManager.LongType);
+                        node.Left = CastUtil.TryGetCast(node.Descriptor, true, node.Left);
+                    }
+                    else if (node.Left.Descriptor.IsClrType(TypeManager.LongType))
+                        node.Descriptor = node.Left.Descriptor;
                     else
                         node.Descriptor = TypeDescriptorManager.IntType;
                 else

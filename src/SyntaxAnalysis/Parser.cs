@@ -3232,6 +3232,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         this.ReadExpectedIdentifier("array");
         TypeDescriptor Type = this.ParseArrayType();
+        this.isNew = false;
         this.ReadExpectedToken(Token.Type.Comma);
         ArrayInitializerExpr init = this.ParseArrayInit();
         this.ReadExpectedToken(Token.Type.RParen);
