@@ -48,6 +48,14 @@ namespace Dorlalix.Fore.Tests
             return run.Output;
         }
 
+        /// <summary>A program in namespace Demo: types, then class P with members and Main.</summary>
+        public static string Program(string types, string members, string vars, string body)
+        {
+            return "Namespace Demo\nImports System;\n" + types + "\nClass P\n" + members
+                + "\n    Public Shared Sub Main();\n    Var\n" + vars + "\n    Begin\n" + body
+                + "\n    End Sub Main;\nEnd Class P;\nEnd Namespace Demo;\n";
+        }
+
         private (int, string) Start(string exe, string[] args)
         {
             var info = new ProcessStartInfo("mono", "--debug \"" + exe + "\" " + string.Join(" ", args))

@@ -708,6 +708,10 @@ namespace Dorlalix.Fore.CodeGen
 			{
 				propertyDecl.Accept(this);
 			}
+			foreach (EventDecl eventDecl in node.EventList)
+			{
+				eventDecl.Accept(this);
+			}
 		}
 
 		public override void Visit(ClassDecl node)
@@ -752,6 +756,19 @@ namespace Dorlalix.Fore.CodeGen
 
 		}
 
+		/// <summary>
+		/// A method with the name of the one it overrides or implements is bound by the runtime by
+		/// name and signature (Mono cannot save an explicit override of another TypeBuilder's
+		/// method); an explicit override is kept where the names differ.
+		/// </summary>
+		private void DefineOverride(MethodBuilder method, MethodInfo target)
+		{
+			if (target.Name != method.Name)
+			{
+				tb.DefineMethodOverride(method, target);
+			}
+		}
+
 		public override void Visit(MethodDecl node)
 		{
 			MethodBuilder method = node.MethodBuilder;
@@ -780,16 +797,16 @@ namespace Dorlalix.Fore.CodeGen
 			{
 				if (!node.IsProperty)
 				{
-					tb.DefineMethodOverride(method, node.OverrideMethod.RetreiveMethodInfo());
+					DefineOverride(method, node.OverrideMethod.RetreiveMethodInfo());
 				}
 				else
 				{
-					tb.DefineMethodOverride(method, node.OverrideMethod.RetreiveMethodInfo());
+					DefineOverride(method, node.OverrideMethod.RetreiveMethodInfo());
 				}
 			}
 			foreach (MethodDescriptor md in node.ImplementMethods)
 			{
-				tb.DefineMethodOverride(method, md.RetreiveMethodInfo());
+				DefineOverride(method, md.RetreiveMethodInfo());
 			}
 
 			foreach (AttribDecl attrDecl in node.Attributes)

@@ -383,7 +383,8 @@ namespace Dorlalix.Fore.CodeGen
 			}
 			else
 			{
-				if ((node.TotalModificators & Modifers.Virtual) == Modifers.Virtual)
+				// An override reuses the slot of the method it overrides.
+				if ((node.TotalModificators & Modifers.Virtual) == Modifers.Virtual && node.OverrideMethod == null)
 					ma |= MethodAttributes.VtableLayoutMask;
 			}
 			
@@ -584,6 +585,11 @@ namespace Dorlalix.Fore.CodeGen
 			foreach (PropertyDecl pd in node.PropertyList)
 			{
 				pd.Accept(this);
+			}
+
+			foreach (EventDecl ed in node.EventList)
+			{
+				ed.Accept(this);
 			}
 			
 			isInterface = false;

@@ -316,6 +316,13 @@ namespace Dorlalix.Fore.Semantic
 			list.Add(new Param(new Identifier("p", node.Location), node.BaseType, ParamModifier.None));
 			methodDecl.Parameters = list;
 			methodDecl.BaseEvent = node;
+			methodDecl.TotalModificators = node.TotalModificators | Modifers.SpecialName;
+			// An interface event's accessors are abstract: they have no body.
+			if (node.EventField == null)
+			{
+				methodDecl.FullBody.Body = null;
+				return methodDecl;
+			}
 			methodDecl.FullBody.Body = new BlockStmt();
 			Expr expr;
 			if ((node.TotalModificators & Modifers.Shared) == Modifers.Shared)
@@ -351,8 +358,6 @@ namespace Dorlalix.Fore.Semantic
 			Expr right = CastUtil.TryGetCast(expr.Descriptor, false, staticCallExpr);
 			Statement item = new AssignStmt(expr, right, Expr.AssignOP.Assign);
 			methodDecl.FullBody.Body.Opers.Add(item);
-			methodDecl.TotalModificators = node.TotalModificators;
-			methodDecl.TotalModificators |= Modifers.SpecialName;
 			return methodDecl;
 		}
 
@@ -755,8 +760,19 @@ namespace Dorlalix.Fore.Semantic
 			{
 				compilationInfo.AddErrorMessage("WrongEventType", node.Location, node.BaseType);
 			}
-			// Interface events and undefined types get no backing field or accessor methods.
-			if (!node.BaseType.IsUndefined && !node.BaseType.IsInterfaceType())
+			// Undefined types get no backing field or accessor methods; an interface event gets
+			// abstract accessors on the interface and no backing field.
+			if (!node.BaseType.IsUndefined && node.DeclaringType.IsInterfaceType())
+			{
+				node.AddMethod = CreateEventMethod(node, isadd: true);
+				node.RemoveMethod = CreateEventMethod(node, isadd: false);
+				foreach (MethodDecl accessor in new[] { node.AddMethod, node.RemoveMethod })
+				{
+					visitInterface.MethodList.Add(accessor);
+					visitInterface.SymbolTable.AddSymbol(accessor.Name.Text ?? "", new MethodDescriptor(accessor));
+				}
+			}
+			else if (!node.BaseType.IsUndefined)
 			{
 				FieldDecl fieldDecl = new FieldDecl();
 				// A backing field already marked as an event is reused; otherwise a private field

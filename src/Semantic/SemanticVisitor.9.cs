@@ -258,7 +258,7 @@ namespace Dorlalix.Fore.Semantic
                 {
                     EventAccessExpr eventAccess = node.LValue as EventAccessExpr;
                     MethodDescriptor accessor = null;
-                    if (eventAccess.Descriptor.IsSystem)
+                    if (eventAccess.EventDescriptor.IsSystem)
                     {
                         MethodInfo clrAccessor = (node.OP == Dorlalix.Fore.Ast.Expr.AssignOP.PlusEqu) ? eventAccess.EventDescriptor.ClrEvent.GetAddMethod(true) : eventAccess.EventDescriptor.ClrEvent.GetRemoveMethod(true);
                         accessor = new MethodDescriptor(clrAccessor, eventAccess.EventDescriptor.DeclaringType);

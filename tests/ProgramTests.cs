@@ -1,0 +1,142 @@
+using Xunit;
+
+namespace Dorlalix.Fore.Tests
+{
+    /// <summary>Compiled programs print what their source says.</summary>
+    public class ProgramTests
+    {
+        static string Run(string vars, string body, string types = "", string members = "")
+        {
+            return Fore.CompileAndRun(Fore.Program(types, members, vars, body));
+        }
+
+        [Fact]
+        public void NotAndNegationKeepTheirOperandTypes()
+        {
+            Assert.Equal("True\nyes\n-5\n-3000000000\n", Run("b: Boolean; l: Long; u: UInteger;", @"
+        b := False; l := 5; u := 3000000000;
+        Console.WriteLine(Not b);
+        If Not b Then Console.WriteLine(""yes""); End If;
+        Console.WriteLine(-l);
+        Console.WriteLine(-u);"));
+        }
+
+        [Fact]
+        public void UIntegerWidensWithoutSignExtension()
+        {
+            Assert.Equal("3000000000\n3000000000\n", Run("u: UInteger; l: Long; ul: ULong;", @"
+        u := 3000000000; l := u; ul := u;
+        Console.WriteLine(l);
+        Console.WriteLine(ul);"));
+        }
+
+        [Fact]
+        public void OpenArraysTakeTheirSizeFromTheInitializer()
+        {
+            Assert.Equal("4 3 5 7\n", Run(@"a: Array Of Integer = [1, 2, 3];
+        m: Array[,] Of Integer = [[1, 2], [3, 4]];
+        n, k: Array Of Integer; c: Array[3] Of Integer;", @"
+        n := New (Array Of Integer, [1, 2]);
+        k := New Integer[] = [3, 4];
+        c[2] := 7;
+        Console.WriteLine((a[0] + a[2]).ToString() + "" "" + m[1, 0].ToString() + "" "" + (n[1] + k[0]).ToString() + "" "" + c[2].ToString());"));
+        }
+
+        [Fact]
+        public void ForEachVariableCanBeAssignedAfterTheLoop()
+        {
+            Assert.Equal("1\n2\n10\n", Run("a: Array Of Integer = [1, 2]; x: Integer;", @"
+        For Each x In a Do Console.WriteLine(x); End For;
+        x := 10;
+        Console.WriteLine(x);"));
+        }
+
+        [Fact]
+        public void ArrayElementsAreChangedInPlace()
+        {
+            const string pt = @"Struct Pt
+    Public X: Integer;
+    Public Sub Move(dx: Integer);
+    Begin
+        X := X + dx;
+    End Sub Move;
+End Struct Pt;";
+            const string swap = @"    Public Shared Sub Swap(Var x: Integer; Var y: Integer);
+    Var t: Integer;
+    Begin
+        t := x; x := y; y := t;
+    End Sub Swap;";
+            Assert.Equal("3 2 1\n", Run("p: Array[2] Of Pt; a: Array Of Integer = [1, 2];", @"
+        p[0].Move(1);
+        p[0].Move(2);
+        Swap(Var a[0], Var a[1]);
+        Console.WriteLine(p[0].X.ToString() + "" "" + a[0].ToString() + "" "" + a[1].ToString());", pt, swap));
+        }
+
+        [Fact]
+        public void BreakAndContinueInSelectActOnTheLoop()
+        {
+            Assert.Equal("1\n3\n", Run("i: Integer;", @"
+        For i := 1 To 5 Do
+            Select Case i
+                Case 2: Continue;
+                Case 4: Break;
+            End Select;
+            Console.WriteLine(i);
+        End For;"));
+        }
+
+        [Fact]
+        public void InheritedConstructorWithArguments()
+        {
+            const string types = @"Class Base
+    Public V: Integer;
+    Public Constructor Create(x: Integer);
+    Begin
+        V := x;
+    End Constructor Create;
+End Class Base;
+Class Derived: Base
+    Public Constructor Create(x: Integer);
+    Begin
+        Inherited Create(x * 2);
+    End Constructor Create;
+End Class Derived;";
+            Assert.Equal("42\n", Run("d: Derived;", "        d := New Derived(21);\n        Console.WriteLine(d.V);", types));
+        }
+
+        [Fact]
+        public void InterfacesAbstractMethodsAndInterfaceEvents()
+        {
+            const string types = @"Interface IShape
+    Function Area(): Integer;
+    Event OnChanged: EventHandler;
+End Interface IShape;
+Abstract Class Shape
+    Public Abstract Function Name(): String;
+End Class Shape;
+Class Sq: Shape, IShape
+    Public Event OnChanged: EventHandler;
+    Public Function Area(): Integer;
+    Begin
+        OnChanged(Self, EventArgs.Empty);
+        Return 4;
+    End Function Area;
+    Public Override Function Name(): String;
+    Begin
+        Return ""square"";
+    End Function Name;
+End Class Sq;";
+            const string handler = @"    Public Shared Sub Changed(sender: Object; e: EventArgs);
+    Begin
+        Console.WriteLine(""changed"");
+    End Sub Changed;";
+            Assert.Equal("changed\n4\nsquare\n", Run("s: IShape; sh: Shape;", @"
+        sh := New Sq();
+        s := sh As IShape;
+        s.OnChanged += Changed;
+        Console.WriteLine(s.Area());
+        Console.WriteLine(sh.Name());", types, handler));
+        }
+    }
+}
