@@ -48,6 +48,13 @@ namespace Dorlalix.Fore.Tests
             return run.Output;
         }
 
+        /// <summary>Compiles the source up to the semantic phase and returns its message lines.</summary>
+        public static string[] Check(string source)
+        {
+            var result = With("check.fore", source).Compile("/stop:semantic", "check.fore");
+            return result.Output.Trim().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
         /// <summary>A program in namespace Demo: types, then class P with members and Main.</summary>
         public static string Program(string types, string members, string vars, string body)
         {

@@ -66,11 +66,11 @@ End Struct Pt;";
     Begin
         t := x; x := y; y := t;
     End Sub Swap;";
-            Assert.Equal("3 2 1\n", Run("p: Array[2] Of Pt; a: Array Of Integer = [1, 2];", @"
-        p[0].Move(1);
-        p[0].Move(2);
+            Assert.Equal("3 2 1\n", Run("pts: Array[2] Of Pt; a: Array Of Integer = [1, 2];", @"
+        pts[0].Move(1);
+        pts[0].Move(2);
         Swap(Var a[0], Var a[1]);
-        Console.WriteLine(p[0].X.ToString() + "" "" + a[0].ToString() + "" "" + a[1].ToString());", pt, swap));
+        Console.WriteLine(pts[0].X.ToString() + "" "" + a[0].ToString() + "" "" + a[1].ToString());", pt, swap));
         }
 
         [Fact]

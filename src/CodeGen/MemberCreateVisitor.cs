@@ -218,7 +218,9 @@ namespace Dorlalix.Fore.CodeGen
 			EnumBuilder eb1 = currentEnumBuilder as EnumBuilder;
 			if (eb1 != null)
 			{
-			    eb1.DefineLiteral(node.Name.Text, constVal);
+			    FieldBuilder literal = eb1.DefineLiteral(node.Name.Text, constVal);
+			    foreach (AttribDecl ad in node.Attributes)
+			        literal.SetCustomAttribute(ad.AttributeBuilder);
 			    return;
 			}
 

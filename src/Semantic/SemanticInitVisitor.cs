@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using Dorlalix.Fore.Ast;
 using Dorlalix.Fore.Ast.Visitors;
@@ -1021,7 +1022,7 @@ namespace Dorlalix.Fore.Semantic
 
             if (symbol != null || (symbol4ph2 != null && symbol4ph2.Count > 0))
             {
-                if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
+                if (string.Compare(currentType.Name.Names[currentType.Name.Names.Count - 1], node.Name.Text, true, CultureInfo.InvariantCulture) == 0)
                 {
                     compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
                 }
@@ -1161,7 +1162,7 @@ namespace Dorlalix.Fore.Semantic
 
             // Each body local is checked against the simple name of the enclosing type, so a local
             // named like the class is reported even though it lives only in the method scope.
-            if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
+            if (string.Compare(currentType.Name.Names[currentType.Name.Names.Count - 1], node.Name.Text, true, CultureInfo.InvariantCulture) == 0)
             {
                 compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Name.Location, node);
             }
@@ -1248,7 +1249,7 @@ namespace Dorlalix.Fore.Semantic
                 List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
                 compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Location, node);
             }
-            if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
+            if (string.Compare(currentType.Name.Names[currentType.Name.Names.Count - 1], node.Name.Text, true, CultureInfo.InvariantCulture) == 0)
             {
                 compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
             }
@@ -1271,11 +1272,12 @@ namespace Dorlalix.Fore.Semantic
                 List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
                 compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Location, node);
             }
-            if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
+            if (string.Compare(currentType.Name.Names[currentType.Name.Names.Count - 1], node.Name.Text, true, CultureInfo.InvariantCulture) == 0)
             {
                 compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
             }
-            currentType.SymbolTable.AddSymbol(node.Name.Text ?? "", new ConstantDescriptor(node));
+            else
+                currentType.SymbolTable.AddSymbol(node.Name.Text ?? "", new ConstantDescriptor(node));
 
             node.TotalModificators = mergeModificator.MergeConst(node.Modificators);
 
@@ -1466,7 +1468,7 @@ namespace Dorlalix.Fore.Semantic
                 return;
             }
 
-            if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
+            if (string.Compare(currentType.Name.Names[currentType.Name.Names.Count - 1], node.Name.Text, true, CultureInfo.InvariantCulture) == 0)
             {
                 compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
                 return;
@@ -1559,7 +1561,7 @@ namespace Dorlalix.Fore.Semantic
                 List<string> list = new List<string>(); list.Add(node.Name.OriginalValue ?? "");
                 compilationInfo.AddErrorMessage("MemberAlreadyDefine", list, node.Location, node);
             }
-            if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.Name.Text)
+            if (string.Compare(currentType.Name.Names[currentType.Name.Names.Count - 1], node.Name.Text, true, CultureInfo.InvariantCulture) == 0)
             {
                 compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
             }
@@ -1589,7 +1591,7 @@ namespace Dorlalix.Fore.Semantic
 
             // A field named like its type is reported and not entered, so its modifiers are never
             // merged and the struct checks below read the default value.
-            if (currentType.Name.Names[currentType.Name.Names.Count - 1] == node.FieldVar.Name.Text)
+            if (string.Compare(currentType.Name.Names[currentType.Name.Names.Count - 1], node.FieldVar.Name.Text, true, CultureInfo.InvariantCulture) == 0)
             {
                 compilationInfo.AddErrorMessage("MemberNamedAsClassError", null, node.Location, node);
             }

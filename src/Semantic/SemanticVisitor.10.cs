@@ -275,10 +275,11 @@ namespace Dorlalix.Fore.Semantic
         attr.AttributeType = td2;
 
       TypeDescriptor attrTd = TypeDescriptorManager.GetTypeDescriptor(typeof(Attribute));
-      // The base-type check runs only if System.Attribute itself resolves in the current imports.
+      // The base-type check runs only for a class that was found, and only if System.Attribute
+      // itself resolves in the current imports.
       if (compilationInfo.Resolver.ResolveType(nowImports, attrTd, namespaceCurrent))
       {
-        if (attr.AttributeType.IsDerivedFrom(attrTd, true) == false)
+        if ((resolve1 || resolve2) && attr.AttributeType.IsDerivedFrom(attrTd, true) == false)
           compilationInfo.AddErrorMessage("NotAttributeClass", attr.Location, attr, attr.Name.ToString());
       }
     }

@@ -627,8 +627,7 @@ namespace Dorlalix.Fore.Semantic
         /// </summary>
         public PropertyDescriptor LookUp(PropertyDescriptor property, bool seeInParent)
         {
-            // seeInParent is ignored; parents are never searched from this overload.
-            return LookUp( property, Modifers.None, false );
+            return LookUp( property, Modifers.None, seeInParent );
         }
 
         /// <summary>

@@ -1795,9 +1795,12 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           this.ConsumeNextToken();
           enumDecl.BaseClass = this.ParseTypeDescriptor();
         }
+        IList<AttribDecl> aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
         do
         {
-          IList<AttribDecl> aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
+          // Attributes before a member are read before the member's token.
+          if (this.MatchTokenType(Token.Type.LSquare))
+            aAttribute = this.ParseAttrib(aAttribute);
           // The token is read before the switch, so the default branch reports the token after the
           // bad one.
           Token token = this.lex.ReadNextToken();
@@ -1807,9 +1810,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           {
             case Token.Type.Ident:
               EnumMembersDecl enumMembersDecl = new EnumMembersDecl();
-              // Members get the enum's own attributes. Attributes placed before a member are
-              // parsed and then dropped when the next member resets the list.
-              enumMembersDecl.Attributes = currentAttribs;
+              // Each member gets the attributes placed before it.
+              enumMembersDecl.Attributes = aAttribute;
               enumMembersDecl.Name = new Identifier(token.ValueString, token.Location);
               if (this.MatchTokenType(Token.Type.Equ))
               {

@@ -81,7 +81,7 @@ namespace Dorlalix.Fore.Semantic.Rules
                     MethodDescriptor md = node.BaseList[0].GetMethod(mdl[i].Name.ToString(), mdl[i].ParamTypes, false, 0);
                     // The error applies only when the base member is itself abstract; redeclaring
                     // a concrete base member as abstract is not reported here.
-                    if (md != null && (md.ForeMethod.TotalModificators & Modifers.Abstract) == Modifers.Abstract)
+                    if (md != null && md.IsAbstract())
                     {
                         compilationInfo.AddErrorMessage("AbstractMethodWasHidder", mdl[i].ForeMethod.Location, mdl[i], mdl[i].Name.ToString());
                         res = false;
@@ -98,7 +98,7 @@ namespace Dorlalix.Fore.Semantic.Rules
                 {
                     // The lookup is by name only, with no indexer types.
                     PropertyDescriptor pd = node.BaseList[0].GetProperty(pdl[i].Name.ToString(), 0);
-                    if (pd != null && (pd.ForeProperty.TotalModificators & Modifers.Abstract) == Modifers.Abstract)
+                    if (pd != null && pd.IsInternal && (pd.ForeProperty.TotalModificators & Modifers.Abstract) == Modifers.Abstract)
                     {
                         compilationInfo.AddErrorMessage("AbstractMethodWasHidder", pdl[i].ForeProperty.Location, pdl[i], pdl[i].Name.ToString());
                         res = false;

@@ -40,13 +40,13 @@ namespace Dorlalix.Fore.Semantic.Rules
                         inheritanceDecl
                             .GenerateInterfaceMethods();
 
-                    // The short-circuit && means that once one method fails, the remaining methods
-                    // of all the interfaces are not checked. No further errors or virtual marking
-                    // happen for them.
+                    // Every method is checked, so each missing one is reported; event accessors
+                    // are left to CheckEvents.
                     foreach (MethodDescriptor method in interfaceMethods)
-                        allImplemented =
-                            allImplemented 
-                                && CheckMethodIsImplemented(node, node_type, method, method.DeclaringType, propertyes, errorProp, compilationInfo);
+                        if (!method.IsInternal || method.ForeMethod.BaseEvent == null)
+                            allImplemented =
+                                CheckMethodIsImplemented(node, node_type, method, method.DeclaringType, propertyes, errorProp, compilationInfo)
+                                    && allImplemented;
                 }
             }
             // Events are checked even when some methods are missing.
@@ -61,10 +61,10 @@ namespace Dorlalix.Fore.Semantic.Rules
                 if (inheritanceDecl.IsInterfaceType())
                     eventInterfaces.AddRange(inheritanceDecl.EventList);
 
-            IList<EventDecl> eventdeclForeClass = node.EventList;
+            IList<EventDecl> eventdeclForeClass = new List<EventDecl>(node.EventList);
 
-            // This walks the class base chain and adds inherited events to the class's own
-            // EventList. Index 0 is the class base, as set by the type resolver.
+            // This walks the class base chain and adds inherited events to a copy of the class's
+            // own EventList. Index 0 is the class base, as set by the type resolver.
             var currentClass = node.BaseList[0];
             while (eventInterfaces.Count > 0 && currentClass != null)
             {
@@ -84,9 +84,10 @@ namespace Dorlalix.Fore.Semantic.Rules
 
             foreach (EventDecl eventDecl in eventdeclForeClass)
             {
-                // Keys are upper-cased with the current culture. Two events whose names differ
-                // only in case make Add throw.
-                hTmpEvents.Add(eventDecl.Name.ToString().ToUpper(), eventDecl);
+                // Keys are upper-cased with the current culture. The class's own events come
+                // first, so an event it redeclares hides the inherited one.
+                if (!hTmpEvents.ContainsKey(eventDecl.Name.ToString().ToUpper()))
+                    hTmpEvents.Add(eventDecl.Name.ToString().ToUpper(), eventDecl);
             }
 
             EventDecl eventForeClass;
@@ -215,11 +216,12 @@ namespace Dorlalix.Fore.Semantic.Rules
                     )
                     compilationInfo.AddErrorMessage("WrongImplementModifer", method.ForeMethod.Location);
             }
-            // In an abstract type, a non-abstract implementation is reported. For properties this
-            // error shares the per-property dedup set with HaveNoProp.
+            // In an abstract type, a non-abstract implementation that the type itself declares is
+            // reported. For properties this error shares the per-property dedup set with HaveNoProp.
             if (method != null
                 && (!method.IsAbstract())
                 && method.DeclaringType.IsAbstract()
+                && method.DeclaringType.Equals(classNode)
                 )
             {
                 // Для property выдаем только одну ошибки на Property

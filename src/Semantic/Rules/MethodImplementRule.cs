@@ -45,9 +45,8 @@ namespace Dorlalix.Fore.Semantic.Rules
         /// <returns>Результат проверки.</returns>
         private bool CheckMethodImplemented(CompilationInfo compilationInfo, ClassDecl node, MethodDescriptor md)
         {
-            // Finds the class's own member with the same signature; the false argument is passed
-            // through to LookUp.
-            MethodDescriptor method = node.SymbolTable.LookUp(md, false);
+            // Finds the nearest member with the same signature, in the class or its bases.
+            MethodDescriptor method = node.SymbolTable.LookUp(md, true);
             // The member counts as implemented only when it exists, is not abstract itself, and is
             // marked Override.
             if (method == null || (method.ForeMethod.TotalModificators & Modifers.Abstract) == Modifers.Abstract ||
@@ -119,7 +118,7 @@ namespace Dorlalix.Fore.Semantic.Rules
                     if ((pl[i].ForeProperty.TotalModificators & Modifers.Abstract) == Modifers.Abstract)
                     {
                         // поищем его имплиментацию.
-                        var pd = node.SymbolTable.LookUp(pl[i]);
+                        var pd = node.SymbolTable.LookUp(pl[i], true);
 
 
                         // Абстракт не перекрыт в классе.
