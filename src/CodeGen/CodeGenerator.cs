@@ -515,25 +515,29 @@ namespace Dorlalix.Fore.CodeGen
 
             if (target == "exe" || target == "winexe")
             {
-                if (string.IsNullOrEmpty(entrypoint))
+                // With an entry point option, only the Main of the class it names (namespace
+                // included, compared without case) is a candidate.
+                List<MethodDescriptor> entryPoints = new List<MethodDescriptor>(context.EntryPoints);
+                if (!string.IsNullOrEmpty(entrypoint))
+                    entryPoints.RemoveAll(md => string.Compare(md.DeclaringType.FullName, entrypoint, true, System.Globalization.CultureInfo.InvariantCulture) != 0);
                 {
                     // An entry point is chosen automatically only when exactly one candidate
                     // exists. None gives a warning and still saves; several give an error and
                     // return without saving.
-                    if (context.EntryPoints.Count == 1)
+                    if (entryPoints.Count == 1)
                     {
                         PEFileKinds kind = (PEFileKinds)(target == "exe" ? PEFileKinds.ConsoleApplication : PEFileKinds.WindowApplication);
-                        context.BldAssembly.SetEntryPoint(context.EntryPoints[0].MethodInfo, kind);
+                        context.BldAssembly.SetEntryPoint(entryPoints[0].MethodInfo, kind);
                         if (info.CompilationConfig.Debug)
                         {
-                            MethodBuilder mb = context.EntryPoints[0].MethodInfo as MethodBuilder;
+                            MethodBuilder mb = entryPoints[0].MethodInfo as MethodBuilder;
                             if (mb != null)
                             {
                                 info.PdbWriter.SymbolWriter.SetUserEntryPoint(new SymbolToken(mb.GetToken().Token));
                             }
                         }
                     }
-                    else if (context.EntryPoints.Count == 0)
+                    else if (entryPoints.Count == 0)
                     {
                         context.Info.AddWarningMessage("WarnNoEntryPoint", new List<string>(), FileRange.Empty());
                     }
@@ -608,7 +612,11 @@ namespace Dorlalix.Fore.CodeGen
                 }
                 if (info.CompilationConfig.Debug)
                 {
+                    // The symbol file is the one the runtime wrote: <name>.pdb, or under Mono
+                    // <module>.mdb, which Mono looks for beside the module.
                     string pdbName = outNameNoExt + ".pdb";
+                    if (!File.Exists(tmp + "\\" + pdbName))
+                        pdbName = modName + ".mdb";
                     var pdb = info.CompilationConfig.Pdb;
                     if (string.IsNullOrEmpty(pdb))
                     {

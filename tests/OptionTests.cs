@@ -1,0 +1,43 @@
+using System.IO;
+using Xunit;
+
+namespace Dorlalix.Fore.Tests
+{
+    public class OptionTests
+    {
+        [Fact]
+        public void EntryPointChoosesBetweenTwoMains()
+        {
+            var fore = Fore.With("two.fore", @"Namespace Demo
+Imports System;
+Class A
+    Public Shared Sub Main();
+    Begin
+        Console.WriteLine(""A"");
+    End Sub Main;
+End Class A;
+Class B
+    Public Shared Sub Main();
+    Begin
+        Console.WriteLine(""B"");
+    End Sub Main;
+End Class B;
+End Namespace Demo;
+");
+            Assert.Equal(1, fore.Compile("/out:two.exe", "two.fore").Code);
+            Assert.Equal(0, fore.Compile("/entrypoint:demo.b", "/out:two.exe", "two.fore").Code);
+            Assert.Equal("B\n", fore.Run("two.exe").Output);
+        }
+
+        [Fact]
+        public void DebugWritesTheSymbolFileSoErrorsShowTheForeLine()
+        {
+            var fore = Fore.With("dbg.fore", Fore.Program("", "", "i: Integer;", "        i := 1;\n        Raise New Exception(\"boom\");"));
+            Assert.Equal(0, fore.Compile("/debug", "/out:dbg.exe", "dbg.fore").Code);
+            Assert.True(File.Exists(Path.Combine(fore.Dir, "dbg.exe.mdb")));
+            var run = fore.Run("dbg.exe");
+            Assert.Contains("System.Exception: boom", run.Output);
+            Assert.Contains("dbg.fore:11", run.Output.Replace("\n", " "));
+        }
+    }
+}
