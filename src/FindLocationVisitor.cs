@@ -25,7 +25,7 @@ namespace Dorlalix.Fore
 			SymbolTable currentSymbolTable;
 			MethodBase visitMethod;
 			bool resolved = false;
-			public bool needRefillTypes = false;
+			public bool needRefillTypes = true;
 		#endregion Private
 		
 		#region Internal and Public

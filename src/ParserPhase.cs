@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Dorlalix.Fore.Ast;
 using Dorlalix.Fore.SyntaxAnalysis;
 
@@ -30,9 +31,14 @@ namespace Dorlalix.Fore
 				throw new ArgumentNullException("compilationInfo");
 			}
 
-			// Builds the AST and stores it for the later phases, which read ProgramAst.
+			// Builds the AST and stores it for the later phases, which read ProgramAst. A
+			// completion compile (a source named IntelisenceFileName and a cursor with line and
+			// column above 0, as the lexer tests) collects the nodes around the cursor.
 			Parser parser = new Parser(compilationInfo);
+			parser.IntelisenceMode = compilationInfo.IntelisenceLocation.Line > 0 && compilationInfo.IntelisenceLocation.Col > 0
+				&& compilationInfo.CompilationConfig.CodeSources.Any(source => source.Name == compilationInfo.IntelisenceFileName);
 			Program compilationUnitAst = parser.Parse();
+			compilationUnitAst.configInfo = compilationInfo;
 			compilationInfo.CompilationResult.ProgramAst = compilationUnitAst;
 		}
 

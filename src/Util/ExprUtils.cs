@@ -46,6 +46,11 @@ namespace Dorlalix.Fore.Util
 
             compilInfo.CompilationConfig.CodeSources.Add(new ExprSourceCode(analysedExpr));
 
+            // The fragment sees the program's types, as in GetExpr.
+            for (short s = 0; s <= 1; s++)
+                foreach (KeyValuePair<string, Type> pair in context.configInfo.Types.GetAll(s == 0))
+                    compilInfo.Types.Add(s == 0, pair.Value);
+
             // This may return null when the position is outside every method. The chosen
             // CompileExpr overload then reads method.SymbolTable, so the position has to fall
             // inside a member of the class.
