@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Diagnostics;
@@ -503,8 +504,9 @@ namespace Dorlalix.Fore.CodeGen
         /// </summary>
         public void EndOutput()
         {
-            // Every TypeBuilder must be finished with CreateType before Save.
-            foreach (TypeBuilder tb in context.TypeMap.Values)
+            // Every TypeBuilder must be finished with CreateType before Save; attribute classes
+            // first, since Mono needs their constructors when it creates a type that uses them.
+            foreach (TypeBuilder tb in context.TypeMap.Values.OrderBy(type => !type.IsSubclassOf(typeof(Attribute))))
             {
                 tb.CreateType();
             }
