@@ -1,0 +1,83 @@
+using Xunit;
+
+namespace Dorlalix.Fore.Tests
+{
+    /// <summary>The CodeDom phase makes the same program as the default phase.</summary>
+    public class CodeDomTests
+    {
+        [Fact]
+        public void BothPhasesMakeProgramsThatPrintTheSameLines()
+        {
+            var fore = Fore.With("bank.fore", Fore.Program(@"Class Account
+    Private FBalance: Integer;
+    Public Owner: String;
+    Public Property Balance: Integer
+        Get
+        Begin
+            Return FBalance;
+        End Get
+        Set
+        Begin
+            FBalance := Value;
+        End Set
+    End Property Balance;
+    Public Constructor Open(owner: String; amount: Integer);
+    Begin
+        Self.Owner := owner;
+        FBalance := amount;
+    End Constructor Open;
+    Public Shared Function Twice(x: Integer): Integer;
+    Begin
+        Return x * 2;
+    End Function Twice;
+End Class Account;", "", "        a: Account; i, n: Integer; arr: Array[3] Of Integer;", @"
+        a := New Account.Open(""ann"", 10);
+        a.Balance := a.Balance + Account.Twice(5);
+        If a.Balance > 100 Then Console.WriteLine(""rich"");
+        Elseif a.Balance > 10 Then Console.WriteLine(""ok"");
+        Else Console.WriteLine(""poor""); End If;
+        For i := 2 To 0 Step -1 Do arr[i] := i * 10; End For;
+        n := 0;
+        While n < 3 Do n := n + 1; End While;
+        Repeat n := n - 1; Until n <= 0;
+        Select Case arr[1]
+            Case 10: Console.WriteLine(""ten"");
+            Else Console.WriteLine(""other"");
+        End Select;
+        Try
+            Raise New Exception(""bad"");
+        Except
+            On e: Exception Do Console.WriteLine(e.Message);
+        End Try;
+        Console.WriteLine(a.Owner + "":"" + a.Balance.ToString() + "" "" + (7 Div 2).ToString() + "" "" + (7 Mod 2).ToString());"));
+            Assert.Equal(0, fore.Compile("/out:il.exe", "bank.fore").Code);
+            var dom = fore.Compile("/stop:codedom", "/out:dom.exe", "bank.fore");
+            Assert.True(dom.Code == 0, dom.Output);
+            Assert.Equal("ok\nten\nbad\nann:20 3 1\n", fore.Run("dom.exe").Output);
+            Assert.Equal(fore.Run("il.exe").Output, fore.Run("dom.exe").Output);
+        }
+
+        [Fact]
+        public void ALibraryFromCodeDomServesAnotherProgram()
+        {
+            var fore = Fore.With("shapes.fore", @"Namespace Shapes
+Public Class Square
+    Public Side: Integer;
+    Public Constructor Create(side: Integer);
+    Begin
+        Self.Side := side;
+    End Constructor Create;
+    Public Function Area(): Integer;
+    Begin
+        Return Side * Side;
+    End Function Area;
+End Class Square;
+End Namespace Shapes;
+");
+            Assert.Equal(0, fore.Compile("/stop:codedom", "/target:library", "/out:shapes.dll", "shapes.fore").Code);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(fore.Dir, "use.fore"), Fore.Program("Imports Shapes;", "", "s: Square;", "        s := New Square(4);\n        Console.WriteLine(s.Area());"));
+            Assert.Equal(0, fore.Compile("/r:shapes.dll", "/out:use.exe", "use.fore").Code);
+            Assert.Equal("16\n", fore.Run("use.exe").Output);
+        }
+    }
+}
