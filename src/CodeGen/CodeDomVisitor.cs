@@ -202,7 +202,6 @@ namespace Dorlalix.Fore.CodeGen
 		/// </summary>
 		private CodeExpression NewArray(TypeDescriptor td, ArrayInitializerExpr init)
 		{
-			CodeTypeReference element = Type(td.ArrayType);
 			if (init != null && init.Expressions != null)
 			{
 				return Snippet("new {0} {1}", Type(td), Initializer(init.Expressions, new int[0]));
@@ -218,7 +217,7 @@ namespace Dorlalix.Fore.CodeGen
 				}
 				sizes.Add(Text(size));
 			}
-			return new CodeSnippetExpression("new " + Text(element) + "[" + string.Join(", ", sizes) + "]");
+			return new CodeSnippetExpression("new " + Text(Type(td.ArrayType)) + "[" + string.Join(", ", sizes) + "]");
 		}
 
 		private string Initializer(Array exprs, int[] index)
@@ -394,6 +393,8 @@ namespace Dorlalix.Fore.CodeGen
 
 		public override void Visit(DelegateDecl node)
 		{
+			// The semantic pass also lists the delegate as a class, whose declaration is already
+			// in place: the delegate declaration takes its place.
 			CodeTypeDelegate dlg = new CodeTypeDelegate(currentType.Name);
 			dlg.TypeAttributes = currentType.TypeAttributes;
 			dlg.ReturnType = Type(node.RetType);

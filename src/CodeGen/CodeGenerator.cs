@@ -522,32 +522,30 @@ namespace Dorlalix.Fore.CodeGen
                 List<MethodDescriptor> entryPoints = new List<MethodDescriptor>(context.EntryPoints);
                 if (!string.IsNullOrEmpty(entrypoint))
                     entryPoints.RemoveAll(md => string.Compare(md.DeclaringType.FullName, entrypoint, true, System.Globalization.CultureInfo.InvariantCulture) != 0);
+                // An entry point is chosen automatically only when exactly one candidate
+                // exists. None gives a warning and still saves; several give an error and
+                // return without saving.
+                if (entryPoints.Count == 1)
                 {
-                    // An entry point is chosen automatically only when exactly one candidate
-                    // exists. None gives a warning and still saves; several give an error and
-                    // return without saving.
-                    if (entryPoints.Count == 1)
+                    PEFileKinds kind = (PEFileKinds)(target == "exe" ? PEFileKinds.ConsoleApplication : PEFileKinds.WindowApplication);
+                    context.BldAssembly.SetEntryPoint(entryPoints[0].MethodInfo, kind);
+                    if (info.CompilationConfig.Debug)
                     {
-                        PEFileKinds kind = (PEFileKinds)(target == "exe" ? PEFileKinds.ConsoleApplication : PEFileKinds.WindowApplication);
-                        context.BldAssembly.SetEntryPoint(entryPoints[0].MethodInfo, kind);
-                        if (info.CompilationConfig.Debug)
+                        MethodBuilder mb = entryPoints[0].MethodInfo as MethodBuilder;
+                        if (mb != null)
                         {
-                            MethodBuilder mb = entryPoints[0].MethodInfo as MethodBuilder;
-                            if (mb != null)
-                            {
-                                info.PdbWriter.SymbolWriter.SetUserEntryPoint(new SymbolToken(mb.GetToken().Token));
-                            }
+                            info.PdbWriter.SymbolWriter.SetUserEntryPoint(new SymbolToken(mb.GetToken().Token));
                         }
                     }
-                    else if (entryPoints.Count == 0)
-                    {
-                        context.Info.AddWarningMessage("WarnNoEntryPoint", new List<string>(), FileRange.Empty());
-                    }
-                    else
-                    {
-                        context.Info.AddErrorMessage("AmbiciousEntryPoints", FileRange.Empty());
-                        return;
-                    }
+                }
+                else if (entryPoints.Count == 0)
+                {
+                    context.Info.AddWarningMessage("WarnNoEntryPoint", new List<string>(), FileRange.Empty());
+                }
+                else
+                {
+                    context.Info.AddErrorMessage("AmbiciousEntryPoints", FileRange.Empty());
+                    return;
                 }
             }
             // Targets the bitness of the current process: an 8-byte pointer gives an IL-only

@@ -47,9 +47,7 @@ namespace Dorlalix.Fore.Util
             compilInfo.CompilationConfig.CodeSources.Add(new ExprSourceCode(analysedExpr));
 
             // The fragment sees the program's types, as in GetExpr.
-            for (short s = 0; s <= 1; s++)
-                foreach (KeyValuePair<string, Type> pair in context.configInfo.Types.GetAll(s == 0))
-                    compilInfo.Types.Add(s == 0, pair.Value);
+            AddProgramTypes(context, compilInfo);
 
             // This may return null when the position is outside every method. The chosen
             // CompileExpr overload then reads method.SymbolTable, so the position has to fall
@@ -68,6 +66,21 @@ namespace Dorlalix.Fore.Util
 
             // The cast throws if evaluation left a constant that is not an IValEvaluable.
             return (IValEvaluable)expr.ConstantValue;
+        }
+
+        /// <summary>
+        /// Registers the program's types in two passes, s == 0 meaning true and s == 1 meaning
+        /// false. This keeps the flag that each type was registered under.
+        /// </summary>
+        private static void AddProgramTypes(Program context, CompilationInfo compilInfo)
+        {
+            for (short s = 0; s <= 1; s++)
+            {
+                foreach (KeyValuePair<string, Type> pair in context.configInfo.Types.GetAll(s == 0 ? true : false))
+                {
+                    compilInfo.Types.Add((s == 0 ? true : false), pair.Value);
+                }
+            }
         }
 
         /// <summary>
@@ -250,15 +263,7 @@ namespace Dorlalix.Fore.Util
 
             compilInfo.CompilationConfig.CodeSources.Add(new ExprSourceCode(analysedName));
 
-            // Registers the configured types in two passes, s == 0 meaning true and s == 1 meaning
-            // false. This keeps the flag that each type was registered under.
-            for (short s = 0; s <= 1; s++)
-            {
-                foreach (KeyValuePair<string, Type> pair in context.configInfo.Types.GetAll(s == 0 ? true : false))
-                {
-                    compilInfo.Types.Add((s == 0 ? true : false), pair.Value);
-                }
-            }
+            AddProgramTypes(context, compilInfo);
 
             // needMethodGroup is false, so a bare method name comes back as a call, and its return
             // type is reported below.
