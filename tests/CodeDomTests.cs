@@ -30,9 +30,11 @@ namespace Dorlalix.Fore.Tests
     Begin
         Return x * 2;
     End Function Twice;
-End Class Account;", "", "        a: Account; i, n: Integer; arr: Array[3] Of Integer;", @"
+End Class Account;
+Delegate Calc(x: Integer): Integer;", "", "        a: Account; i, n: Integer; arr: Array[3] Of Integer; f: Calc;", @"
         a := New Account.Open(""ann"", 10);
-        a.Balance := a.Balance + Account.Twice(5);
+        f := New Calc(Account.Twice);
+        a.Balance := a.Balance + f(5);
         If a.Balance > 100 Then Console.WriteLine(""rich"");
         Elseif a.Balance > 10 Then Console.WriteLine(""ok"");
         Else Console.WriteLine(""poor""); End If;
