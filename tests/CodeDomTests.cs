@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Dorlalix.Fore.Tests
@@ -5,6 +6,18 @@ namespace Dorlalix.Fore.Tests
     /// <summary>The CodeDom phase makes the same program as the default phase.</summary>
     public class CodeDomTests
     {
+        /// <summary>Compiles the source with both phases and expects both programs to print these lines.</summary>
+        static void BothPhasesPrint(string expected, string source, params string[] options)
+        {
+            var fore = Fore.With("prog.fore", source);
+            foreach (var phase in new[] { "/stop:codegen", "/stop:codedom" })
+            {
+                var compiled = fore.Compile(options.Concat(new[] { phase, "/out:prog.exe", "prog.fore" }).ToArray());
+                Assert.True(compiled.Code == 0, phase + ": " + compiled.Output);
+                Assert.Equal(expected, fore.Run("prog.exe").Output);
+            }
+        }
+
         [Fact]
         public void BothPhasesMakeProgramsThatPrintTheSameLines()
         {
@@ -80,6 +93,45 @@ End Namespace Shapes;
             System.IO.File.WriteAllText(System.IO.Path.Combine(fore.Dir, "use.fore"), Fore.Program("Imports Shapes;", "", "s: Square;", "        s := New Square(4);\n        Console.WriteLine(s.Area());"));
             Assert.Equal(0, fore.Compile("/r:shapes.dll", "/out:use.exe", "use.fore").Code);
             Assert.Equal("16\n", fore.Run("use.exe").Output);
+        }
+    
+        [Fact]
+        public void GenericTypesOverTheProgramsClasses()
+        {
+            BothPhasesPrint("3 30 60 20\n", @"Imports System;
+Imports System.Collections.Generic;
+Namespace G
+    Public Class Pt: Object
+        Public X: Integer;
+    End Class Pt;
+    Public Class Program: Object
+        Public Shared Function Sum(l: List<Pt>): Integer;
+        Var p: Pt; s: Integer;
+        Begin
+            s := 0;
+            For Each p In l Do s := s + p.X; End For;
+            Return s;
+        End Function Sum;
+        Public Shared Sub Main();
+        Var
+            l: List<Pt>;
+            d: Dictionary<String, Pt>;
+            p: Pt;
+            i: Integer;
+        Begin
+            l := New List<Pt>();
+            d := New Dictionary<String, Pt>();
+            For i := 1 To 3 Do
+                p := New Pt();
+                p.X := i * 10;
+                l.Add(p);
+                d.Add(""k"" + i.ToString(), p);
+            End For;
+            Console.WriteLine(l.Count.ToString() + "" "" + l[2].X.ToString() + "" "" + Sum(l).ToString() + "" "" + d[""k2""].X.ToString());
+        End Sub Main;
+    End Class Program;
+End Namespace G;
+");
         }
     }
 }

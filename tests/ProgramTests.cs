@@ -43,6 +43,17 @@ namespace Dorlalix.Fore.Tests
         }
 
         [Fact]
+        public void OpenArraysWithAnInitializerStillTakeNewArrays()
+        {
+            Assert.Equal("4 5 10 x\n", Run("e: Array Of String; b: Array Of Integer = [1, 2, 3, 4];", @"
+        Console.Write(b.Length.ToString() + "" "");
+        e := New String[5];
+        b := New Integer[10];
+        e[4] := ""x"";
+        Console.WriteLine(e.Length.ToString() + "" "" + b.Length.ToString() + "" "" + e[4]);"));
+        }
+
+        [Fact]
         public void ForEachVariableCanBeAssignedAfterTheLoop()
         {
             Assert.Equal("1\n2\n10\n", Run("a: Array Of Integer = [1, 2]; x: Integer;", @"

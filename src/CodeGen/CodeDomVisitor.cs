@@ -118,7 +118,14 @@ namespace Dorlalix.Fore.CodeGen
 			}
 			if (td.IsSystem)
 			{
-				return new CodeTypeReference(td.ClrType, CodeTypeReferenceOptions.GlobalReference);
+				CodeTypeReference reference = new CodeTypeReference(td.ClrType, CodeTypeReferenceOptions.GlobalReference);
+				// A .NET generic type over the program's own classes keeps its open definition in
+				// the descriptor; the descriptor's arguments close it.
+				if (td.ClrType.IsGenericTypeDefinition)
+				{
+					reference.TypeArguments.AddRange(td.GenericParams.Select(Type).ToArray());
+				}
+				return reference;
 			}
 			return new CodeTypeReference(td.FullName, CodeTypeReferenceOptions.GlobalReference);
 		}

@@ -479,7 +479,9 @@ namespace Dorlalix.Fore.CodeGen
 					tempV.Name = new Identifier(tempVarName, ne.Location);
 					tempV.OriginalValue = tempVarName;
 					tempV.Location = ne.Location;
-					tempV.VarType = ne.ObjectType;
+					// The temporary gets a copy of the type, so that closing a generic type over the
+					// program's classes for the local leaves the new expression's own type open.
+					tempV.VarType = (TypeDescriptor)ne.ObjectType.ShallowClone();
 					tempV.WillBeInitialized = true;
 					newTempStorage.Add(tempV);
 					LocalAccessExpr la = new LocalAccessExpr(new LocalDescriptor(tempV));

@@ -1491,7 +1491,6 @@ namespace Dorlalix.Fore.CodeGen
 						(left.Descriptor.IsSystem && left.Descriptor.ClrType.ContainsGenericParameters))
 					{
 						mi = CreateGenericMethod(ref node, ref left);
-						node.Method = new MethodDescriptor(mi, left.Descriptor);
 					}
 					else
 					{
@@ -1764,7 +1763,7 @@ namespace Dorlalix.Fore.CodeGen
 			{
 				if (node.VarType.ArrayInit != null)
 				{
-					CreateAndInitArray(node.VarType, node.VarType.ArrayInit);
+					CreateAndInitArray(node.VarType.ArrayInit.Descriptor ?? node.VarType, node.VarType.ArrayInit);
 					ilGen.Emit(OpCodes.Stloc, local);
 				}
 				else if (isConcreteArray(node.VarType) && !node.WillBeInitialized)

@@ -112,12 +112,14 @@ namespace Dorlalix.Fore.Semantic
                 {
                     // The declared bounds go into a new specifier, so that open dimensions can be
                     // filled from the initializer before the declared and actual ranks are
-                    // compared; the array is then created with the filled bounds.
+                    // compared. The declared type stays open; the initializer's own type carries
+                    // the filled bounds that the array is created with.
                     RankSpecifier tmpRanks = new RankSpecifier(node.VarType.ArrayRank.LowerBounds, node.VarType.ArrayRank.UpperBounds,
                       node.VarType.ArrayRank.IsSimple, node.VarType.ArrayRank.IsOpen);
                     SetOpenRanks(tmpRanks, newRanks);
                     CheckArrayRanks(tmpRanks, newRanks, ResolveAsConstant, node, "WrongRankArrayInitialization");
-                    node.VarType.ArrayRank = tmpRanks;
+                    node.VarType.ArrayInit.Descriptor = (TypeDescriptor)node.VarType.ShallowClone();
+                    node.VarType.ArrayInit.Descriptor.ArrayRank = tmpRanks;
                 }
             }
 
