@@ -35,7 +35,7 @@ namespace Dorlalix.Fore
 			}
 			if (!string.IsNullOrEmpty(config.EntryPoint))
 			{
-				parameters.MainClass = visitor.TypeNames.FirstOrDefault(name => string.Equals(name, config.EntryPoint, StringComparison.OrdinalIgnoreCase)) ?? config.EntryPoint;
+				parameters.CompilerOptions += " /main:" + (visitor.TypeNames.FirstOrDefault(name => string.Equals(name, config.EntryPoint, StringComparison.OrdinalIgnoreCase)) ?? config.EntryPoint);
 			}
 			parameters.ReferencedAssemblies.Add("System.dll");
 			foreach (object reference in config.References)

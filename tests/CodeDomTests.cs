@@ -133,5 +133,38 @@ Namespace G
 End Namespace G;
 ");
         }
+    
+        [Fact]
+        public void ArraysWithDeclaredBoundsKeepThem()
+        {
+            BothPhasesPrint("1\n5\n15\n3\n2\n", Fore.Program("", "", "        v: Array[1..5] Of Integer; i, t: Integer; b: Array[1..3] Of Integer = [1, 2, 3];", @"
+        Console.WriteLine(v.GetLowerBound(0));
+        Console.WriteLine(v.GetUpperBound(0));
+        For i := 1 To 5 Do v[i] := i; t := t + v[i]; End For;
+        Console.WriteLine(t);
+        Console.WriteLine(b.Length);
+        Console.WriteLine(b[2]);"));
+        }
+
+        [Fact]
+        public void EntryPointChoosesTheMainThatRuns()
+        {
+            BothPhasesPrint("second\n", @"Namespace Z
+Imports System;
+Class First
+    Public Shared Sub Main();
+    Begin
+        Console.WriteLine(""first"");
+    End Sub Main;
+End Class First;
+Class Second
+    Public Shared Sub Main();
+    Begin
+        Console.WriteLine(""second"");
+    End Sub Main;
+End Class Second;
+End Namespace Z;
+", "/entrypoint:Z.Second");
+        }
     }
 }

@@ -21,6 +21,7 @@ namespace Dorlalix.Fore.CodeGen
 		private readonly CodeDomProvider provider = new CSharpCodeProvider();
 		private readonly CodeCompileUnit unit = new CodeCompileUnit();
 		private readonly Dictionary<string, CodeTypeDeclaration> types = new Dictionary<string, CodeTypeDeclaration>(StringComparer.OrdinalIgnoreCase);
+		private static readonly CodeTypeReference systemArray = new CodeTypeReference(typeof(Array), CodeTypeReferenceOptions.GlobalReference);
 		private CodeTypeDeclaration currentType;
 		private MethodBase currentMethod;
 		private Param setterValue;
@@ -114,7 +115,7 @@ namespace Dorlalix.Fore.CodeGen
 			}
 			if (td.IsArray() && td.ArrayType != null)
 			{
-				return new CodeTypeReference(Type(td.ArrayType), td.ArrayRank == null ? 1 : td.ArrayRank.Rank);
+				return Bounded(td) ? systemArray : new CodeTypeReference(Type(td.ArrayType), td.ArrayRank == null ? 1 : td.ArrayRank.Rank);
 			}
 			if (td.IsSystem)
 			{
@@ -128,6 +129,16 @@ namespace Dorlalix.Fore.CodeGen
 				return reference;
 			}
 			return new CodeTypeReference(td.FullName, CodeTypeReferenceOptions.GlobalReference);
+		}
+
+		/// <summary>
+		/// An array whose declared rank has a lower bound other than 0. C# arrays start at 0, so
+		/// such an array is held as a System.Array, as the default phase holds it.
+		/// </summary>
+		private static bool Bounded(TypeDescriptor td)
+		{
+			RankSpecifier rank = td.IsArray() ? td.ArrayRank : null;
+			return rank != null && Enumerable.Range(0, rank.Rank).Any(i => !rank.IsSimple[i] && !Equals(rank.LowerBounds[i].ConstantValue, 0));
 		}
 
 		private CodeExpression TypeExpr(TypeDescriptor td)
@@ -209,11 +220,11 @@ namespace Dorlalix.Fore.CodeGen
 		/// </summary>
 		private CodeExpression NewArray(TypeDescriptor td, ArrayInitializerExpr init)
 		{
-			if (init != null && init.Expressions != null)
+			if (init != null && init.Expressions != null && !Bounded(td))
 			{
 				return Snippet("new {0} {1}", Type(td), Initializer(init.Expressions, new int[0]));
 			}
-			List<string> sizes = new List<string>();
+			List<CodeExpression> sizes = new List<CodeExpression>();
 			RankSpecifier rank = td.ArrayRank;
 			for (int i = 0; i < rank.Rank; i++)
 			{
@@ -222,9 +233,14 @@ namespace Dorlalix.Fore.CodeGen
 				{
 					size = new CodeBinaryOperatorExpression(size, CodeBinaryOperatorType.Add, new CodePrimitiveExpression(1));
 				}
-				sizes.Add(Text(size));
+				sizes.Add(size);
 			}
-			return new CodeSnippetExpression("new " + Text(Type(td.ArrayType)) + "[" + string.Join(", ", sizes) + "]");
+			if (Bounded(td))
+			{
+				return new CodeMethodInvokeExpression(new CodeTypeReferenceExpression(systemArray), "CreateInstance", new CodeTypeOfExpression(Type(td.ArrayType)),
+					new CodeArrayCreateExpression(typeof(int), sizes.ToArray()), new CodeArrayCreateExpression(typeof(int), rank.LowerBounds.Select(Gen).ToArray()));
+			}
+			return new CodeSnippetExpression("new " + Text(Type(td.ArrayType)) + "[" + string.Join(", ", sizes.Select(Text)) + "]");
 		}
 
 		private string Initializer(Array exprs, int[] index)
@@ -459,6 +475,14 @@ namespace Dorlalix.Fore.CodeGen
 			foreach (VarDecl local in method.LocalVariables)
 			{
 				body.Add(new CodeVariableDeclarationStatement(Type(local.VarType), local.Name.Text, Default(local.VarType)));
+				Array items = local.VarType.ArrayInit == null ? null : local.VarType.ArrayInit.Expressions;
+				if (items != null && Bounded(local.VarType))
+				{
+					// The initializer's elements come from a C# array of the same shape.
+					body.Add(new CodeMethodInvokeExpression(new CodeTypeReferenceExpression(systemArray), "Copy",
+						Snippet("new {0} {1}", new CodeTypeReference(Type(local.VarType.ArrayType), items.Rank), Initializer(items, new int[0])),
+						new CodeVariableReferenceExpression(local.Name.Text), new CodePrimitiveExpression(items.Length)));
+				}
 				if (local.InitAssgn != null)
 				{
 					body.AddRange(Gen(local.InitAssgn));
@@ -532,7 +556,12 @@ namespace Dorlalix.Fore.CodeGen
 
 		public override void Visit(AssignStmt node)
 		{
-			if (node.OP == Expr.AssignOP.Assign)
+			ArrayAccessExpr element = node.LValue as ArrayAccessExpr;
+			if (element != null && Bounded(element.ArrExpr.Descriptor))
+			{
+				statements.Add(new CodeMethodInvokeExpression(Gen(element.ArrExpr), "SetValue", new[] { Gen(node.RValue) }.Concat(Arguments(element.Index)).ToArray()));
+			}
+			else if (node.OP == Expr.AssignOP.Assign)
 			{
 				statements.Add(new CodeAssignStatement(Gen(node.LValue), Gen(node.RValue)));
 			}
@@ -843,7 +872,9 @@ namespace Dorlalix.Fore.CodeGen
 
 		public override void Visit(ArrayAccessExpr node)
 		{
-			result = new CodeArrayIndexerExpression(Gen(node.ArrExpr), Arguments(node.Index));
+			result = Bounded(node.ArrExpr.Descriptor)
+				? (CodeExpression)new CodeCastExpression(Type(node.Descriptor), new CodeMethodInvokeExpression(Gen(node.ArrExpr), "GetValue", Arguments(node.Index)))
+				: new CodeArrayIndexerExpression(Gen(node.ArrExpr), Arguments(node.Index));
 		}
 
 		public override void Visit(EmptyCast node) { result = Gen(node.Expression); }
