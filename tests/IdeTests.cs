@@ -53,13 +53,15 @@ End Namespace Demo;
         }
 
         [Fact]
-        public void CompletionOffersPublicMembersAndStaticsAfterAType()
+        public void CompletionOffersPublicMembersAndStaticsAfterATypeInAFileTheEditorRewrites()
         {
-            var members = Complete("c.");
+            string file = Write("c.");
+            var members = Host.Complete(file, 20, 10).ToList();
             Assert.Contains("Count", members);
             Assert.Contains("Add", members);
             Assert.DoesNotContain("secret", members);
-            var statics = Complete("Console.");
+            File.WriteAllText(file, Source.Replace("{typed}", "Console."));
+            var statics = Host.Complete(file, 20, 16).ToList();
             Assert.Contains("WriteLine", statics);
             Assert.DoesNotContain("GetType", statics);
         }

@@ -30,6 +30,17 @@ End Namespace Demo;
         }
 
         [Fact]
+        public void QuestionMarkShowsTheHelp()
+        {
+            var fore = new Fore();
+            var help = fore.Compile("/?");
+            Assert.Equal(0, help.Code);
+            Assert.Contains("/entrypoint", help.Output);
+            Assert.Equal(fore.Compile("/help").Output, help.Output);
+            Assert.False(File.Exists(Path.Combine(fore.Dir, "1.exe")));
+        }
+
+        [Fact]
         public void DebugWritesTheSymbolFileSoErrorsShowTheForeLine()
         {
             var fore = Fore.With("dbg.fore", Fore.Program("", "", "i: Integer;", "        i := 1;\n        Raise New Exception(\"boom\");"));

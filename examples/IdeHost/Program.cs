@@ -50,11 +50,12 @@ namespace IdeHost
         public static void Main(string[] args)
         {
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.fore");
-            // A half-typed line in Main, as the user types it: completion after "c." and "Console.".
+            // A half-typed line in Main, as the user types it: the editor saves its file with each
+            // keystroke, and completion after "c." and then "Console." compiles that one file.
+            string typing = Path.Combine(Path.GetTempPath(), "ide-" + Guid.NewGuid().ToString("N") + ".fore");
+            string[] lines = File.ReadAllLines(file);
             foreach (string typed in new[] { "c.", "Console." })
             {
-                string typing = Path.Combine(Path.GetTempPath(), "ide-" + Guid.NewGuid().ToString("N") + ".fore");
-                string[] lines = File.ReadAllLines(file);
                 File.WriteAllLines(typing, lines.Take(22).Concat(new[] { "        " + typed }).Concat(lines.Skip(22)));
                 Console.WriteLine(typed.PadRight(9) + string.Join(" ", Complete(typing, 23, 8 + typed.Length)));
             }

@@ -511,6 +511,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         namespacesDecl1.Location = new FileRange(this.lex.PeekToken().Location.FileName, beginLocation, fileLocation);
         this.SetIntelliLoc((Node) namespacesDecl1, namespacesDecl1.Location);
         this.prog.CompileUnits.Add(aCompileUnit);
+        // The unit is read, so its file is let go: an editor may save it before the next compile.
+        reader.Close();
       }
       return this.prog;
     }

@@ -285,7 +285,7 @@ namespace Dorlalix.Fore.Util
 			// Group 1 is the option name, group 2 is the value after the first colon, empty when
 			// there is no colon. "/out:a.exe" gives "out" and "a.exe". A value may hold colons,
 			// slashes and spaces.
-			var regex = new Regex(@"^[/-](\w+)(?:\:([\\\/\.\:\-\w\s.]+))?$");	// Parentheses are important!
+			var regex = new Regex(@"^[/-](\w+|\?)(?:\:([\\\/\.\:\-\w\s.]+))?$");	// Parentheses are important!
 			var match = regex.Match(optionString);
 			if (match.Success)
 			{
