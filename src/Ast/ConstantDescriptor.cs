@@ -118,9 +118,11 @@ namespace Dorlalix.Fore.Ast
             {
                 if (this.IsSystem)
                     return TypeDescriptorManager.GetTypeDescriptor(this.clrLocal.LocalType);
-                // Any descriptor that is not System reads the declaration here, so an unresolved
-                // descriptor would dereference a null declaration.
-                return this.foreLocal.VarType;
+                // Only an Internal descriptor reads the declaration here; an unresolved
+                // descriptor has no type.
+                if (this.IsInternal)
+                    return this.foreLocal.VarType;
+                return null;
             }
         }
 
