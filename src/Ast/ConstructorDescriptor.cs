@@ -128,9 +128,9 @@ namespace Dorlalix.Fore.Ast
             {
                 if (IsInternal)
                     return (foreConstructor.TotalModificators & Modifers.ProtectedFrend) == Modifers.ProtectedFrend;
-                // IsFamilyAndAssembly is true only when the caller is both derived and in the same
-                // assembly, while the Attributes getter maps ProtectedFrend from FamORAssem.
-                return IsSystem && clrConstructor.IsFamilyAndAssembly;
+                // IsFamilyOrAssembly matches the Attributes getter, which maps ProtectedFrend
+                // from FamORAssem.
+                return IsSystem && clrConstructor.IsFamilyOrAssembly;
             }
         }
 
@@ -290,16 +290,16 @@ namespace Dorlalix.Fore.Ast
         {
             if (IsInternal)
             {
-                // The test is greater than, so an index equal to FormalParametersCount still
-                // reaches the parameter list and lands on the parameter array slot when one
-                // exists.
-                if (index > FormalParametersCount) return ParamModifier.None;
+                // The test is against the full parameter count, so an index equal to
+                // FormalParametersCount reaches the parameter list only when a parameter array
+                // slot exists.
+                if (index >= ParametersCount) return ParamModifier.None;
                 return ForeConstructor.Parameters[index].Modifier;
             }
 
             if (IsSystem)
             {
-                if (index > FormalParametersCount) return ParamModifier.None;
+                if (index >= ParametersCount) return ParamModifier.None;
                 // The CLR marks both ref and out parameters as by-ref types; only the IsOut flag
                 // tells them apart. By-ref without out maps to Var, and by-ref with out maps to
                 // Out.
