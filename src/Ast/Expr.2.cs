@@ -219,6 +219,8 @@ namespace Dorlalix.Fore.Ast
             uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.UInt16Type }] = OpCodes.Conv_U2;
             uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.Int32Type }] = OpCodes.Nop;
             uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.CharType }] = OpCodes.Conv_U2;
+            uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.DoubleType }] = OpCodes.Conv_R_Un;
+            uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.SingleType }] = OpCodes.Conv_R_Un;
             // Widening an unsigned value zero-extends: 3000000000 stays 3000000000.
             uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.Int64Type }] = OpCodes.Conv_U8;
             uncheckedConvertionsMap[new Type[] { TypeManager.UInt32Type, TypeManager.UInt64Type }] = OpCodes.Conv_U8;
@@ -239,6 +241,8 @@ namespace Dorlalix.Fore.Ast
             uncheckedConvertionsMap[new Type[] { TypeManager.UInt64Type, TypeManager.UInt32Type }] = OpCodes.Conv_U4;
             uncheckedConvertionsMap[new Type[] { TypeManager.UInt64Type, TypeManager.Int64Type }] = OpCodes.Nop;
             uncheckedConvertionsMap[new Type[] { TypeManager.UInt64Type, TypeManager.CharType }] = OpCodes.Conv_U2;
+            uncheckedConvertionsMap[new Type[] { TypeManager.UInt64Type, TypeManager.DoubleType }] = OpCodes.Conv_R_Un;
+            uncheckedConvertionsMap[new Type[] { TypeManager.UInt64Type, TypeManager.SingleType }] = OpCodes.Conv_R_Un;
             uncheckedConvertionsMap[new Type[] { TypeManager.CharType, TypeManager.SByteType }] = OpCodes.Conv_I1;
             uncheckedConvertionsMap[new Type[] { TypeManager.CharType, TypeManager.ByteType }] = OpCodes.Conv_U1;
             uncheckedConvertionsMap[new Type[] { TypeManager.CharType, TypeManager.Int16Type }] = OpCodes.Conv_I2;
