@@ -323,9 +323,12 @@ namespace Dorlalix.Fore.Ast
             {
                 if (IsSystem) return TypeDescriptorManager.GetTypeDescriptor(clrField.FieldType);
                 
-                // Every non-System descriptor falls through to the script field, including enum
-                // literals and name-only descriptors.
-                return foreField.FieldVar.VarType;
+                // A script field gives its variable type, an enum literal the type of its enum
+                // declaration; a name-only descriptor has no type.
+                if (foreField != null) return foreField.FieldVar.VarType;
+                if (emd != null) return emd.TypeDescriptor;
+
+                return null;
             }
         }
 
