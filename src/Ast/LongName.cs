@@ -93,9 +93,16 @@ namespace Dorlalix.Fore.Ast
 
         public override int GetHashCode()
         {
-            // Equals ignores case but the hash is by reference, so equal names can hash
-            // differently; hashed collections will not find them by value.
-            return base.GetHashCode();
+            // The parts are hashed the same way Equals compares them, so equal names hash alike.
+            int hash = 17;
+            if (names != null)
+            {
+                foreach (string name in names)
+                {
+                    hash = unchecked(hash * 31 + (name == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(name)));
+                }
+            }
+            return hash;
         }
 
         public override string ToString()
