@@ -35,7 +35,7 @@ namespace Dorlalix.Fore.Ast.Visitors
 			if (pt0.IsValueType)
 				il.Emit(OpCodes.Unbox_Any, pt0);
 			
-			if (method.IsFinal) 
+			if (method.IsFinal || method.IsStatic) 
 				il.Emit(OpCodes.Call, method);
 			else 
 				il.Emit(OpCodes.Callvirt, method);
