@@ -376,11 +376,15 @@ namespace Dorlalix.Fore.CodeGen
         /// <returns>Expression for cast.</returns>
 		public static Expr TryGetArrayCast(TypeDescriptor from, TypeDescriptor to, Expr e)
 		{
-			// An implicit array conversion returns the expression itself, which relies on
-			// reference array covariance at run time.
+			// An implicit array conversion between reference element types returns the expression
+			// itself, which relies on reference array covariance at run time.
 			if (IsArayCastAvailable(from, to, true))
 			{
-				return e;
+				if (!from.ArrayType.IsValueType() && !to.ArrayType.IsValueType())
+				{
+					return e;
+				}
+				return new ArrayCast(e, to);
 			}
 			else if (IsClassCastAvailable(e, to, false))
 			{
@@ -388,9 +392,9 @@ namespace Dorlalix.Fore.CodeGen
 			}
 			else if (IsArayCastAvailable(from, to, false))
 			{
-				// When both array descriptors are reference types, castclass suffices. Otherwise
+				// When both element types are reference types, castclass suffices. Otherwise
 				// ArrayCast converts the elements.
-				if (!from.IsValueType() && !to.IsValueType())
+				if (!from.ArrayType.IsValueType() && !to.ArrayType.IsValueType())
 				{
 					return new TypeCast(OpCodes.Castclass, from, to, e);
 				}
