@@ -201,7 +201,7 @@ namespace Dorlalix.Fore.CodeGen
                 }
                 else
                 {
-                    currentEnumBuilder = tb.DefineNestedType(node.Name.ToString(), TypeAttributes.Public | TypeAttributes.NestedFamily | TypeAttributes.Sealed, TypeManager.EnumType);
+                    currentEnumBuilder = tb.DefineNestedType(node.Name.ToString(), TypeAttributes.NestedPublic | TypeAttributes.Sealed, TypeManager.EnumType);
                 }
                 node.EnumBuilder = currentEnumBuilder;
                 node.TypeOrTB = currentEnumBuilder;
@@ -574,12 +574,12 @@ namespace Dorlalix.Fore.CodeGen
                 fileNameNoVersion = outNameNoExt.Substring(0, separatorIndex);
                 int.TryParse(outNameNoExt.Substring(separatorIndex + 1), out version);
             }
-            if (version > 0)
+            if (version > 0 && fileNameNoVersion.Length > 0)
             {
                 var oldFiles = Directory.GetFiles(string.IsNullOrEmpty(outPath) ? "." : outPath, fileNameNoVersion + "*.*");
                 foreach (var item in oldFiles)
                 {
-                    if (File.Exists(item))
+                    if (File.Exists(item) && !Path.GetFileName(item).StartsWith(outNameNoExt + ".", StringComparison.OrdinalIgnoreCase))
                     {
                         try
                         {
