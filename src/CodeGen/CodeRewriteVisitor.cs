@@ -694,15 +694,16 @@ namespace Dorlalix.Fore.CodeGen
 		{
 			if (node.Body != null)
 			{
-				// The first pass writes into whatever newTempStorage list is current; only the
-				// second pass's temporaries are added to LocalVariables.
-				node.Body.Body.Accept(this);
+				// The body is rewritten once into its own newTempStorage list; its temporaries are
+				// added to LocalVariables and the enclosing list is restored afterwards.
+				IList<VarDecl> previousTempStorage = newTempStorage;
 				newTempStorage = new List<VarDecl>();
 				node.Body.Body.Accept(this);
 				foreach (VarDecl temp in newTempStorage)
 				{
 					node.LocalVariables.Add(temp);
 				}
+				newTempStorage = previousTempStorage;
 			}
 			foreach (VarDecl var in node.LocalVariables)
 			{
