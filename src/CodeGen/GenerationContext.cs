@@ -73,10 +73,9 @@ namespace Dorlalix.Fore.CodeGen
                 if (obj.IsArray() && obj.ArrayType != null)
                 {
                     value = GetTypeFromObjSig(obj.ArrayType, node);
-                    // With no rank given the result is a vector, as in int[]. An explicit rank
-                    // goes through MakeArrayType(rank), which with rank 1 gives int[*] and not
-                    // int[].
-                    if (obj.ArrayRank == null)
+                    // With no rank given, or a rank of 1, the result is a vector, as in int[].
+                    // Any other explicit rank goes through MakeArrayType(rank).
+                    if (obj.ArrayRank == null || obj.ArrayRank.Rank == 1)
                     {
                         value = value.MakeArrayType();
                     }
