@@ -226,7 +226,8 @@ namespace Dorlalix.Fore.CodeGen
 
 			{
 				TypeBuilder tb = currentEnumBuilder as TypeBuilder;
-				FieldBuilder fb = tb.DefineField(node.Name.Text, TypeManager.IntType, FieldAttributes.RTSpecialName | FieldAttributes.FamANDAssem | FieldAttributes.Family | FieldAttributes.SpecialName);
+				FieldBuilder fb = tb.DefineField(node.Name.Text, TypeManager.IntType, FieldAttributes.Public | FieldAttributes.Static | FieldAttributes.Literal);
+				fb.SetConstant(constVal);
 			}
 		}
 		#endregion
@@ -319,6 +320,7 @@ namespace Dorlalix.Fore.CodeGen
             foreach (AttribDecl ad in node.Attributes)
 			{
 				ad.Accept(this);
+				if (ad.AttributeBuilder != null)
 		        fb.SetCustomAttribute(ad.AttributeBuilder);
 			}
 
@@ -358,6 +360,7 @@ namespace Dorlalix.Fore.CodeGen
                 foreach (AttribDecl ad in node.Attributes)
 			    {
 				    ad.Accept(this);
+					if (ad.AttributeBuilder != null)
 					fb.SetCustomAttribute(ad.AttributeBuilder);
 			    }
 			}
@@ -379,6 +382,7 @@ namespace Dorlalix.Fore.CodeGen
 			if(isInterface)
 			{
                 ma |= MethodAttributes.Abstract;
+				ma |= MethodAttributes.Virtual;
 				ma |= MethodAttributes.FamANDAssem;
 				ma |= MethodAttributes.Family;
 				ma |= MethodAttributes.VtableLayoutMask;
@@ -424,6 +428,7 @@ namespace Dorlalix.Fore.CodeGen
 				foreach (AttribDecl ad in p.Attributes)
 				{
 					ad.Accept(this);
+					if (ad.AttributeBuilder != null)
 					pb.SetCustomAttribute(ad.AttributeBuilder);
 				}
 
@@ -559,6 +564,7 @@ namespace Dorlalix.Fore.CodeGen
 		    foreach (AttribDecl ad in node.Attributes)
 			{
 				ad.Accept(this);
+				if (ad.AttributeBuilder != null)
 				eb.SetCustomAttribute(ad.AttributeBuilder);
 			}
 		}
