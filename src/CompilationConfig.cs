@@ -66,7 +66,7 @@ namespace Dorlalix.Fore
 
         /// <summary>
         /// Opens the file with the encoding chosen by LoadFromOptions, which therefore has to run
-        /// first. An IO failure such as a missing file gives null, and the caller drops that file.
+        /// first. An IO failure such as a missing file gives null, and the caller reports that file.
         /// </summary>
         public ICodeSource GetCodeSourceFromFileName(string fileName)
         {
@@ -130,13 +130,17 @@ namespace Dorlalix.Fore
             }
 
             IList<string> sourceFileNames = op.ReadSourceFiles();
-            // Source files that cannot be opened are dropped without a message.
+            // A source file that cannot be opened is reported as an option error.
             foreach (string sourceFileName in sourceFileNames)
             {
                 ICodeSource codeSource = GetCodeSourceFromFileName(sourceFileName);
                 if (codeSource != null)
                 {
                     codeSources.Add(codeSource);
+                }
+                else
+                {
+                    throw new OptionWrongFormatException("не удалось открыть файл " + sourceFileName);
                 }
             }
 
