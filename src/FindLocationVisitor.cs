@@ -128,6 +128,7 @@ namespace Dorlalix.Fore
 				visitClass = null;
 				visitMethod = null;
 				currentSymbolTable = null;
+				globalClass = null;
 				ast.Accept(this);
 			}
 		#endregion Public
