@@ -414,7 +414,7 @@ namespace Dorlalix.Fore.Intellisense
 				}
 			}
 			bool checkCurrent = false;
-			bool isGlobalName = IsGlobalName(visitDescr.Name);
+			bool isGlobalName = (visitDescr == null) || IsGlobalName(visitDescr.Name);
 			// In declarations, type accesses, imports and base lists, only type and namespace
 			// names make sense, and member listing stops after locals.
 			bool isNamespaceSearch = (IChain[0] is VarDeclSection) || (IChain[0] is TypeAccessExpr) || (isFoundClasses) || isStruct;
@@ -901,7 +901,7 @@ namespace Dorlalix.Fore.Intellisense
 					{ isVisit = true; isBase = true; }
 					else
 					{
-						for (TypeDescriptor baseTD = visitDescr.BaseType; baseTD != null; baseTD = baseTD.BaseType)
+						for (TypeDescriptor baseTD = (visitDescr == null) ? null : visitDescr.BaseType; baseTD != null; baseTD = baseTD.BaseType)
 						{
 							if (baseTD == CTD)
 							{
