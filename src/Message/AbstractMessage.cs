@@ -102,7 +102,7 @@ namespace Dorlalix.Fore.Message
 			string message = resxReader.GetString(status) + ": " + RelatedLocation.ToString() + ": " + resxReader.GetString(MessageCode);
 			if (MessageParams != null)
 			{
-				return string.Format(CultureInfo.CurrentCulture, message, ((List<string>)MessageParams).ToArray());
+				return string.Format(CultureInfo.CurrentCulture, message, new List<string>(MessageParams).ToArray());
 			}
 			return string.Format(CultureInfo.CurrentCulture, message, new object[0]);
 		}
