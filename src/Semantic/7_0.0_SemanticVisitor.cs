@@ -314,7 +314,7 @@ namespace Dorlalix.Fore.Semantic
 							typeDescriptor.GetMethods(name, isInherited, searchModifiers));
 					if (leftExpr == null)
 					{
-						leftExpr = new SelfExpr(typeDescriptor.BaseType);
+						leftExpr = new SelfExpr(typeDescriptor);
 					}
 					mg.Left = leftExpr;
 
