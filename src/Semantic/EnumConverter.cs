@@ -197,7 +197,7 @@ namespace Dorlalix.Fore.Semantic
 			TypeAttributes curAttrByMod;
 			foreach (Modifers m in Enum.GetValues(TypeManager.ModifersType))
 				if ((mod & m) == m)
-					if (TypeAttributesMap.TryGetValue(m, out curAttrByMod))						
+					if (EnumDelegateAttributesMap.TryGetValue(m, out curAttrByMod))						
 						ret = ret | curAttrByMod;
 			return ret;
 		}
@@ -221,7 +221,7 @@ namespace Dorlalix.Fore.Semantic
 			TypeAttributes curAttrByMod;
 			foreach (Modifers m in Enum.GetValues(TypeManager.ModifersType))
 				if ((mod & m) == m)
-					if (TypeAttributesMap.TryGetValue(m, out curAttrByMod))						
+					if (InterfaceAttributesMap.TryGetValue(m, out curAttrByMod))						
 						ret = ret | curAttrByMod;
 			return ret;
 		}
@@ -253,7 +253,7 @@ namespace Dorlalix.Fore.Semantic
 			MethodAttributes curAttrByMod;
 			foreach (Modifers m in Enum.GetValues(TypeManager.ModifersType))
 				if ((mod & m) == m)
-					if (MethodAttributesMap.TryGetValue(m, out curAttrByMod))
+					if (ConstructorAttributesMap.TryGetValue(m, out curAttrByMod))
 						ret = ret | curAttrByMod;
 			return ret;
 		}
