@@ -180,7 +180,7 @@ namespace Dorlalix.Fore.Semantic
 				// also be looked up relative to each outer scope. Example: for "A.B.C" the last
 				// segment is dropped, leaving ["A","B"], so the loop runs once and adds one empty
 				// import before the namespace imports.
-				List<string> list = new List<string>(currentType.Name.ToString().Split(new char[1] { '.' }));
+				List<string> list = new List<string>(node.Name.ToString().Split(new char[1] { '.' }));
 				IList<ImportDecl> list2 = new List<ImportDecl>();
 				// List.Remove drops the first matching element, not the last, when a name repeats
 				// a segment; only the element count matters for the loop below.
@@ -524,7 +524,7 @@ namespace Dorlalix.Fore.Semantic
 					{
 						if ((node.TotalModificators & Modifers.Shared) == Modifers.Shared && !fieldDescriptor2.IsShared())
 						{
-							compilationInfo.AddErrorMessage("DontMatchStaticProperty", node.GetBody.Location, node.GetBody);
+							compilationInfo.AddErrorMessage("DontMatchStaticProperty", node.SetBody.Location, node.SetBody);
 						}
 						flag2 = true;
 						// The generated set body assigns the implicit VALUE parameter to the named
@@ -532,14 +532,14 @@ namespace Dorlalix.Fore.Semantic
 						node.SetMethod.FullBody.Body.Opers[0] = new AssignStmt(new SimpleObjExpr(new Identifier(simpleAccessor2.Name.Text, simpleAccessor2.Location)), new SimpleObjExpr(new Identifier("VALUE", simpleAccessor2.Location)), Expr.AssignOP.Assign);
 						if (!fieldDescriptor2.ForeField.FieldVar.VarType.Equals(node.RetType))
 						{
-							compilationInfo.AddErrorMessage("TypePropertyField", node.GetMethod.Location, node);
+							compilationInfo.AddErrorMessage("TypePropertyField", node.SetMethod.Location, node);
 						}
 					}
 					if (member2 is MethodDescriptor methodDescriptor2 && !flag2)
 					{
 						if ((node.TotalModificators & Modifers.Shared) == Modifers.Shared && !methodDescriptor2.IsShared())
 						{
-							compilationInfo.AddErrorMessage("DontMatchStaticProperty", node.GetBody.Location, node.GetBody);
+							compilationInfo.AddErrorMessage("DontMatchStaticProperty", node.SetBody.Location, node.SetBody);
 						}
 						// A setter method must be an internal method with the same parameter count
 						// as the property's setter, and its last parameter must be named VALUE,
@@ -548,7 +548,7 @@ namespace Dorlalix.Fore.Semantic
 						{
 							compilationInfo.AddErrorMessage("SetMethodNotFound", node.SetMethod.Location, node);
 						}
-						if (!methodDescriptor2.ForeMethod.Parameters[methodDescriptor2.ForeMethod.Parameters.Count - 1].Type.Equals(node.RetType))
+						if (methodDescriptor2.ForeMethod.Parameters != null && methodDescriptor2.ForeMethod.Parameters.Count > 0 && !methodDescriptor2.ForeMethod.Parameters[methodDescriptor2.ForeMethod.Parameters.Count - 1].Type.Equals(node.RetType))
 						{
 							compilationInfo.AddErrorMessage("TypePropertyMethod", node.SetMethod.Location, node, methodDescriptor2.ForeMethod.Parameters[methodDescriptor2.ForeMethod.Parameters.Count - 1].ParamName.OriginalValue, methodDescriptor2.Name.OriginalValue, node.Name.OriginalValue);
 						}
@@ -557,7 +557,7 @@ namespace Dorlalix.Fore.Semantic
 							compilationInfo.AddErrorMessage("PropertyFunc", node.SetBody.Location, node);
 						}
 						MethodDecl foreMethod2 = methodDescriptor2.ForeMethod;
-						foreMethod2.BaseProperty = node.GetMethod.BaseProperty;
+						foreMethod2.BaseProperty = node.SetMethod.BaseProperty;
 						foreMethod2.IsProperty = true;
 						foreMethod2.IsPropertyInside = false;
 						foreMethod2.IsSimpleProp = true;
