@@ -468,7 +468,7 @@ namespace Dorlalix.Fore.Semantic
             {
                 Modifers temp = MergeModificators(current);
                 if (!haveAccessModif(temp))
-                    temp |= isInterface ? Modifers.Public: Modifers.Virtual;
+                    temp |= isInterface ? Modifers.Public: Modifers.Private;
                 return temp;
             }
             return 0;
