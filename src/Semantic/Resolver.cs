@@ -226,6 +226,11 @@ namespace Dorlalix.Fore.Semantic
                         {
                             compilationInfo.AddErrorMessage(ex.Message, ex.Location, ex.Node, ex.MessageParams);
                         }
+                        catch (ArgumentException)
+                        {
+                            // Arguments that break the generic constraints give no candidate, so
+                            // the name is reported as not found below.
+                        }
                     }
                     // A hit on a namespace's __Globals holder ends the import scan early, so other
                     // imports are not searched and cannot make the name ambiguous.
