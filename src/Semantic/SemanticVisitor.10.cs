@@ -579,16 +579,24 @@ namespace Dorlalix.Fore.Semantic
             if (node.CaseStatements[i].CaseBlock != null && node.CaseStatements[i].CaseBlock.Opers != null)
             {
               node.CaseStatements[i].CaseBlock.Accept(this);
+              caseContexts.Add(lastContext);
             }
             // Added even when the case has no block, so an empty case counts as a path that sets
             // nothing.
-            caseContexts.Add(lastContext);
+            else
+            {
+              caseContexts.Add((SemanticContext)CurrentContext.Clone());
+            }
           }
 
           if (node.ElseBlock != null && node.ElseBlock.Opers != null)
           {
             node.ElseBlock.Accept(this);
             caseContexts.Add(lastContext);
+          }
+          else if (node.ElseBlock != null)
+          {
+            caseContexts.Add((SemanticContext)CurrentContext.Clone());
           }
         }
       }
