@@ -681,8 +681,8 @@ namespace Dorlalix.Fore.Semantic
 							throw new ErrorMessageException("operationNotLegal", node.Location, currentExprStmt, BinarExpr.BinaryOperName(node.OP), node.Left.Descriptor.ToString(), node.Right.Descriptor.ToString());
 						}
 
-						this.LastResolvedExpr = new StaticCallExpr(new TypeAccessExpr(TypeDescriptorManager.DecimalType),
-							new MethodDescriptor(op, TypeDescriptorManager.DecimalType),
+						this.LastResolvedExpr = new StaticCallExpr(new TypeAccessExpr(node.Left.Descriptor),
+							new MethodDescriptor(op, node.Left.Descriptor),
 							new ExprCommaList(new Expr[] { node.Left, node.Right }));
 
 						this.LastResolvedExpr.Location = node.Location;
