@@ -110,9 +110,9 @@ namespace Dorlalix.Fore.Semantic
 				
 				// A method used without a call has no argument list. It is rejected when it needs
 				// arguments: exactly one parameter that is not a param array, or more than one
-				// parameter where the last is a param array. With no parameters, or only a param
+				// parameter. With no parameters, or only a param
 				// array, it may be called with zero arguments.
-				if (node.ParametersCount > 0 && ((node.ParametersCount == 1 && !node.HasParamArray) || (node.ParametersCount > 1 && node.HasParamArray)))
+				if (node.ParametersCount > 0 && ((node.ParametersCount == 1 && !node.HasParamArray) || node.ParametersCount > 1))
 				{
 					throw new ErrorMessageException(
 						"HaveNoOverloadedMethod", node.Location, node);
