@@ -295,7 +295,7 @@ namespace Dorlalix.Fore.Semantic
                     return false;
                 if (mInfo.IsPublic && ((method.TotalModificators & Modifers.Public) == Modifers.Public))
                     return true;
-                if (mInfo.IsFamilyAndAssembly && ((method.TotalModificators & Modifers.ProtectedFrend) == Modifers.ProtectedFrend))
+                if (mInfo.IsFamilyOrAssembly && ((method.TotalModificators & Modifers.ProtectedFrend) == Modifers.ProtectedFrend))
                     return true;
                 if (mInfo.IsAssembly && ((method.TotalModificators & Modifers.Friend) == Modifers.Friend))
                     return true;
