@@ -274,10 +274,10 @@ namespace Dorlalix.Fore.Semantic
 														
 								if (ce != null)
 								{
-									if (node.Method.ParamModifer (i) == ParamModifier.Var ||
-										node.Method.ParamModifer (i) == ParamModifier.Out)
+									if (node.Constructor.ParamModifer (i) == ParamModifier.Var ||
+										node.Constructor.ParamModifer (i) == ParamModifier.Out)
 									{
-										throw new ErrorMessageException("VarCallProperty", node.Parametres.EList[i].Location, currentExprStmt, node.Method.ParamTypes[i].Name.OriginalValue);
+										throw new ErrorMessageException("VarCallProperty", node.Parametres.EList[i].Location, currentExprStmt, node.Constructor.ParamTypes[i].Name.OriginalValue);
 									}
 								}
 								CompareParamArgModifiers(node.Constructor.ParamModifer(i), node.Parametres.ArgumentModifiers[i], node.Parametres.EList[i].Location, node.Constructor.ParamType(i), node.Parametres.EList[i].Descriptor);
