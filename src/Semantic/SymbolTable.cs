@@ -218,13 +218,13 @@ namespace Dorlalix.Fore.Semantic
             IList<IdentifierItem> list = new List<IdentifierItem>();
             RepresentationItem tmp;
 
-            // The table's own list is taken as is; later AddRange calls on it would append into
-            // the stored representation.
+            // A copy of the table's own list is taken, so later AddRange calls leave the stored
+            // representation untouched.
             if( representations.TryGetValue( name, out tmp ) )
             {
                 // Si el objeto ha sido encontrado en el tabla actual se devuelve en 
                 // resultado su representación.
-                list = tmp.Identifiers;
+                list = new List<IdentifierItem>( tmp.Identifiers );
             }
             // Si no ha sido hallado se intenta buscar en los niveles superiores.
             // Ponderamos que la búsqueda se inició en forma iterativa.
@@ -366,11 +366,10 @@ namespace Dorlalix.Fore.Semantic
                     All.AddRange( rep.Identifiers );
                 }
 
-                // The counter is this table's, so the walk follows this.parentTables by index,
-                // stops one short of the last entry, and never visits parents of parents.
-                if ( cnt < parentTables.Count - 1 )
+                // The walk follows the current parent of each level up the chain.
+                if ( me.Parent != null )
                 {
-                    me = me.parentTables[ cnt ];
+                    me = me.Parent;
                     cnt++;
                 }
                 else
@@ -405,17 +404,19 @@ namespace Dorlalix.Fore.Semantic
                     if ( rep.Count > 1 )
                     {
                         best = rep[ 0 ];
-                        // Candidates are folded pairwise; an ambiguous pair makes best null and
-                        // the next call or the IsErrorNode read throws NullReferenceException.
+                        // Candidates are folded pairwise; an ambiguous pair stops the fold and
+                        // leaves result null.
                         for ( int i = 1; i < rep.Count; i ++ )
                         {
                             best = BestOverloadedMethod( new MethodDescriptor( name, types ), best, rep[ i ] );
+                            if ( best == null )
+                                break;
                         }
 
-                        if ( best.Type.IsErrorNode )
+                        if ( best != null && best.Type.IsErrorNode )
                             result = null;
 
-                        result = (MethodDescriptor)best.Type;
+                        result = best != null ? (MethodDescriptor)best.Type : null;
                     }
                     else
                         if ( rep[ 0 ].Type.Equals( new MethodDescriptor( name, types ) ) )
