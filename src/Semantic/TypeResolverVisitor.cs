@@ -100,13 +100,12 @@ namespace Dorlalix.Fore.Semantic
             //вставка элементов import в namespace
             foreach (NamespacesDecl namespaceDecl in node.NamespacesList)
             {
-                // Every pair of distinct sibling namespaces in the unit is compared. The Contains
-                // test decides whether a sibling's name is appended, so the result depends on how
-                // ImportDecl defines equality.
+                // Every pair of distinct sibling namespaces in the unit is compared; a sibling's
+                // name is appended unless an import already names it.
                 foreach (NamespacesDecl namespaceDecl2 in node.NamespacesList)
                 {
                     ImportDecl import = new ImportDecl(namespaceDecl2.Name);
-                    if ((namespaceDecl2 != namespaceDecl) && namespaceDecl.ImportNames.Contains(import))
+                    if ((namespaceDecl2 != namespaceDecl) && !namespaceDecl.ImportNames.Any(i => i.Name.Equals(import.Name)))
                         namespaceDecl.ImportNames.Add(import);
                 }
             }
@@ -261,7 +260,7 @@ namespace Dorlalix.Fore.Semantic
                 node.BaseList.Add(objectType);
             }
 
-            foreach (TypeDescriptor inheritanceClassRef in node.BaseList)
+            foreach (TypeDescriptor inheritanceClassRef in node.BaseList.ToList())
             {
                 // Only unresolved entries are looked up. Entries that already hold a Fore or CLR
                 // type, such as the implicit base, are skipped.
@@ -272,9 +271,8 @@ namespace Dorlalix.Fore.Semantic
                     {
                         if (inheritanceClassRef.IsErrorNode)
                         {
-                            // Removing from BaseList while enumerating it invalidates the
-                            // enumerator on its next step, so this path leaves the loop through an
-                            // exception.
+                            // The loop enumerates a copy of BaseList, so removing the entry here
+                            // does not disturb the enumeration.
                             node.BaseList.Remove(inheritanceClassRef);
                             continue;
                         }
