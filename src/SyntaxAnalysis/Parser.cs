@@ -1973,9 +1973,9 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   }
               }
             }
-            catch (RestoreStatementException )
+            catch (RestoreClassException )
             {
-              this.currentRestoreState = Parser.RestoreStates.StatementState;
+              this.currentRestoreState = Parser.RestoreStates.ClassState;
             }
           }
           while (!this.MatchTokenType(Token.Type.KEnd) && !this.MatchTokenType(Token.Type.Eof));
@@ -2207,7 +2207,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
             // loop on the same token.
             break;
           }
-          if (this.getExpMode && statement.Location.Begin.Line <= this.getExprLocation.Line && statement.Location.Begin.Col <= this.getExprLocation.Col)
+          if (this.getExpMode && (statement.Location.Begin.Line < this.getExprLocation.Line || statement.Location.Begin.Line == this.getExprLocation.Line && statement.Location.Begin.Col <= this.getExprLocation.Col))
             this.returnExprLocation = statement.Location.Begin;
           token = this.lex.PeekToken();
         }
@@ -3233,10 +3233,17 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       this.isNew = true;
       if (token1.TokenType == Token.Type.LParen)
       {
-        this.ConsumeNextToken();
-        this.ReadExpectedIdentifier("array");
-        TypeDescriptor Type = this.ParseArrayType();
-        this.isNew = false;
+        TypeDescriptor Type;
+        try
+        {
+          this.ConsumeNextToken();
+          this.ReadExpectedIdentifier("array");
+          Type = this.ParseArrayType();
+        }
+        finally
+        {
+          this.isNew = false;
+        }
         this.ReadExpectedToken(Token.Type.Comma);
         ArrayInitializerExpr init = this.ParseArrayInit();
         this.ReadExpectedToken(Token.Type.RParen);
