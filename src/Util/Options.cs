@@ -334,6 +334,9 @@ namespace Dorlalix.Fore.Util
 					for (int i = 0; i < files.Length; i++) {
 						sourceFiles.Add(files[i]);
 					}
+					// A name that matches no file is kept, so that opening it reports the file.
+					if (files.Length == 0)
+						sourceFiles.Add(fileName);
 				}
 			} catch (ArgumentException) {
 				throw new InvalidArgumentException();
