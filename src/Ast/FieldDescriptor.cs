@@ -121,9 +121,8 @@ namespace Dorlalix.Fore.Ast
             get
             {
                 if (IsInternal) return (foreField.TotalModificators & Modifers.ProtectedFrend) == Modifers.ProtectedFrend;
-                // ProtectedFrend is read as the CLR family-and-assembly access here, while
-                // Attributes maps FamORAssem to it.
-                if (IsSystem) return clrField.IsFamilyAndAssembly;
+                // IsFamilyOrAssembly matches Attributes, which maps FamORAssem to ProtectedFrend.
+                if (IsSystem) return clrField.IsFamilyOrAssembly;
 
                 return false;
             }

@@ -364,10 +364,9 @@ namespace Dorlalix.Fore.Ast
         {
             get
             {
-                // Script ProtectedFrend is compared with the CLR FamilyAndAssembly, which differs
-                // from Attributes, where FamORAssem maps to ProtectedFrend.
+                // IsFamilyOrAssembly matches Attributes, which maps FamORAssem to ProtectedFrend.
                 if (IsInternal) return (foreMethod.TotalModificators & Modifers.ProtectedFrend) == Modifers.ProtectedFrend;
-                if (IsSystem) return clrMethod.IsFamilyAndAssembly;
+                if (IsSystem) return clrMethod.IsFamilyOrAssembly;
 
                 return false;
             }

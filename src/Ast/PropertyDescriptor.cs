@@ -184,9 +184,9 @@ namespace Dorlalix.Fore.Ast
                 if (IsSystem)
                 {
                     if (clrProperty.GetGetMethod(true) != null)
-                        return clrProperty.GetGetMethod(true).IsFamilyAndAssembly;
+                        return clrProperty.GetGetMethod(true).IsFamilyOrAssembly;
                     if (clrProperty.GetSetMethod(true) != null)
-                        return clrProperty.GetSetMethod(true).IsFamilyAndAssembly;
+                        return clrProperty.GetSetMethod(true).IsFamilyOrAssembly;
                 }
                 return false;
             }
