@@ -64,11 +64,12 @@ Delegate Calc(x: Integer): Integer;", "", "        a: Account; i, n: Integer; ar
         Except
             On e: Exception Do Console.WriteLine(e.Message);
         End Try;
-        Console.WriteLine(a.Owner + "":"" + a.Balance.ToString() + "" "" + (7 Div 2).ToString() + "" "" + (7 Mod 2).ToString());"));
+        Console.WriteLine(a.Owner + "":"" + a.Balance.ToString() + "" "" + (7 Div 2).ToString() + "" "" + (7 Mod 2).ToString());
+        Console.WriteLine(String.Join("","", arr));"));
             Assert.Equal(0, fore.Compile("/out:il.exe", "bank.fore").Code);
             var dom = fore.Compile("/stop:codedom", "/out:dom.exe", "bank.fore");
             Assert.True(dom.Code == 0, dom.Output);
-            Assert.Equal("ok\nten\nbad\nann:20 3 1\n", fore.Run("dom.exe").Output);
+            Assert.Equal("ok\nten\nbad\nann:20 3 1\n0,10,20\n", fore.Run("dom.exe").Output);
             Assert.Equal(fore.Run("il.exe").Output, fore.Run("dom.exe").Output);
         }
 

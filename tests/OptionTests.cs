@@ -41,6 +41,23 @@ End Namespace Demo;
         }
 
         [Fact]
+        public void AMissingSourceFileStopsTheCompile()
+        {
+            var missing = new Fore().Compile("/out:none.exe", "missing.fore");
+            Assert.Equal(2, missing.Code);
+            Assert.Contains("missing.fore", missing.Output);
+        }
+
+        [Fact]
+        public void AVersionedOutputNameLeavesFilesOfOtherNames()
+        {
+            var fore = Fore.With("prog.fore", Fore.Program("", "", "i: Integer;", "        Console.WriteLine(\"v\");"));
+            Assert.Equal(0, fore.Compile("/out:v2.exe", "prog.fore").Code);
+            Assert.True(File.Exists(Path.Combine(fore.Dir, "prog.fore")));
+            Assert.Equal("v\n", fore.Run("v2.exe").Output);
+        }
+
+        [Fact]
         public void DebugWritesTheSymbolFileSoErrorsShowTheForeLine()
         {
             var fore = Fore.With("dbg.fore", Fore.Program("", "", "i: Integer;", "        i := 1;\n        Raise New Exception(\"boom\");"));

@@ -24,10 +24,11 @@ namespace Dorlalix.Fore.Tests
         [Fact]
         public void UIntegerWidensWithoutSignExtension()
         {
-            Assert.Equal("3000000000\n3000000000\n", Run("u: UInteger; l: Long; ul: ULong;", @"
-        u := 3000000000; l := u; ul := u;
+            Assert.Equal("3000000000\n3000000000\n3000000000\n", Run("u: UInteger; l: Long; ul: ULong; d: Double;", @"
+        u := 3000000000; l := u; ul := u; d := u;
         Console.WriteLine(l);
-        Console.WriteLine(ul);"));
+        Console.WriteLine(ul);
+        Console.WriteLine(d);"));
         }
 
         [Fact]
@@ -110,7 +111,7 @@ End Class Base;
 Class Derived: Base
     Public Constructor Create(x: Integer);
     Begin
-        Inherited Create(x * 2);
+        Inherited Create(Math.Abs(x * 2));
     End Constructor Create;
 End Class Derived;";
             Assert.Equal("42\n", Run("d: Derived;", "        d := New Derived(21);\n        Console.WriteLine(d.V);", types));
@@ -148,6 +149,39 @@ End Class Sq;";
         s.OnChanged += Changed;
         Console.WriteLine(s.Area());
         Console.WriteLine(sh.Name());", types, handler));
+        }
+
+        [Fact]
+        public void WriteOnlyPropertiesSetThroughAMethod()
+        {
+            const string members = @"    Private Shared F: Integer;
+    Public Shared Sub Store(Value: Integer);
+    Begin
+        F := Value * 2;
+    End Sub Store;
+    Public Shared Property Doubled: Integer Set Store;";
+            Assert.Equal("8\n", Run("i: Integer;", "        Doubled := 4;\n        Console.WriteLine(F);", "", members));
+        }
+
+        [Fact]
+        public void ExplicitCastsWidenTheElementsOfAnArray()
+        {
+            Assert.Equal("5000000002\n", Run("a: Array Of Integer = [1, 2]; l: Array Of Long;",
+                "        l := a As Array Of Long;\n        Console.WriteLine(l[1] + 5000000000);"));
+        }
+
+        [Fact]
+        public void SiblingNamespacesOfAFileSeeEachOthersTypes()
+        {
+            Assert.Equal("7\n", Fore.CompileAndRun(@"Namespace Lib
+Class Seven
+    Public Shared Function Value(): Integer;
+    Begin
+        Return 7;
+    End Function Value;
+End Class Seven;
+End Namespace Lib;
+" + Fore.Program("", "", "i: Integer;", "        Console.WriteLine(Seven.Value());")));
         }
     }
 }
