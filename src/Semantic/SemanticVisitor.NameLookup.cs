@@ -323,7 +323,6 @@ namespace Dorlalix.Fore.Semantic
 					if (md != null)
 					{
 						leftExpr = mg;
-						//Ошибка console-23512
 						//Адаптация для .Net
 						if (md.IsInternal && md.ForeMethod.IsInterfaceMethod)
 						{
