@@ -89,7 +89,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     public Parser(CompilationInfo info)
     {
-      this.codeSources = (IList<ICodeSource>) new List<ICodeSource>();
+      this.codeSources = new List<ICodeSource>();
       ((List<ICodeSource>) this.codeSources).AddRange((IEnumerable<ICodeSource>) info.CompilationConfig.CodeSources);
       this.compilationInfo = info;
       this.skipSet = (IList<Token.Type>) new List<Token.Type>();
@@ -279,7 +279,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     public void ParseInit()
     {
       TextReader reader = this.codeSources[0].Reader;
-      this.lex = (ILexer) new TextLexer(this.codeSources[0].Name, reader, this.compilationInfo);
+      this.lex = new TextLexer(this.codeSources[0].Name, reader, this.compilationInfo);
       this.skipSet.Clear();
     }
 
@@ -290,7 +290,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     public Program Parse()
     {
       this.prog = new Program();
-      this.prog.CompileUnits = (IList<CompileUnit>) new List<CompileUnit>();
+      this.prog.CompileUnits = new List<CompileUnit>();
       // Set after an unexpected token has been reported. Further junk tokens are then consumed
       // silently until a real declaration resets it, which gives one error per run of bad tokens.
       bool flag = false;
@@ -323,13 +323,13 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         TextReader reader = currentCodeSource.Reader;
         try
         {
-          this.lex = (ILexer) new TextLexer(currentCodeSource.Name, reader, this.compilationInfo);
+          this.lex = new TextLexer(currentCodeSource.Name, reader, this.compilationInfo);
           // Modifiers and attributes build up until a declaration uses them. Each declaration
           // branch then starts a new list.
-          IList<ModifierDecl> aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+          IList<ModifierDecl> aModifiers1 = new List<ModifierDecl>();
           IList<AttribDecl> aAttribute;
           beginLocation = this.lex.PeekToken().Location.Begin;
-          aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
+          aAttribute = new List<AttribDecl>();
           // `imports` is only accepted before the first declaration. After that, KImports falls
           // into the default branch and is reported as an unexpected token.
           if (this.MatchTokenType(Token.Type.KImports))
@@ -364,9 +364,9 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                     this.compilationInfo.AddErrorMessage("ExpectedNamespaceAttributeImport", (IList<string>) null, this.lex.PeekToken().Location);
                     this.RestoreSkiping();
                   }
-                  aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aModifiers1 = new List<ModifierDecl>();
                   aAttribute = this.ParseAttrib(aAttribute);
-                  IList<AttribDecl> attribDeclList = (IList<AttribDecl>) new List<AttribDecl>();
+                  IList<AttribDecl> attribDeclList = new List<AttribDecl>();
                   // Assembly and Module attributes belong to the unit. All other attributes stay
                   // pending for the next declaration.
                   foreach (AttribDecl current in aAttribute)
@@ -382,22 +382,22 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 case Token.Type.KClass:
                   flag = false;
                   namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers1);
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers1 = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KEnum:
                   flag = false;
                   namespacesDecl1.EnumList.Add(this.ParseEnum(aAttribute, aModifiers1));
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers1 = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KInterface:
                   flag = false;
                   namespacesDecl1.InterfaceList.Add(this.ParseInterface(aAttribute, aModifiers1));
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers1 = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KNamespace:
@@ -405,9 +405,9 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   if (aModifiers1.Count > 0)
                   {
                     this.compilationInfo.AddErrorMessage("UnexpectedNamespaceModifiers", (IList<string>) null, this.lex.PeekToken().Location);
-                    aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+                    aModifiers1 = new List<ModifierDecl>();
                   }
-                  aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aModifiers1 = new List<ModifierDecl>();
                   // With a default namespace active, explicit namespaces nest under it. A
                   // namespace with the same name as the default, compared case-insensitively, is
                   // merged into the default with a warning instead of being nested.
@@ -431,15 +431,15 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 case Token.Type.KStruct:
                   flag = false;
                   namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers1);
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers1 = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KConst:
                   flag = false;
                   namespacesDecl1.GlobalConstants.Add(this.ParseConst(aAttribute, aModifiers1));
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers1 = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KFunction:
@@ -447,8 +447,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   flag = false;
                   bool aIsFunction1 = this.lex.PeekToken().TokenType == Token.Type.KFunction;
                   namespacesDecl1.GlobalMethods.Add((MethodDecl) this.ParseMethods(aAttribute, aModifiers1, aIsFunction1, true, fileRange));
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers1 = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KVar:
@@ -456,13 +456,13 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   // attributes stay pending for the next declaration.
                   this.ConsumeNextToken();
                   ((List<VarDecl>) namespacesDecl1.GlobalVars).AddRange((IEnumerable<VarDecl>) this.ParseVars(aModifiers1).Variables);
-                  aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aModifiers1 = new List<ModifierDecl>();
                   break;
                 case Token.Type.KDelegate:
                   flag = false;
                   namespacesDecl1.DelegateList.Add(this.ParseDelegate(aAttribute, aModifiers1));
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers1 = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers1 = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 default:
@@ -525,7 +525,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     {
       this.originalBuilder.Length = 0;
       LongName longName = new LongName();
-      longName.Names = (IList<string>) new List<string>();
+      longName.Names = new List<string>();
       bool flag = false;
       FileLocation fileLocation1 = new FileLocation();
       FileLocation fileLocation2 = new FileLocation();
@@ -588,8 +588,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private IList<ImportDecl> ParseImports(IList<ImportDecl> currentImports)
     {
-      IList<ImportDecl> importDeclList1 = (IList<ImportDecl>) new List<ImportDecl>();
-      IList<LongName> longNameList = (IList<LongName>) new List<LongName>();
+      IList<ImportDecl> importDeclList1 = new List<ImportDecl>();
+      IList<LongName> longNameList = new List<LongName>();
       if (currentImports != null)
       {
         ((List<ImportDecl>) importDeclList1).AddRange((IEnumerable<ImportDecl>) currentImports);
@@ -621,7 +621,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         }
         else
         {
-          IList<string> aParams = (IList<string>) new List<string>();
+          IList<string> aParams = new List<string>();
           aParams.Add(importDecl.Name.ToString());
           this.compilationInfo.AddWarningMessage("DoubleImports", aParams, importDecl.Location);
         }
@@ -643,7 +643,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private IList<AttribDecl> ParseAttrib(IList<AttribDecl> existAttrib)
     {
-      IList<AttribDecl> attribDeclList1 = (IList<AttribDecl>) new List<AttribDecl>();
+      IList<AttribDecl> attribDeclList1 = new List<AttribDecl>();
       if (existAttrib != null)
         ((List<AttribDecl>) attribDeclList1).AddRange((IEnumerable<AttribDecl>) existAttrib);
       while (this.MatchTokenType(Token.Type.LSquare))
@@ -671,7 +671,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
             this.ConsumeNextToken();
           }
           attribDecl.Name = this.ParseLongName();
-          attribDecl.Parameters = (IList<AttribParams>) new List<AttribParams>();
+          attribDecl.Parameters = new List<AttribParams>();
           if (this.MatchTokenType(Token.Type.LParen))
           {
             do
@@ -697,7 +697,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   this.ConsumeNextToken();
                 }
                 else
-                  attribParams.ParamName = (string) null;
+                  attribParams.ParamName = null;
                 attribParams.ParamValue = this.ParseExpr();
                 if (attribParams.ParamValue == null)
                 {
@@ -747,8 +747,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           this.lex.ReadNextToken();
           namespacesDecl1.Location = this.lex.PeekToken().Location;
           namespacesDecl1.Name = this.ParseLongName();
-          IList<AttribDecl> aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-          IList<ModifierDecl> aModifiers = (IList<ModifierDecl>) new List<ModifierDecl>();
+          IList<AttribDecl> aAttribute = new List<AttribDecl>();
+          IList<ModifierDecl> aModifiers = new List<ModifierDecl>();
           bool flag = false;
           if (this.MatchTokenType(Token.Type.KImports))
             namespacesDecl1.ImportNames = this.ParseImports(namespacesDecl1.ImportNames);
@@ -769,26 +769,20 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 case Token.Type.KClass:
                   flag = false;
                   namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers);
-                  aAttribute = (IList<AttribDecl>) null;
-                  aModifiers = (IList<ModifierDecl>) null;
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KEnum:
                   flag = false;
                   namespacesDecl1.EnumList.Add(this.ParseEnum(aAttribute, aModifiers));
-                  aAttribute = (IList<AttribDecl>) null;
-                  aModifiers = (IList<ModifierDecl>) null;
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KInterface:
                   flag = false;
                   namespacesDecl1.InterfaceList.Add(this.ParseInterface(aAttribute, aModifiers));
-                  aAttribute = (IList<AttribDecl>) null;
-                  aModifiers = (IList<ModifierDecl>) null;
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KNamespace:
                   flag = false;
@@ -801,41 +795,33 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 case Token.Type.KStruct:
                   flag = false;
                   namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers);
-                  aAttribute = (IList<AttribDecl>) null;
-                  aModifiers = (IList<ModifierDecl>) null;
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KConst:
                   flag = false;
                   namespacesDecl1.GlobalConstants.Add(this.ParseConst(aAttribute, aModifiers));
-                  aAttribute = (IList<AttribDecl>) null;
-                  aModifiers = (IList<ModifierDecl>) null;
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KFunction:
                 case Token.Type.KSub:
                   flag = false;
                   bool aIsFunction2 = this.lex.PeekToken().TokenType == Token.Type.KFunction;
                   namespacesDecl1.GlobalMethods.Add((MethodDecl) this.ParseMethods(aAttribute, aModifiers, aIsFunction2, true, aLocation));
-                  aAttribute = (IList<AttribDecl>) null;
-                  aModifiers = (IList<ModifierDecl>) null;
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KVar:
                   this.ConsumeNextToken();
                   ((List<VarDecl>) namespacesDecl1.GlobalVars).AddRange((IEnumerable<VarDecl>) this.ParseVars(aModifiers).Variables);
-                  aModifiers = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KDelegate:
                   flag = false;
                   namespacesDecl1.DelegateList.Add(this.ParseDelegate(aAttribute, aModifiers));
-                  aAttribute = (IList<AttribDecl>) null;
-                  aModifiers = (IList<ModifierDecl>) null;
-                  aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
-                  aModifiers = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  aAttribute = new List<AttribDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   break;
                 default:
                   if (EnumWorks.MatchModifers(this.lex.PeekToken().TokenType))
@@ -975,7 +961,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     private SwitchStmt ParseSwitch()
     {
       this.ConsumeNextToken();
-      SwitchStmt switchStmt = (SwitchStmt) null;
+      SwitchStmt switchStmt = null;
       try
       {
         this.ReadExpectedToken(Token.Type.KCase);
@@ -1033,7 +1019,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           if (this.MatchTokenType(Token.Type.Colon))
             classDecl.BaseList = this.ParseBaseType();
           else
-            classDecl.BaseList = (IList<TypeDescriptor>) new List<TypeDescriptor>();
+            classDecl.BaseList = new List<TypeDescriptor>();
           this.ParseClassMembers(classDecl);
         }
         catch (FoundEndException )
@@ -1072,7 +1058,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       BaseTypeDecl baseTypeDecl = new BaseTypeDecl();
       FileRange fileRange = this.lex.PeekToken().Location;
       FileLocation fileLocation = fileRange.Begin;
-      IList<TypeDescriptor> typeDescriptorList = (IList<TypeDescriptor>) new List<TypeDescriptor>();
+      IList<TypeDescriptor> typeDescriptorList = new List<TypeDescriptor>();
       try
       {
         do
@@ -1100,13 +1086,13 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       try
       {
         this.currentRestoreState = Parser.RestoreStates.ClassState;
-        IList<AttribDecl> aAttr = (IList<AttribDecl>) new List<AttribDecl>();
-        IList<ModifierDecl> aModif = (IList<ModifierDecl>) new List<ModifierDecl>();
-        currentClass.MethodList = (IList<MethodDecl>) new List<MethodDecl>();
-        currentClass.ConstantList = (IList<ConstDecl>) new List<ConstDecl>();
-        currentClass.FieldList = (IList<FieldDecl>) new List<FieldDecl>();
-        currentClass.PropertyList = (IList<PropertyDecl>) new List<PropertyDecl>();
-        currentClass.EventList = (IList<EventDecl>) new List<EventDecl>();
+        IList<AttribDecl> aAttr = new List<AttribDecl>();
+        IList<ModifierDecl> aModif = new List<ModifierDecl>();
+        currentClass.MethodList = new List<MethodDecl>();
+        currentClass.ConstantList = new List<ConstDecl>();
+        currentClass.FieldList = new List<FieldDecl>();
+        currentClass.PropertyList = new List<PropertyDecl>();
+        currentClass.EventList = new List<EventDecl>();
         bool flag = false;
         FileRange Location = new FileRange();
         while (!this.MatchTokenType(Token.Type.KEnd) && !this.MatchTokenType(Token.Type.Eof))
@@ -1123,18 +1109,14 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               case Token.Type.KConst:
                 flag = false;
                 currentClass.ConstantList.Add(this.ParseConst(aAttr, aModif));
-                aAttr = (IList<AttribDecl>) null;
-                aModif = (IList<ModifierDecl>) null;
-                aAttr = (IList<AttribDecl>) new List<AttribDecl>();
-                aModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+                aAttr = new List<AttribDecl>();
+                aModif = new List<ModifierDecl>();
                 break;
               case Token.Type.Ident:
                 flag = false;
                 currentClass.FieldList.Add(this.ParseField(aAttr, aModif, currentClass.IsStruct));
-                aAttr = (IList<AttribDecl>) null;
-                aModif = (IList<ModifierDecl>) null;
-                aAttr = (IList<AttribDecl>) new List<AttribDecl>();
-                aModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+                aAttr = new List<AttribDecl>();
+                aModif = new List<ModifierDecl>();
                 break;
               case Token.Type.KConstructor:
                 flag = false;
@@ -1143,10 +1125,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 this.currentRestoreState = Parser.RestoreStates.MethodState;
                 currentClass.ConstructorList.Add((ConstructorDecl) this.ParseMethods(aAttr, aModif, false, true, true, Location));
                 this.currentRestoreState = Parser.RestoreStates.ClassState;
-                aAttr = (IList<AttribDecl>) null;
-                aModif = (IList<ModifierDecl>) null;
-                aAttr = (IList<AttribDecl>) new List<AttribDecl>();
-                aModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+                aAttr = new List<AttribDecl>();
+                aModif = new List<ModifierDecl>();
                 break;
               case Token.Type.KFunction:
               case Token.Type.KSub:
@@ -1155,27 +1135,21 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 bool aIsFunction = this.lex.PeekToken().TokenType == Token.Type.KFunction;
                 currentClass.MethodList.Add((MethodDecl) this.ParseMethods(aAttr, aModif, aIsFunction, true, Location));
                 this.currentRestoreState = Parser.RestoreStates.ClassState;
-                aAttr = (IList<AttribDecl>) null;
-                aModif = (IList<ModifierDecl>) null;
-                aAttr = (IList<AttribDecl>) new List<AttribDecl>();
-                aModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+                aAttr = new List<AttribDecl>();
+                aModif = new List<ModifierDecl>();
                 break;
               case Token.Type.KProperty:
                 flag = false;
                 currentClass.PropertyList.Add(this.ParseProperty(aAttr, aModif));
-                aAttr = (IList<AttribDecl>) null;
-                aModif = (IList<ModifierDecl>) null;
-                aAttr = (IList<AttribDecl>) new List<AttribDecl>();
-                aModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+                aAttr = new List<AttribDecl>();
+                aModif = new List<ModifierDecl>();
                 this.currentRestoreState = Parser.RestoreStates.ClassState;
                 break;
               case Token.Type.KEvent:
                 flag = false;
                 currentClass.EventList.Add(this.ParseEvent(aAttr, aModif));
-                aAttr = (IList<AttribDecl>) null;
-                aModif = (IList<ModifierDecl>) null;
-                aAttr = (IList<AttribDecl>) new List<AttribDecl>();
-                aModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+                aAttr = new List<AttribDecl>();
+                aModif = new List<ModifierDecl>();
                 this.currentRestoreState = Parser.RestoreStates.ClassState;
                 break;
               default:
@@ -1255,8 +1229,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       propertyDecl.Attributes = currentAttribs;
       // The caller's lists now belong to the property. New lists collect the attributes placed
       // before each accessor.
-      currentAttribs = (IList<AttribDecl>) new List<AttribDecl>();
-      currentModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+      currentAttribs = new List<AttribDecl>();
+      currentModif = new List<ModifierDecl>();
       this.ConsumeNextToken();
       propertyDecl.Location = this.lex.PeekToken().Location;
       propertyDecl.Name = this.ReadExpectedIdentifier();
@@ -1329,7 +1303,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                       flag1 = false;
                       flag2 = true;
                     }
-                    VarDeclSection varDeclSection = (VarDeclSection) null;
+                    VarDeclSection varDeclSection = null;
                     if (this.MatchTokenType(Token.Type.KVar))
                     {
                       varDeclSection = this.ParseVars();
@@ -1348,7 +1322,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                       this.ReadExpectedToken(Token.Type.KGet);
                     else
                       this.ReadExpectedToken(Token.Type.KSet);
-                    currentAttribs = (IList<AttribDecl>) new List<AttribDecl>();
+                    currentAttribs = new List<AttribDecl>();
                     if (flag3)
                     {
                       propertyDecl.GetBody = (Accessor) inlineAccessor;
@@ -1392,12 +1366,12 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   this.ReadExpectedToken(Token.Type.Semi);
                   if (flag3)
                   {
-                    propertyDecl.GetBody = (Accessor) new AbstractAccessor();
+                    propertyDecl.GetBody = new AbstractAccessor();
                     break;
                   }
                   else
                   {
-                    propertyDecl.SetBody = (Accessor) new AbstractAccessor();
+                    propertyDecl.SetBody = new AbstractAccessor();
                     break;
                   }
                 }
@@ -1524,17 +1498,17 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private MethodBase ParseMethods(IList<AttribDecl> attribs, IList<ModifierDecl> modif, bool isFunction, bool bodyRequired, bool isConstructor, FileRange beginLocation)
     {
-      MethodBase methodBase = (MethodBase) null;
-      VarDeclSection varDeclSection = (VarDeclSection) null;
+      MethodBase methodBase = null;
+      VarDeclSection varDeclSection = null;
       try
       {
         this.currentRestoreState = Parser.RestoreStates.MethodState;
         if (bodyRequired)
           bodyRequired = !Parser.isAbstract(modif);
         if (isConstructor)
-          methodBase = (MethodBase) new ConstructorDecl();
+          methodBase = new ConstructorDecl();
         else
-          methodBase = (MethodBase) new MethodDecl();
+          methodBase = new MethodDecl();
         methodBase.FullLocation = new FileRange();
         methodBase.Location = this.lex.PeekToken().Location;
         // flag1 remains true if the body did not complete, which means `end` must still be read
@@ -1739,7 +1713,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           while (!this.MatchTokenType(Token.Type.Colon));
           this.ConsumeNextToken();
           TypeDescriptor aType = this.ParseTypeDescriptor();
-          Expr aInit = (Expr) null;
+          Expr aInit = null;
           Token token = this.lex.PeekToken();
           if (token.TokenType == Token.Type.Equ)
           {
@@ -1791,13 +1765,13 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         enumDecl.Name = this.ParseLongName();
         enumDecl.BaseClass = new TypeDescriptor();
-        enumDecl.Members = (IList<EnumMembersDecl>) new List<EnumMembersDecl>();
+        enumDecl.Members = new List<EnumMembersDecl>();
         if (this.MatchTokenType(Token.Type.Colon))
         {
           this.ConsumeNextToken();
           enumDecl.BaseClass = this.ParseTypeDescriptor();
         }
-        IList<AttribDecl> aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
+        IList<AttribDecl> aAttribute = new List<AttribDecl>();
         do
         {
           // Attributes before a member are read before the member's token.
@@ -1830,8 +1804,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               }
               else if (!this.MatchTokenType(Token.Type.KEnd))
                 this.compilationInfo.AddErrorMessage("EnumMemberExpected", token.Location);
-              aAttribute = (IList<AttribDecl>) null;
-              aAttribute = (IList<AttribDecl>) new List<AttribDecl>();
+              aAttribute = new List<AttribDecl>();
               enumDecl.Members.Add(enumMembersDecl);
               break;
             case Token.Type.LSquare:
@@ -1897,11 +1870,11 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           this.ConsumeNextToken();
           interfaceDecl.Name = this.ParseLongName();
           this.currentRestoreState = Parser.RestoreStates.ClassState;
-          currentAttribs = (IList<AttribDecl>) new List<AttribDecl>();
-          currentModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+          currentAttribs = new List<AttribDecl>();
+          currentModif = new List<ModifierDecl>();
           this.currentRestoreState = Parser.RestoreStates.ClassState;
-          currentAttribs = (IList<AttribDecl>) new List<AttribDecl>();
-          currentModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+          currentAttribs = new List<AttribDecl>();
+          currentModif = new List<ModifierDecl>();
           bool flag = false;
           if (this.MatchTokenType(Token.Type.Colon))
             interfaceDecl.BaseList = this.ParseBaseType();
@@ -1925,28 +1898,22 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 case Token.Type.KEvent:
                   flag = false;
                   interfaceDecl.EventList.Add(this.ParseEvent(currentAttribs, currentModif));
-                  currentAttribs = (IList<AttribDecl>) null;
-                  currentModif = (IList<ModifierDecl>) null;
-                  currentAttribs = (IList<AttribDecl>) new List<AttribDecl>();
-                  currentModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  currentAttribs = new List<AttribDecl>();
+                  currentModif = new List<ModifierDecl>();
                   break;
                 case Token.Type.KFunction:
                 case Token.Type.KSub:
                   flag = false;
                   bool aIsFunction = this.lex.PeekToken().TokenType == Token.Type.KFunction;
                   interfaceDecl.MethodList.Add((MethodDecl) this.ParseMethods(currentAttribs, currentModif, aIsFunction, false, a));
-                  currentAttribs = (IList<AttribDecl>) null;
-                  currentModif = (IList<ModifierDecl>) null;
-                  currentAttribs = (IList<AttribDecl>) new List<AttribDecl>();
-                  currentModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  currentAttribs = new List<AttribDecl>();
+                  currentModif = new List<ModifierDecl>();
                   break;
                 case Token.Type.KProperty:
                   flag = false;
                   interfaceDecl.PropertyList.Add(this.ParseProperty(currentAttribs, currentModif, false));
-                  currentAttribs = (IList<AttribDecl>) null;
-                  currentModif = (IList<ModifierDecl>) null;
-                  currentAttribs = (IList<AttribDecl>) new List<AttribDecl>();
-                  currentModif = (IList<ModifierDecl>) new List<ModifierDecl>();
+                  currentAttribs = new List<AttribDecl>();
+                  currentModif = new List<ModifierDecl>();
                   break;
                 default:
                   if (EnumWorks.MatchModifers(this.lex.PeekToken().TokenType))
@@ -2022,7 +1989,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private IList<Param> ParseParams()
     {
-      IList<Param> aParametersListt = (IList<Param>) new List<Param>();
+      IList<Param> aParametersListt = new List<Param>();
       bool flag1 = false;
       FileRange aLocation = this.lex.PeekToken().Location;
       do
@@ -2126,7 +2093,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     public Statement ParseStatement()
     {
-      Statement statement = (Statement) new EmptyStatement();
+      Statement statement = new EmptyStatement();
       try
       {
         FileRange fileRange1 = this.lex.PeekToken().Location;
@@ -2159,7 +2126,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private BlockStmt ParseStatementBlock()
     {
-      BlockStmt blockStmt = (BlockStmt) null;
+      BlockStmt blockStmt = null;
       try
       {
         Token token1 = this.TryReadExpectedToken(Token.Type.KBegin);
@@ -2287,7 +2254,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     public Statement ReadStatement()
     {
       Token token1 = this.lex.PeekToken();
-      Statement statement = (Statement) null;
+      Statement statement = null;
       bool flag = true;
       while (flag)
       {
@@ -2331,18 +2298,18 @@ namespace Dorlalix.Fore.SyntaxAnalysis
             // `;` and unknown tokens are not consumed here. ParseStatement consumes the `;`, and
             // an unknown token makes it return null.
             case Token.Type.Semi:
-              statement = (Statement) new EmptyStatement();
+              statement = new EmptyStatement();
               continue;
             case Token.Type.KBegin:
               statement = (Statement) this.ParseStatementBlock();
               continue;
             case Token.Type.KBreak:
               this.ConsumeNextToken();
-              statement = (Statement) new BreakStmt();
+              statement = new BreakStmt();
               continue;
             case Token.Type.KContinue:
               this.ConsumeNextToken();
-              statement = (Statement) new ContinueStmt();
+              statement = new ContinueStmt();
               continue;
             case Token.Type.KFor:
               this.ConsumeNextToken();
@@ -2362,10 +2329,10 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               continue;
             case Token.Type.KRaise:
               this.ConsumeNextToken();
-              Expr excp = (Expr) null;
+              Expr excp = null;
               if (this.lex.PeekToken().TokenType != Token.Type.Semi)
                 excp = this.ParseExpr();
-              statement = (Statement) new RaiseStmt(excp);
+              statement = new RaiseStmt(excp);
               continue;
             case Token.Type.KRepeat:
               this.ConsumeNextToken();
@@ -2373,15 +2340,15 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               BlockStmt statements = this.ReadStatementList(Token.Type.KUntil);
               this.TryReadExpectedToken(Token.Type.KUntil);
               Expr aExpr = this.ParseExpr();
-              statement = (Statement) new RepeatStmt(aExpr, statements);
+              statement = new RepeatStmt(aExpr, statements);
               continue;
             case Token.Type.KReturn:
               this.ConsumeNextToken();
               token1 = this.lex.PeekToken();
-              Expr right1 = (Expr) null;
+              Expr right1 = null;
               if (token1.TokenType != Token.Type.Semi)
                 right1 = this.ParseExpr();
-              statement = (Statement) new ReturnStmt(right1);
+              statement = new ReturnStmt(right1);
               continue;
             case Token.Type.KSelect:
               statement = (Statement) this.ParseSwitch();
@@ -2396,14 +2363,14 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               BlockStmt opers = (BlockStmt) this.ReadStatementList(Token.Type.KEnd);
               this.TryReadExpectedToken(Token.Type.KEnd);
               this.TryReadExpectedToken(Token.Type.KWhile);
-              statement = (Statement) new WhileStmt(aCondition, opers);
+              statement = new WhileStmt(aCondition, opers);
               continue;
             case Token.Type.KUsing:
               this.ConsumeNextToken();
               // Placeholder name so a node exists if the identifier read throws. The statement is
               // built only when the body parsed fully (flag1).
               Identifier varname = new Identifier("wrong", this.lex.PeekToken().Location);
-              Expr init = (Expr) null;
+              Expr init = null;
               BlockStmt body = new BlockStmt();
               bool flag1 = false;
               try
@@ -2422,7 +2389,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               this.TryReadExpectedToken(Token.Type.KUsing);
               if (!flag1)
                 continue;
-              statement = (Statement) new UsingStmt(varname, init, body);
+              statement = new UsingStmt(varname, init, body);
               continue;
             default:
               continue;
@@ -2445,10 +2412,10 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     private Statement ParseTryCatchFinallyStatement()
     {
       this.ConsumeNextToken();
-      ExceptPart part = (ExceptPart) null;
-      BlockStmt finallyPart = (BlockStmt) null;
-      Token token = (Token) null;
-      BlockStmt statements = (BlockStmt) null;
+      ExceptPart part = null;
+      BlockStmt finallyPart = null;
+      Token token = null;
+      BlockStmt statements = null;
       try
       {
         statements = (BlockStmt) this.ReadStatementList(new Token.Type[3]{ Token.Type.KEnd, Token.Type.KExcept, Token.Type.KFinally });
@@ -2466,7 +2433,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           else
           {
             BlockStmt complexExceptPart = (BlockStmt) this.ReadStatementList(new Token.Type[2]{ Token.Type.KFinally, Token.Type.KEnd });
-            part = (ExceptPart) new ExceptSimple(complexExceptPart);
+            part = new ExceptSimple(complexExceptPart);
           }
         }
         token = this.lex.PeekToken();
@@ -2498,7 +2465,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         this.ConsumeNextToken();
         FileLocation fileLocation = this.lex.PeekToken().Location.Begin;
-        Identifier var = (Identifier) null;
+        Identifier var = null;
         Token token2 = this.lex.PeekToken(1);
         if (token2.TokenType == Token.Type.Colon)
         {
@@ -2507,7 +2474,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         }
         TypeDescriptor exceptType = this.ParseTypeDescriptor();
         this.TryReadExpectedToken(Token.Type.KDo);
-        Statement stmt = (Statement) null;
+        Statement stmt = null;
         try
         {
           stmt = this.ParseStatement();
@@ -2521,7 +2488,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.SetIntelliLoc((Node) exceptOnClause, exceptOnClause.Location);
         token1 = this.lex.PeekToken();
       }
-      Statement elseStatement = (Statement) null;
+      Statement elseStatement = null;
       if (token1.TokenType == Token.Type.KElse)
       {
         this.ConsumeNextToken();
@@ -2545,7 +2512,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       this.ConsumeNextToken();
       bool flag = false;
       bool aIsArray = true;
-      Expr aExpr1 = (Expr) new IntLiter((object) 0);
+      Expr aExpr1 = new IntLiter((object) 0);
       Expr expr = this.ParseExpr();
       Expr aExpr2;
       if (expr == null)
@@ -2575,7 +2542,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         flag = false;
         aIsArray = true;
-        Expr aExpr3 = (Expr) new IntLiter((object) 0);
+        Expr aExpr3 = new IntLiter((object) 0);
         expr = this.ParseExpr();
         Expr aExpr4;
         if (expr == null)
@@ -2628,7 +2595,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       if (token.TokenType == Token.Type.LSquare && !this.isNew)
         rankSpecifiers = this.ParseArrayRank();
       token = this.lex.PeekToken();
-      TypeDescriptor typeDescriptor = (TypeDescriptor) null;
+      TypeDescriptor typeDescriptor = null;
       if (token.TokenType == Token.Type.KOf)
       {
         this.ConsumeNextToken();
@@ -2695,7 +2662,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       if (Condition == null)
         this.compilationInfo.AddErrorMessage("ExpectedExpression", this.lex.PeekToken().Location);
       Token token = this.lex.PeekToken();
-      Expr IncrStep = (Expr) null;
+      Expr IncrStep = null;
       if (token.TokenType == Token.Type.KStep)
       {
         this.ConsumeNextToken();
@@ -2739,9 +2706,9 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     private Statement ParseIfStatement(bool ifNode)
     {
       this.ConsumeNextToken();
-      Expr expr = (Expr) null;
-      Statement thenPart = (Statement) null;
-      Statement elsePart = (Statement) null;
+      Expr expr = null;
+      Statement thenPart = null;
+      Statement elsePart = null;
       int anIndex = this.PushSkipSym(Token.Type.KEnd);
       this.PushSkipSym(Token.Type.KElseif);
       this.PushSkipSym(Token.Type.KElse);
@@ -2855,7 +2822,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token);
         Expr right = this.ParseConditionalAndExpr();
-        Expr left1 = (Expr) new BinarExpr(left, right, prefix, token.Location);
+        Expr left1 = new BinarExpr(left, right, prefix, token.Location);
         return this.ParseConditionalOrExprRest(left1);
       }
       else
@@ -2875,7 +2842,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token);
         Expr right = this.ParseEqualityExpr();
-        Expr left1 = (Expr) new BinarExpr(left, right, prefix, token.Location);
+        Expr left1 = new BinarExpr(left, right, prefix, token.Location);
         return this.ParseConditionalAndExprRest(left1);
       }
       else
@@ -2900,7 +2867,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token);
         Expr right = this.ParseRelationalExpr();
         aLocation.End = right == null ? this.lex.PeekToken().Location.Begin : right.Location.End;
-        Expr left1 = (Expr) new BinarExpr(left, right, prefix, token.Location);
+        Expr left1 = new BinarExpr(left, right, prefix, token.Location);
         left1.Location = aLocation;
         this.SetIntelliLoc((Node) left1, left1.Location);
         return this.ParseEqualityExprRest(left1);
@@ -2925,7 +2892,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token1);
         Expr right = this.ParseAdditiveExpr();
-        Expr left1 = (Expr) new BinarExpr(left, right, prefix, token1.Location);
+        Expr left1 = new BinarExpr(left, right, prefix, token1.Location);
         aLocation.End = this.lex.PeekToken().Location.Begin;
         left1.Location = aLocation;
         this.SetIntelliLoc((Node) left1, left1.Location);
@@ -2938,7 +2905,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         if (token1.TokenType != Token.Type.KIs && token1.TokenType != Token.Type.KAs)
           return left;
         this.ConsumeNextToken();
-        TypeAccessExpr typeAccessExpr = (TypeAccessExpr) null;
+        TypeAccessExpr typeAccessExpr = null;
         TypeDescriptor typeDescriptor = new TypeDescriptor();
         try
         {
@@ -2969,7 +2936,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token);
         Expr right = this.ParseMultiplicativeExpr();
-        Expr left1 = (Expr) new BinarExpr(left, right, prefix, token.Location);
+        Expr left1 = new BinarExpr(left, right, prefix, token.Location);
         return this.ParseAdditiveExprRest(left1);
       }
       else
@@ -2989,7 +2956,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token);
         Expr right = this.ParseUnaryExpr();
-        Expr left1 = (Expr) new BinarExpr(left, right, prefix, token.Location);
+        Expr left1 = new BinarExpr(left, right, prefix, token.Location);
         return this.ParseMultiplicativeExprRest(left1);
       }
       else
@@ -3052,7 +3019,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         this.ConsumeNextToken();
         Expr primaryExpr1 = this.ParsePrimaryExpr();
-        Expr expr = (Expr) new UnarExpr(primaryExpr1, Expr.UnaryOP.Not);
+        Expr expr = new UnarExpr(primaryExpr1, Expr.UnaryOP.Not);
         FileRange fileRange2 = this.lex.PeekToken().Location;
         FileLocation fileLocation2 = fileRange2.End;
         expr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, fileLocation2);
@@ -3063,7 +3030,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         this.ConsumeNextToken();
         Expr primaryExpr1 = this.ParsePrimaryExpr();
-        Expr expr = (Expr) new UnarExpr(primaryExpr1, Expr.UnaryOP.Negate);
+        Expr expr = new UnarExpr(primaryExpr1, Expr.UnaryOP.Negate);
         FileRange fileRange2 = this.lex.PeekToken().Location;
         FileLocation fileLocation2 = fileRange2.End;
         expr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, fileLocation2);
@@ -3074,7 +3041,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         this.ConsumeNextToken();
         Expr primaryExpr1 = this.ParsePrimaryExpr();
-        Expr expr = (Expr) new UnarExpr(primaryExpr1, Expr.UnaryOP.Plus);
+        Expr expr = new UnarExpr(primaryExpr1, Expr.UnaryOP.Plus);
         FileRange fileRange2 = this.lex.PeekToken().Location;
         FileLocation fileLocation2 = fileRange2.End;
         expr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, fileLocation2);
@@ -3102,7 +3069,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           this.ConsumeNextToken();
           Identifier aMemberName = this.ReadExpectedIdentifier();
           Expr expr1 = primExpr;
-          primExpr = (Expr) new DotExpr(primExpr, aMemberName);
+          primExpr = new DotExpr(primExpr, aMemberName);
           primExpr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, this.lastReadToken.Location.End);
           this.SetIntelliLoc((Node) primExpr, primExpr.Location);
           // The previous dotted node gets a link to the one that wraps it.
@@ -3119,7 +3086,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
             ExprCommaList aDims = this.ParseExprCommaList(false);
             FileLocation fileLocation2 = this.lex.PeekToken().Location.End;
             this.TryReadExpectedToken(Token.Type.RSquare);
-            primExpr = (Expr) new ArrayAccessExpr(primExpr, aDims);
+            primExpr = new ArrayAccessExpr(primExpr, aDims);
             primExpr.Location = new FileRange(token.Location.FileName, token.Location.Begin, fileLocation2);
             this.SetIntelliLoc((Node) primExpr, primExpr.Location);
           }
@@ -3143,7 +3110,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           {
             ExprCommaList aSubParams = this.ParseCallParams();
             this.TryReadExpectedToken(Token.Type.RParen);
-            primExpr = (Expr) new CallExpr(primExpr, aSubParams);
+            primExpr = new CallExpr(primExpr, aSubParams);
           }
           catch (SkipException ex)
           {
@@ -3187,7 +3154,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private ExprCommaList ParseExprCommaList(bool isArgumentList)
     {
-      IList<Expr> eList = (IList<Expr>) new List<Expr>();
+      IList<Expr> eList = new List<Expr>();
       IList<ExprCommaList.ArgumentModifier> aArgumentModifiers = (IList<ExprCommaList.ArgumentModifier>) new List<ExprCommaList.ArgumentModifier>();
       if (isArgumentList)
         aArgumentModifiers.Add(this.GetArgumentModifier());
@@ -3215,7 +3182,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     {
       if (this.lex.PeekToken().TokenType == Token.Type.RParen)
       {
-        IList<Expr> aList = (IList<Expr>) new List<Expr>();
+        IList<Expr> aList = new List<Expr>();
         return new ExprCommaList(aList);
       }
       else
@@ -3253,7 +3220,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         this.isNew = false;
         TypeDescriptor typeDescriptor = this.ParseTypeDescriptor();
-        RankSpecifier rankSpecifier = (RankSpecifier) null;
+        RankSpecifier rankSpecifier = null;
         Token token2 = this.lex.PeekToken();
         if (token2.TokenType == Token.Type.LSquare)
           rankSpecifier = this.ParseArrayRank();
@@ -3300,8 +3267,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     {
       FileLocation fileLocation1 = this.lex.PeekToken().Location.Begin;
       this.ReadExpectedToken(Token.Type.LSquare);
-      ExprCommaList exprCommaList = (ExprCommaList) null;
-      IList<ArrayInitializerExpr> arrayInitializerExprList = (IList<ArrayInitializerExpr>) null;
+      ExprCommaList exprCommaList = null;
+      IList<ArrayInitializerExpr> arrayInitializerExprList = null;
       Token token = this.lex.PeekToken();
       bool flag = false;
       if (token.TokenType == Token.Type.LSquare)
@@ -3312,7 +3279,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       }
       else
       {
-        arrayInitializerExprList = (IList<ArrayInitializerExpr>) new List<ArrayInitializerExpr>();
+        arrayInitializerExprList = new List<ArrayInitializerExpr>();
         ArrayInitializerExpr aLocation = this.ParseArrayInit();
         arrayInitializerExprList.Add(aLocation);
         for (Token Token = this.lex.PeekToken(); Token.TokenType == Token.Type.Comma; Token = this.lex.PeekToken())
@@ -3385,7 +3352,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         FileRange location = this.lex.PeekToken().Location;
         Identifier varName = this.ReadExpectedIdentifier();
-        Expr expr = (Expr) new SimpleObjExpr(varName);
+        Expr expr = new SimpleObjExpr(varName);
         expr.Location = location;
         this.SetIntelliLoc((Node) expr, expr.Location);
         return expr;
@@ -3394,7 +3361,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
-        Expr expr = (Expr) new NullExpr();
+        Expr expr = new NullExpr();
         expr.Location = location;
         this.SetIntelliLoc((Node) expr, expr.Location);
         return expr;
@@ -3403,7 +3370,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
-        Expr expr = (Expr) new StringLiter(token1.ValueString);
+        Expr expr = new StringLiter(token1.ValueString);
         expr.Location = location;
         this.SetIntelliLoc((Node) expr, expr.Location);
         return expr;
@@ -3413,7 +3380,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
         // The integer value is converted to the literal type reported by the lexer.
-        Expr expr = (Expr) new IntLiter(Convert.ChangeType((object) token1.ValueInt, token1.LiteralType));
+        Expr expr = new IntLiter(Convert.ChangeType((object) token1.ValueInt, token1.LiteralType));
         expr.Location = location;
         this.SetIntelliLoc((Node) expr, expr.Location);
         return expr;
@@ -3422,7 +3389,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
-        Expr expr = (Expr) new CharLiter(token1.ValueChar);
+        Expr expr = new CharLiter(token1.ValueChar);
         expr.Location = location;
         this.SetIntelliLoc((Node) expr, expr.Location);
         return expr;
@@ -3431,7 +3398,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
-        Expr expr = (Expr) new BoolLiter(token1.ValueBool);
+        Expr expr = new BoolLiter(token1.ValueBool);
         expr.Location = location;
         this.SetIntelliLoc((Node) expr, expr.Location);
         return expr;
@@ -3440,7 +3407,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
-        Expr expr = (Expr) new DecimalLiter(token1.ValueDecimal);
+        Expr expr = new DecimalLiter(token1.ValueDecimal);
         expr.Location = location;
         this.SetIntelliLoc((Node) expr, expr.Location);
         return expr;
@@ -3451,7 +3418,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           return (Expr) null;
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
-        Expr expr = (Expr) new DoubleLiter(token1.ValueDouble);
+        Expr expr = new DoubleLiter(token1.ValueDouble);
         expr.Location = location;
         this.SetIntelliLoc((Node) expr, expr.Location);
         return expr;
