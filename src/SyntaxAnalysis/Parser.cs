@@ -90,7 +90,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     public Parser(CompilationInfo info)
     {
       this.codeSources = new List<ICodeSource>();
-      ((List<ICodeSource>) this.codeSources).AddRange((IEnumerable<ICodeSource>) info.CompilationConfig.CodeSources);
+      ((List<ICodeSource>) this.codeSources).AddRange(info.CompilationConfig.CodeSources);
       this.compilationInfo = info;
       this.skipSet = (IList<Token.Type>) new List<Token.Type>();
     }
@@ -455,7 +455,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   // `var` at top level takes pending modifiers but not pending attributes. Those
                   // attributes stay pending for the next declaration.
                   this.ConsumeNextToken();
-                  ((List<VarDecl>) namespacesDecl1.GlobalVars).AddRange((IEnumerable<VarDecl>) this.ParseVars(aModifiers1).Variables);
+                  ((List<VarDecl>) namespacesDecl1.GlobalVars).AddRange(this.ParseVars(aModifiers1).Variables);
                   aModifiers1 = new List<ModifierDecl>();
                   break;
                 case Token.Type.KDelegate:
@@ -592,7 +592,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       IList<LongName> longNameList = new List<LongName>();
       if (currentImports != null)
       {
-        ((List<ImportDecl>) importDeclList1).AddRange((IEnumerable<ImportDecl>) currentImports);
+        ((List<ImportDecl>) importDeclList1).AddRange(currentImports);
         foreach (ImportDecl current in currentImports)
           longNameList.Add(current.Name);
       }
@@ -645,7 +645,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     {
       IList<AttribDecl> attribDeclList1 = new List<AttribDecl>();
       if (existAttrib != null)
-        ((List<AttribDecl>) attribDeclList1).AddRange((IEnumerable<AttribDecl>) existAttrib);
+        ((List<AttribDecl>) attribDeclList1).AddRange(existAttrib);
       while (this.MatchTokenType(Token.Type.LSquare))
       {
         do
@@ -814,7 +814,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   break;
                 case Token.Type.KVar:
                   this.ConsumeNextToken();
-                  ((List<VarDecl>) namespacesDecl1.GlobalVars).AddRange((IEnumerable<VarDecl>) this.ParseVars(aModifiers).Variables);
+                  ((List<VarDecl>) namespacesDecl1.GlobalVars).AddRange(this.ParseVars(aModifiers).Variables);
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KDelegate:
@@ -938,7 +938,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         else
         {
           this.ConsumeNextToken();
-          ((List<Param>) delegateDecl.ParamsList).AddRange((IEnumerable<Param>) this.ParseParams());
+          ((List<Param>) delegateDecl.ParamsList).AddRange(this.ParseParams());
           this.ConsumeNextToken();
         }
       }
@@ -1552,7 +1552,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 do
                 {
                   this.ConsumeNextToken();
-                  ((List<Param>) methodBase.Parameters).AddRange((IEnumerable<Param>) this.ParseParams());
+                  ((List<Param>) methodBase.Parameters).AddRange(this.ParseParams());
                 }
                 while (!this.MatchTokenType(Token.Type.RParen));
                 this.ConsumeNextToken();
@@ -2280,18 +2280,18 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 switch (token1.TokenType)
                 {
                   case Token.Type.Assign:
-                    return (Statement) new AssignStmt(left, right, Expr.AssignOP.Assign);
+                    return new AssignStmt(left, right, Expr.AssignOP.Assign);
                   case Token.Type.PlusEqu:
-                    return (Statement) new AssignStmt(left, right, Expr.AssignOP.PlusEqu);
+                    return new AssignStmt(left, right, Expr.AssignOP.PlusEqu);
                   case Token.Type.MinusEqu:
-                    return (Statement) new AssignStmt(left, right, Expr.AssignOP.MinusEqu);
+                    return new AssignStmt(left, right, Expr.AssignOP.MinusEqu);
                 }
               }
               else
                 this.compilationInfo.AddErrorMessage("ExpectedExpression", token1.Location);
             }
             else if (left != null)
-              return (Statement) new ExprStmt(left);
+              return new ExprStmt(left);
           }
           switch (token1.TokenType)
           {
@@ -2450,7 +2450,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       this.TryReadExpectedToken(Token.Type.KTry);
       if (part == null && finallyPart == null)
         this.compilationInfo.AddErrorMessage("ExceptOrFinallyExpected", token.Location);
-      return (Statement) new TryStmt(statements, part, finallyPart);
+      return new TryStmt(statements, part, finallyPart);
     }
 
     /// <summary>
@@ -2674,7 +2674,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       BlockStmt statements = this.ReadStatementList(Token.Type.KEnd);
       this.TryReadExpectedToken(Token.Type.KEnd);
       this.TryReadExpectedToken(Token.Type.KFor);
-      return (Statement) new ForStmt(var, initValue, Condition, IncrStep, statements);
+      return new ForStmt(var, initValue, Condition, IncrStep, statements);
     }
 
     private Statement ReadForEachStatement()
@@ -2694,7 +2694,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       BlockStmt statements = this.ReadStatementList(Token.Type.KEnd);
       this.TryReadExpectedToken(Token.Type.KEnd);
       this.TryReadExpectedToken(Token.Type.KFor);
-      return (Statement) new ForEachStmt(localVarName, container, statements);
+      return new ForEachStmt(localVarName, container, statements);
     }
 
     /// <summary>
@@ -2761,7 +2761,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.TryReadExpectedToken(Token.Type.KEnd);
         this.TryReadExpectedToken(Token.Type.KIf);
       }
-      return (Statement) new IfStmt(expr, thenPart, elsePart);
+      return new IfStmt(expr, thenPart, elsePart);
     }
 
     /// <summary>
@@ -2799,7 +2799,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         Expr onFalse = this.ParseExpr();
         if (onFalse == null)
           this.compilationInfo.AddErrorMessage("RValueRequired", this.lex.PeekToken().Location);
-        return (Expr) new TernarExpr(left, onTrue, onFalse);
+        return new TernarExpr(left, onTrue, onFalse);
       }
       else
         return left;
@@ -2919,7 +2919,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           this.SetIntelliLoc((Node) typeAccessExpr, typeAccessExpr.Location);
         }
         Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token1);
-        return (Expr) new BinarExpr(left, (Expr) typeAccessExpr, prefix, token1.Location);
+        return new BinarExpr(left, (Expr) typeAccessExpr, prefix, token1.Location);
       }
     }
 
@@ -3233,7 +3233,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           // The extra name parts are appended to the type's own name list in place.
           List<string> stringList = typeDescriptor.Name.Names as List<string>;
           LongName longName = this.ParseLongName();
-          stringList.AddRange((IEnumerable<string>) longName.Names);
+          stringList.AddRange(longName.Names);
         }
         Token token4 = this.lex.PeekToken();
         if (token4.TokenType == Token.Type.LParen)
@@ -3415,7 +3415,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       else
       {
         if (token1.TokenType != Token.Type.ValueDouble)
-          return (Expr) null;
+          return null;
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
         Expr expr = new DoubleLiter(token1.ValueDouble);
