@@ -509,7 +509,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         // normally Eof.
         fileLocation = this.lex.PeekToken().Location.End;
         namespacesDecl1.Location = new FileRange(this.lex.PeekToken().Location.FileName, beginLocation, fileLocation);
-        this.SetIntelliLoc((Node) namespacesDecl1, namespacesDecl1.Location);
+        this.SetIntelliLoc(namespacesDecl1, namespacesDecl1.Location);
         this.prog.CompileUnits.Add(aCompileUnit);
         // The unit is read, so its file is let go: an editor may save it before the next compile.
         reader.Close();
@@ -577,7 +577,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       }
       while (flag);
       longName.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, fileLocation2);
-      this.SetIntelliLoc((Node) longName, longName.Location);
+      this.SetIntelliLoc(longName, longName.Location);
       longName.OriginalValue = this.originalBuilder.ToString();
       return longName;
     }
@@ -612,7 +612,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           // recovery throws while the name is read.
           importDecl.Location = fileRange;
           fileRange.End = this.lex.PeekToken().Location.Begin;
-          this.SetIntelliLoc((Node) importDecl, fileRange);
+          this.SetIntelliLoc(importDecl, fileRange);
         }
         if (!longNameList.Contains(importDecl.Name))
         {
@@ -874,7 +874,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           this.RestoreSkiping();
         }
         namespacesDecl1.Location = new FileRange(namespacesDecl1.Location.FileName, namespacesDecl1.Location.Begin, this.lex.PeekToken().Location.End);
-        this.SetIntelliLoc((Node) namespacesDecl1, namespacesDecl1.Location);
+        this.SetIntelliLoc(namespacesDecl1, namespacesDecl1.Location);
         // Applied after the range and IntelliChain entry are recorded, so the cursor match uses
         // the inner node for the whole block.
         namespacesDecl1 = this.ConvertQualifiedNamespaceToNestedNameSpaces(namespacesDecl1);
@@ -1046,7 +1046,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         fileRange.End = this.lex.PeekToken().Location.End;
         classDecl.Location = fileRange;
-        this.SetIntelliLoc((Node) classDecl, classDecl.Location);
+        this.SetIntelliLoc(classDecl, classDecl.Location);
         this.lex.ReadNextToken();
       }
       classes.Add(classDecl);
@@ -1072,7 +1072,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       finally
       {
         baseTypeDecl.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation, this.lex.PeekToken().Location.End);
-        this.SetIntelliLoc((Node) baseTypeDecl, baseTypeDecl.Location);
+        this.SetIntelliLoc(baseTypeDecl, baseTypeDecl.Location);
       }
       return typeDescriptorList;
     }
@@ -1315,9 +1315,9 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                     inlineAccessor.Body.Attributes = currentAttribs;
                     inlineAccessor.Body.Body = this.ParseStatementBlock();
                     inlineAccessor.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation, this.lex.PeekToken().Location.End);
-                    this.SetIntelliLoc((Node) inlineAccessor, inlineAccessor.Location);
+                    this.SetIntelliLoc(inlineAccessor, inlineAccessor.Location);
                     if (varDeclSection != null)
-                      this.SetIntelliLoc((Node) varDeclSection, varDeclSection.Location);
+                      this.SetIntelliLoc(varDeclSection, varDeclSection.Location);
                     if (flag3)
                       this.ReadExpectedToken(Token.Type.KGet);
                     else
@@ -1398,7 +1398,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       }
       FileRange location2 = propertyDecl.Location;
       propertyDecl.Location = new FileRange(location2.FileName, location2.Begin, this.lex.PeekToken().Location.End);
-      this.SetIntelliLoc((Node) propertyDecl, propertyDecl.Location);
+      this.SetIntelliLoc(propertyDecl, propertyDecl.Location);
       this.currentRestoreState = Parser.RestoreStates.MethodState;
       // Only properties that are not in simple style need `end property`, with an optional name
       // that is compared ignoring case.
@@ -1653,12 +1653,12 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         // method's own `end`.
         methodBase.MethodEndLocation = this.LastEndLocation;
         methodBase.FullLocation = new FileRange(beginLocation.FileName, beginLocation.Begin, this.LastEndLocation.End);
-        this.SetIntelliLoc((Node) methodBase, methodBase.FullLocation);
+        this.SetIntelliLoc(methodBase, methodBase.FullLocation);
       }
       finally
       {
         if (varDeclSection != null)
-          this.SetIntelliLoc((Node) varDeclSection, varDeclSection.Location);
+          this.SetIntelliLoc(varDeclSection, varDeclSection.Location);
       }
       return methodBase;
     }
@@ -1742,7 +1742,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       finally
       {
         varDeclSection.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation, this.lex.PeekToken().Location.End);
-        this.SetIntelliLoc((Node) varDeclSection, varDeclSection.Location);
+        this.SetIntelliLoc(varDeclSection, varDeclSection.Location);
       }
       return varDeclSection;
     }
@@ -1821,7 +1821,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         }
         while (!this.MatchTokenType(Token.Type.KEnd) && !this.MatchTokenType(Token.Type.Eof));
         enumDecl.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation, this.lex.PeekToken().Location.End);
-        this.SetIntelliLoc((Node) enumDecl, enumDecl.Location);
+        this.SetIntelliLoc(enumDecl, enumDecl.Location);
       }
       catch (FoundEndException )
       {
@@ -1957,7 +1957,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       finally
       {
         interfaceDecl.Location = new FileRange(fileRange.FileName, fileRange.Begin, this.lex.PeekToken().Location.End);
-        this.SetIntelliLoc((Node) interfaceDecl, interfaceDecl.Location);
+        this.SetIntelliLoc(interfaceDecl, interfaceDecl.Location);
       }
       if (!this.MatchTokenType(Token.Type.Semi))
       {
@@ -2104,7 +2104,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         if (statement != null)
         {
           statement.Location = new FileRange(this.lastReadToken.Location.FileName, fileLocation1, fileLocation2);
-          this.SetIntelliLoc((Node) statement, statement.Location);
+          this.SetIntelliLoc(statement, statement.Location);
         }
         if (statement != null && !this.MatchTokenType(Token.Type.Semi) && (!this.MatchTokenType(Token.Type.KEnd) && !this.MatchTokenType(Token.Type.KElse)))
           this.compilationInfo.AddErrorMessage("ExpectedSemi", this.lex.PeekToken().Location);
@@ -2301,7 +2301,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               statement = new EmptyStatement();
               continue;
             case Token.Type.KBegin:
-              statement = (Statement) this.ParseStatementBlock();
+              statement = this.ParseStatementBlock();
               continue;
             case Token.Type.KBreak:
               this.ConsumeNextToken();
@@ -2325,7 +2325,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 continue;
               }
             case Token.Type.KIf:
-              statement = (Statement) this.ParseIfStatement(true);
+              statement = this.ParseIfStatement(true);
               continue;
             case Token.Type.KRaise:
               this.ConsumeNextToken();
@@ -2351,7 +2351,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               statement = new ReturnStmt(right1);
               continue;
             case Token.Type.KSelect:
-              statement = (Statement) this.ParseSwitch();
+              statement = this.ParseSwitch();
               continue;
             case Token.Type.KTry:
               statement = this.ParseTryCatchFinallyStatement();
@@ -2485,7 +2485,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         ExceptOnClause exceptOnClause = new ExceptOnClause(var, exceptType, stmt);
         exceptionOnClauseList.Add(exceptOnClause);
         exceptOnClause.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation, this.lex.PeekToken().Location.End);
-        this.SetIntelliLoc((Node) exceptOnClause, exceptOnClause.Location);
+        this.SetIntelliLoc(exceptOnClause, exceptOnClause.Location);
         token1 = this.lex.PeekToken();
       }
       Statement elseStatement = null;
@@ -2637,7 +2637,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       }
       TypeDescriptor typeDescriptor1 = new TypeDescriptor(longName, typeDescriptorList.ToArray());
       typeDescriptor1.Location = fileRange1;
-      this.SetIntelliLoc((Node) typeDescriptor1, typeDescriptor1.Location);
+      this.SetIntelliLoc(typeDescriptor1, typeDescriptor1.Location);
       return typeDescriptor1;
     }
 
@@ -2729,7 +2729,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
             else
               this.PopSkipSym(anIndex + 3);
           }
-          thenPart = (Statement) this.ReadStatementList(new Token.Type[3]{ Token.Type.KElse, Token.Type.KElseif, Token.Type.KEnd });
+          thenPart = this.ReadStatementList(new Token.Type[3]{ Token.Type.KElse, Token.Type.KElseif, Token.Type.KEnd });
         }
         catch (SkipException ex)
         {
@@ -2742,7 +2742,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         if (token.TokenType == Token.Type.KElse)
         {
           this.ConsumeNextToken();
-          elsePart = (Statement) this.ReadStatementList(Token.Type.KEnd);
+          elsePart = this.ReadStatementList(Token.Type.KEnd);
         }
         else if (token.TokenType == Token.Type.KElseif)
           elsePart = this.ParseIfStatement(false);
@@ -2779,7 +2779,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       if (expr != null)
       {
         expr.Location = new FileRange(this.lastReadToken.Location.FileName, fileLocation1, fileLocation2);
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
       }
       return expr;
     }
@@ -2869,7 +2869,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         aLocation.End = right == null ? this.lex.PeekToken().Location.Begin : right.Location.End;
         Expr left1 = new BinarExpr(left, right, prefix, token.Location);
         left1.Location = aLocation;
-        this.SetIntelliLoc((Node) left1, left1.Location);
+        this.SetIntelliLoc(left1, left1.Location);
         return this.ParseEqualityExprRest(left1);
       }
       else
@@ -2895,7 +2895,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         Expr left1 = new BinarExpr(left, right, prefix, token1.Location);
         aLocation.End = this.lex.PeekToken().Location.Begin;
         left1.Location = aLocation;
-        this.SetIntelliLoc((Node) left1, left1.Location);
+        this.SetIntelliLoc(left1, left1.Location);
         return this.ParseRelationalExprRest(left1);
       }
       else
@@ -2916,7 +2916,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           typeAccessExpr = new TypeAccessExpr(typeDescriptor);
           aLocation.End = this.lex.PeekToken().Location.Begin;
           typeAccessExpr.Location = aLocation;
-          this.SetIntelliLoc((Node) typeAccessExpr, typeAccessExpr.Location);
+          this.SetIntelliLoc(typeAccessExpr, typeAccessExpr.Location);
         }
         Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token1);
         return new BinarExpr(left, (Expr) typeAccessExpr, prefix, token1.Location);
@@ -3023,7 +3023,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         FileRange fileRange2 = this.lex.PeekToken().Location;
         FileLocation fileLocation2 = fileRange2.End;
         expr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, fileLocation2);
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
       else if (token.TokenType == Token.Type.Minus)
@@ -3034,7 +3034,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         FileRange fileRange2 = this.lex.PeekToken().Location;
         FileLocation fileLocation2 = fileRange2.End;
         expr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, fileLocation2);
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
       else if (token.TokenType == Token.Type.Plus)
@@ -3045,7 +3045,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         FileRange fileRange2 = this.lex.PeekToken().Location;
         FileLocation fileLocation2 = fileRange2.End;
         expr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, fileLocation2);
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
       else
@@ -3071,7 +3071,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           Expr expr1 = primExpr;
           primExpr = new DotExpr(primExpr, aMemberName);
           primExpr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, this.lastReadToken.Location.End);
-          this.SetIntelliLoc((Node) primExpr, primExpr.Location);
+          this.SetIntelliLoc(primExpr, primExpr.Location);
           // The previous dotted node gets a link to the one that wraps it.
           DotExpr dotExpr1 = expr1 as DotExpr;
           if (dotExpr1 != null)
@@ -3088,7 +3088,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
             this.TryReadExpectedToken(Token.Type.RSquare);
             primExpr = new ArrayAccessExpr(primExpr, aDims);
             primExpr.Location = new FileRange(token.Location.FileName, token.Location.Begin, fileLocation2);
-            this.SetIntelliLoc((Node) primExpr, primExpr.Location);
+            this.SetIntelliLoc(primExpr, primExpr.Location);
           }
           catch (SkipException ex)
           {
@@ -3122,7 +3122,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
             this.PopSkipSym(anIndex);
           }
           primExpr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, this.lastReadToken.Location.End);
-          this.SetIntelliLoc((Node) primExpr, primExpr.Location);
+          this.SetIntelliLoc(primExpr, primExpr.Location);
         }
       }
       return primExpr;
@@ -3336,16 +3336,16 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         Expr hi = this.ParseInheritedExpr();
         FileRange fileRange2 = fileRange1;
         hi.Location = fileRange2;
-        this.SetIntelliLoc((Node) hi, hi.Location);
+        this.SetIntelliLoc(hi, hi.Location);
         return hi;
       }
       else if (token1.TokenType == Token.Type.KNew)
       {
         FileRange fileRange1 = this.lex.PeekToken().Location;
-        Expr ni = (Expr) this.ParseNewExp();
+        Expr ni = this.ParseNewExp();
         FileRange fileRange2 = fileRange1;
         ni.Location = fileRange2;
-        this.SetIntelliLoc((Node) ni, ni.Location);
+        this.SetIntelliLoc(ni, ni.Location);
         return ni;
       }
       else if (token1.TokenType == Token.Type.Ident)
@@ -3354,7 +3354,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         Identifier varName = this.ReadExpectedIdentifier();
         Expr expr = new SimpleObjExpr(varName);
         expr.Location = location;
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
       else if (token1.TokenType == Token.Type.KNull)
@@ -3363,7 +3363,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         Expr expr = new NullExpr();
         expr.Location = location;
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
       else if (token1.TokenType == Token.Type.ValueString)
@@ -3372,7 +3372,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         Expr expr = new StringLiter(token1.ValueString);
         expr.Location = location;
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
       else if (token1.TokenType == Token.Type.ValueInt)
@@ -3382,7 +3382,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         // The integer value is converted to the literal type reported by the lexer.
         Expr expr = new IntLiter(Convert.ChangeType((object) token1.ValueInt, token1.LiteralType));
         expr.Location = location;
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
       else if (token1.TokenType == Token.Type.ValueChar)
@@ -3391,7 +3391,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         Expr expr = new CharLiter(token1.ValueChar);
         expr.Location = location;
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
       else if (token1.TokenType == Token.Type.ValueBool)
@@ -3400,7 +3400,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         Expr expr = new BoolLiter(token1.ValueBool);
         expr.Location = location;
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
       else if (token1.TokenType == Token.Type.ValueDecimal)
@@ -3409,7 +3409,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         Expr expr = new DecimalLiter(token1.ValueDecimal);
         expr.Location = location;
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
       else
@@ -3420,7 +3420,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.ConsumeNextToken();
         Expr expr = new DoubleLiter(token1.ValueDouble);
         expr.Location = location;
-        this.SetIntelliLoc((Node) expr, expr.Location);
+        this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
     }
@@ -3431,7 +3431,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       Identifier varName = this.ReadExpectedIdentifier();
       SimpleObjExpr simpleObjExpr = new SimpleObjExpr(varName);
       simpleObjExpr.Location = varName.Location;
-      this.SetIntelliLoc((Node) simpleObjExpr, simpleObjExpr.Location);
+      this.SetIntelliLoc(simpleObjExpr, simpleObjExpr.Location);
       simpleObjExpr.IsInherited = true;
       return (Expr) simpleObjExpr;
     }
