@@ -58,21 +58,21 @@ namespace Dorlalix.Fore.Semantic
 			{
 				@class.Accept(this);
 			}
-			foreach (InterfaceDecl interface2 in node.InterfaceList)
+			foreach (InterfaceDecl interfaceDecl in node.InterfaceList)
 			{
-				interface2.Accept(this);
+				interfaceDecl.Accept(this);
 			}
-			foreach (ClassDecl struct2 in node.StructList)
+			foreach (ClassDecl structDecl in node.StructList)
 			{
-				struct2.Accept(this);
+				structDecl.Accept(this);
 			}
 			foreach (DelegateDecl @delegate in node.DelegateList)
 			{
 				@delegate.Accept(this);
 			}
-			foreach (EnumDecl enum2 in node.EnumList)
+			foreach (EnumDecl enumDecl in node.EnumList)
 			{
-				enum2.Accept(this);
+				enumDecl.Accept(this);
 			}
 			foreach (NamespacesDecl childNamespace in node.ChildNamespaces)
 			{
@@ -180,21 +180,21 @@ namespace Dorlalix.Fore.Semantic
 				// also be looked up relative to each outer scope. Example: for "A.B.C" the last
 				// segment is dropped, leaving ["A","B"], so the loop runs once and adds one empty
 				// import before the namespace imports.
-				List<string> list = new List<string>(node.Name.ToString().Split(new char[1] { '.' }));
-				IList<ImportDecl> list2 = new List<ImportDecl>();
+				List<string> nameParts = new List<string>(node.Name.ToString().Split(new char[1] { '.' }));
+				IList<ImportDecl> imports = new List<ImportDecl>();
 				// List.Remove drops the first matching element, not the last, when a name repeats
 				// a segment; only the element count matters for the loop below.
-				list.Remove(list[list.Count - 1]);
-				// If the type name has no dot, list is empty here and num is -1, so no extra
-				// imports are added.
-				int num = list.Count - 1;
-				for (int i = 0; i < num; i++)
+				nameParts.Remove(nameParts[nameParts.Count - 1]);
+				// If the type name has no dot, nameParts is empty here and outerLevels is -1, so no
+				// extra imports are added.
+				int outerLevels = nameParts.Count - 1;
+				for (int i = 0; i < outerLevels; i++)
 				{
-					list2.Add(new ImportDecl(new LongName()));
-					list.Remove(list[list.Count - 1]);
+					imports.Add(new ImportDecl(new LongName()));
+					nameParts.Remove(nameParts[nameParts.Count - 1]);
 				}
-				((List<ImportDecl>)list2).AddRange(currentNamespace.ImportNames);
-				if (!compilationInfo.Resolver.ResolveType(list2, node.RetType, currentNamespace.Name))
+				((List<ImportDecl>)imports).AddRange(currentNamespace.ImportNames);
+				if (!compilationInfo.Resolver.ResolveType(imports, node.RetType, currentNamespace.Name))
 				{
 					node.IsErrorNode = true;
 					// In utility mode the return type falls back to object so later passes still
@@ -439,7 +439,7 @@ namespace Dorlalix.Fore.Semantic
 				// of giving a body.
 				if (node.GetBody is SimpleAccessor simpleAccessor)
 				{
-					bool flag = false;
+					bool getterFound = false;
 					TypeDescriptor typeDescriptor = TypeDescriptorManager.GetTypeDescriptor(currentType);
 					Descriptor member = typeDescriptor.GetMember(simpleAccessor.Name.Text, (BindAttr)0);
 					if (member is FieldDescriptor fieldDescriptor)
@@ -448,7 +448,7 @@ namespace Dorlalix.Fore.Semantic
 						{
 							compilationInfo.AddErrorMessage("DontMatchStaticProperty", node.GetBody.Location, node.GetBody);
 						}
-						flag = true;
+						getterFound = true;
 						// The generated get body returns the named field; it replaces the first
 						// statement of the prepared body.
 						node.GetMethod.FullBody.Body.Opers[0] = new ReturnStmt(new SimpleObjExpr(new Identifier(simpleAccessor.Name.Text, simpleAccessor.OriginalValue, simpleAccessor.Location)));
@@ -457,15 +457,15 @@ namespace Dorlalix.Fore.Semantic
 						{
 							compilationInfo.AddErrorMessage("TypePropertyField", node.GetMethod.Location, node);
 						}
-						TypeDescriptor typeDescriptor2 = null;
-						TypeDescriptor typeDescriptor3 = null;
+						TypeDescriptor fieldElementType = null;
+						TypeDescriptor propertyElementType = null;
 						if (fieldDescriptor.ForeField.FieldVar.VarType.IsArray() && fieldDescriptor.ForeField.FieldVar.VarType.ArrayType != null)
 						{
-							typeDescriptor2 = fieldDescriptor.ForeField.FieldVar.VarType.ArrayType;
+							fieldElementType = fieldDescriptor.ForeField.FieldVar.VarType.ArrayType;
 						}
 						if (node.RetType != null && node.RetType.IsArray() && node.RetType.ArrayType != null)
 						{
-							typeDescriptor3 = node.RetType.ArrayType;
+							propertyElementType = node.RetType.ArrayType;
 						}
 						// Field and property types must agree in array rank and element type as
 						// well as in the overall type.
@@ -473,13 +473,13 @@ namespace Dorlalix.Fore.Semantic
 						{
 							compilationInfo.AddErrorMessage("TypePropertyField", node.Location, node);
 						}
-						if (typeDescriptor2 != null && typeDescriptor3 != null && typeDescriptor2 != typeDescriptor3)
+						if (fieldElementType != null && propertyElementType != null && fieldElementType != propertyElementType)
 						{
 							compilationInfo.AddErrorMessage("TypePropertyField", node.Location, node);
 						}
 					}
 					// A field match wins; a method is considered only when no field was bound.
-					if (member is MethodDescriptor methodDescriptor && !flag)
+					if (member is MethodDescriptor methodDescriptor && !getterFound)
 					{
 						if ((node.TotalModificators & Modifers.Shared) == Modifers.Shared && !methodDescriptor.IsShared())
 						{
@@ -497,9 +497,9 @@ namespace Dorlalix.Fore.Semantic
 						foreMethod.IsPropertyInside = false;
 						foreMethod.IsSimpleProp = true;
 						node.GetMethod = foreMethod;
-						flag = true;
+						getterFound = true;
 					}
-					if (!flag)
+					if (!getterFound)
 					{
 						compilationInfo.AddErrorMessage("NotFoundSimpleProperty", node.GetBody.Location, node);
 					}
@@ -518,7 +518,7 @@ namespace Dorlalix.Fore.Semantic
 			{
 				if (node.SetBody is SimpleAccessor simpleAccessor2)
 				{
-					bool flag2 = false;
+					bool setterFound = false;
 					Descriptor member2 = TypeDescriptorManager.GetTypeDescriptor(currentType).GetMember(simpleAccessor2.Name.Text, (BindAttr)0);
 					if (member2 is FieldDescriptor fieldDescriptor2)
 					{
@@ -526,7 +526,7 @@ namespace Dorlalix.Fore.Semantic
 						{
 							compilationInfo.AddErrorMessage("DontMatchStaticProperty", node.SetBody.Location, node.SetBody);
 						}
-						flag2 = true;
+						setterFound = true;
 						// The generated set body assigns the implicit VALUE parameter to the named
 						// field.
 						node.SetMethod.FullBody.Body.Opers[0] = new AssignStmt(new SimpleObjExpr(new Identifier(simpleAccessor2.Name.Text, simpleAccessor2.Location)), new SimpleObjExpr(new Identifier("VALUE", simpleAccessor2.Location)), Expr.AssignOP.Assign);
@@ -535,7 +535,7 @@ namespace Dorlalix.Fore.Semantic
 							compilationInfo.AddErrorMessage("TypePropertyField", node.SetMethod.Location, node);
 						}
 					}
-					if (member2 is MethodDescriptor methodDescriptor2 && !flag2)
+					if (member2 is MethodDescriptor methodDescriptor2 && !setterFound)
 					{
 						if ((node.TotalModificators & Modifers.Shared) == Modifers.Shared && !methodDescriptor2.IsShared())
 						{
@@ -562,9 +562,9 @@ namespace Dorlalix.Fore.Semantic
 						foreMethod2.IsPropertyInside = false;
 						foreMethod2.IsSimpleProp = true;
 						node.SetMethod = foreMethod2;
-						flag2 = true;
+						setterFound = true;
 					}
-					if (!flag2)
+					if (!setterFound)
 					{
 						compilationInfo.AddErrorMessage("NotFoundSimpleProperty", node.SetBody.Location, node);
 					}
@@ -660,21 +660,21 @@ namespace Dorlalix.Fore.Semantic
 			}
 			// Instance constructors reserve parameter slot 0 for self, so their parameters start
 			// at slot 1.
-			short num = (short)(((node.TotalModificators & Modifers.Shared) == Modifers.Shared) ? 0 : 1);
-			for (short num2 = 0; num2 < node.Parameters.Count; num2++)
+			short firstSlot = (short)(((node.TotalModificators & Modifers.Shared) == Modifers.Shared) ? 0 : 1);
+			for (short i = 0; i < node.Parameters.Count; i++)
 			{
-				node.Parameters[num2].Accept(this);
-				if (node.Parameters[num2].Type.IsInternal)
+				node.Parameters[i].Accept(this);
+				if (node.Parameters[i].Type.IsInternal)
 				{
-					if (!TestModifiersConstriction(node.TotalModificators, node.Parameters[num2].Type.ForeType.TotalModifers, visitClass, visitInterface))
+					if (!TestModifiersConstriction(node.TotalModificators, node.Parameters[i].Type.ForeType.TotalModifers, visitClass, visitInterface))
 					{
 						compilationInfo.AddErrorMessage("WrongParamOrreturnTypeScope", node.Location);
 					}
 				}
-				else if (node.Parameters[num2].Type.IsSystem)
+				else if (node.Parameters[i].Type.IsSystem)
 				{
 					Modifers tested2 = Modifers.Protected;
-					if ((node.Parameters[num2].Type.ClrType.Attributes & TypeAttributes.Public) == TypeAttributes.Public)
+					if ((node.Parameters[i].Type.ClrType.Attributes & TypeAttributes.Public) == TypeAttributes.Public)
 					{
 						tested2 = Modifers.Public;
 					}
@@ -683,12 +683,12 @@ namespace Dorlalix.Fore.Semantic
 						compilationInfo.AddErrorMessage("WrongParamOrreturnTypeScope", node.Location);
 					}
 				}
-				node.Parameters[num2].ParamSlot = (short)(num + num2);
+				node.Parameters[i].ParamSlot = (short)(firstSlot + i);
 			}
-			TypeDescriptor[] array = new TypeDescriptor[node.Parameters.Count];
-			for (int num2 = 0; num2 < node.Parameters.Count; num2++)
+			TypeDescriptor[] paramTypes = new TypeDescriptor[node.Parameters.Count];
+			for (int i = 0; i < node.Parameters.Count; i++)
 			{
-				array[num2] = node.Parameters[num2].Type;
+				paramTypes[i] = node.Parameters[i].Type;
 			}
 			// Collects existing constructors of the class with the same static-ness and exactly
 			// matching leading parameter types.
@@ -699,25 +699,25 @@ namespace Dorlalix.Fore.Semantic
 				int count = item.ParametersCount;
 				// A candidate with more parameters than this constructor is skipped, and a
 				// parameterless candidate matches only a parameterless constructor.
-				if ((item.IsShared() || (node.TotalModificators & Modifers.Shared) != Modifers.Shared) && (!item.IsShared() || (node.TotalModificators & Modifers.Shared) == Modifers.Shared) && count <= array.Length && (count != 0 || array.Length <= 0))
+				if ((item.IsShared() || (node.TotalModificators & Modifers.Shared) != Modifers.Shared) && (!item.IsShared() || (node.TotalModificators & Modifers.Shared) == Modifers.Shared) && count <= paramTypes.Length && (count != 0 || paramTypes.Length <= 0))
 				{
-					if (array.Length == 0 && count == 0)
+					if (paramTypes.Length == 0 && count == 0)
 					{
 						list.Add(item);
 						continue;
 					}
-					bool flag = true;
-					for (int num3 = 0; num3 < array.Length; num3++)
+					bool typesMatch = true;
+					for (int i = 0; i < paramTypes.Length; i++)
 					{
-						TypeDescriptor typeDescriptor = item.ParamType(num3);
+						TypeDescriptor typeDescriptor = item.ParamType(i);
 						// Comparison is by descriptor identity, not by convertibility.
-						if (typeDescriptor == null || array[num3] != typeDescriptor)
+						if (typeDescriptor == null || paramTypes[i] != typeDescriptor)
 						{
-							flag = false;
+							typesMatch = false;
 							break;
 						}
 					}
-					if (flag)
+					if (typesMatch)
 					{
 						list.Add(item);
 					}
@@ -870,19 +870,19 @@ namespace Dorlalix.Fore.Semantic
 					}
 				}
 			}
-			short num = (short)(((node.TotalModificators & Modifers.Shared) == Modifers.Shared) ? 0 : 1);
-			for (short num2 = 0; num2 < node.Parameters.Count; num2++)
+			short firstSlot = (short)(((node.TotalModificators & Modifers.Shared) == Modifers.Shared) ? 0 : 1);
+			for (short i = 0; i < node.Parameters.Count; i++)
 			{
-				node.Parameters[num2].Accept(this);
+				node.Parameters[i].Accept(this);
 				// An unresolved or undefined parameter type ends the visit, leaving later
 				// parameters without slots and the body unvisited.
-				if (node.Parameters[num2].Type.IsUnresolved || node.Parameters[num2].Type.IsUndefined)
+				if (node.Parameters[i].Type.IsUnresolved || node.Parameters[i].Type.IsUndefined)
 				{
 					return;
 				}
-				if (node.Parameters[num2].Type.IsInternal)
+				if (node.Parameters[i].Type.IsInternal)
 				{
-					if (!TestModifiersConstriction(node.TotalModificators, node.Parameters[num2].Type.ForeType.TotalModifers, visitClass, visitInterface) && !hasPropertyTypeScopeError)
+					if (!TestModifiersConstriction(node.TotalModificators, node.Parameters[i].Type.ForeType.TotalModifers, visitClass, visitInterface) && !hasPropertyTypeScopeError)
 					{
 						compilationInfo.AddErrorMessage("WrongParamOrreturnTypeScope", node.Location);
 						if (isInProperty)
@@ -894,7 +894,7 @@ namespace Dorlalix.Fore.Semantic
 				else
 				{
 					Modifers tested2 = Modifers.Protected;
-					if ((node.Parameters[num2].Type.ClrType.Attributes & TypeAttributes.Public) == TypeAttributes.Public)
+					if ((node.Parameters[i].Type.ClrType.Attributes & TypeAttributes.Public) == TypeAttributes.Public)
 					{
 						tested2 = Modifers.Public;
 					}
@@ -907,7 +907,7 @@ namespace Dorlalix.Fore.Semantic
 						}
 					}
 				}
-				node.Parameters[num2].ParamSlot = (short)(num + num2);
+				node.Parameters[i].ParamSlot = (short)(firstSlot + i);
 			}
 			// A ParamArray parameter must be last and must be an Array type; otherwise the error
 			// is thrown and caught by the type visit.
