@@ -293,7 +293,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       this.prog.CompileUnits = new List<CompileUnit>();
       // Set after an unexpected token has been reported. Further junk tokens are then consumed
       // silently until a real declaration resets it, which gives one error per run of bad tokens.
-      bool flag = false;
+      bool junkReported = false;
       this.currentRestoreState = Parser.RestoreStates.GlobalState;
       this.compilationInfo.IntelliChain.Clear();
       for (int index1 = 0; index1 < this.codeSources.Count; ++index1)
@@ -356,7 +356,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               switch (this.lex.PeekToken().TokenType)
               {
                 case Token.Type.LSquare:
-                  flag = false;
+                  junkReported = false;
                   // Modifiers followed by `[` are an error. RestoreSkiping always throws, so the
                   // attribute is only parsed in the loop pass after recovery.
                   if (aModifiers1.Count > 0)
@@ -380,28 +380,28 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KClass:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers1);
                   aAttribute = new List<AttribDecl>();
                   aModifiers1 = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KEnum:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.EnumList.Add(this.ParseEnum(aAttribute, aModifiers1));
                   aAttribute = new List<AttribDecl>();
                   aModifiers1 = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KInterface:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.InterfaceList.Add(this.ParseInterface(aAttribute, aModifiers1));
                   aAttribute = new List<AttribDecl>();
                   aModifiers1 = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KNamespace:
-                  flag = false;
+                  junkReported = false;
                   if (aModifiers1.Count > 0)
                   {
                     this.compilationInfo.AddErrorMessage("UnexpectedNamespaceModifiers", (IList<string>) null, this.lex.PeekToken().Location);
@@ -429,14 +429,14 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KStruct:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers1);
                   aAttribute = new List<AttribDecl>();
                   aModifiers1 = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KConst:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.GlobalConstants.Add(this.ParseConst(aAttribute, aModifiers1));
                   aAttribute = new List<AttribDecl>();
                   aModifiers1 = new List<ModifierDecl>();
@@ -444,7 +444,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   break;
                 case Token.Type.KFunction:
                 case Token.Type.KSub:
-                  flag = false;
+                  junkReported = false;
                   bool aIsFunction1 = this.lex.PeekToken().TokenType == Token.Type.KFunction;
                   namespacesDecl1.GlobalMethods.Add((MethodDecl) this.ParseMethods(aAttribute, aModifiers1, aIsFunction1, true, fileRange));
                   aAttribute = new List<AttribDecl>();
@@ -459,7 +459,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   aModifiers1 = new List<ModifierDecl>();
                   break;
                 case Token.Type.KDelegate:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.DelegateList.Add(this.ParseDelegate(aAttribute, aModifiers1));
                   aAttribute = new List<AttribDecl>();
                   aModifiers1 = new List<ModifierDecl>();
@@ -480,12 +480,12 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   }
                   else
                   {
-                    if (!flag)
+                    if (!junkReported)
                     {
                       this.compilationInfo.AddErrorMessage("ExpectedNamespaceAttributeImport", (IList<string>) null, this.lex.PeekToken().Location);
                       this.RestoreSkiping();
                     }
-                    flag = true;
+                    junkReported = true;
                     this.ConsumeNextToken();
                   }
                   break;
@@ -526,21 +526,21 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       this.originalBuilder.Length = 0;
       LongName longName = new LongName();
       longName.Names = new List<string>();
-      bool flag = false;
+      bool morePartsFollow = false;
       FileLocation fileLocation1 = new FileLocation();
       FileLocation fileLocation2 = new FileLocation();
       if (this.MatchTokenType(Token.Type.Ident))
         fileLocation1 = this.lex.PeekToken().Location.Begin;
       do
       {
-        flag = false;
+        morePartsFollow = false;
         Token token = this.lex.PeekToken();
         // Besides identifiers, the keywords `enum` and `delegate` are allowed as name parts.
         // Keywords keep their source spelling through OriginalValue.
         if (this.MatchTokenType(Token.Type.Ident) || token.IsKeyword() && (token.TokenType == Token.Type.KEnum || token.TokenType == Token.Type.KDelegate))
         {
           fileLocation2 = token.Location.End;
-          flag = false;
+          morePartsFollow = false;
           if (longName.Names.Count > 0)
             this.originalBuilder.Append(".");
           // A lexer error token becomes the placeholder part "ErrorVal". That part is not added to
@@ -565,7 +565,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           if (this.MatchTokenType(Token.Type.Dot))
           {
             this.ConsumeNextToken();
-            flag = true;
+            morePartsFollow = true;
           }
         }
         else
@@ -575,7 +575,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           break;
         }
       }
-      while (flag);
+      while (morePartsFollow);
       longName.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, fileLocation2);
       this.SetIntelliLoc(longName, longName.Location);
       longName.OriginalValue = this.originalBuilder.ToString();
@@ -737,7 +737,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private int ParseNamespace(IList<NamespacesDecl> namespaces)
     {
-      int num = 0;
+      int namespaceCount = 0;
       while (this.MatchTokenType(Token.Type.KNamespace))
       {
         NamespacesDecl namespacesDecl1 = new NamespacesDecl();
@@ -749,7 +749,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           namespacesDecl1.Name = this.ParseLongName();
           IList<AttribDecl> aAttribute = new List<AttribDecl>();
           IList<ModifierDecl> aModifiers = new List<ModifierDecl>();
-          bool flag = false;
+          bool junkReported = false;
           if (this.MatchTokenType(Token.Type.KImports))
             namespacesDecl1.ImportNames = this.ParseImports(namespacesDecl1.ImportNames);
           FileRange aLocation = new FileRange();
@@ -763,29 +763,29 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               switch (this.lex.PeekToken().TokenType)
               {
                 case Token.Type.LSquare:
-                  flag = false;
+                  junkReported = false;
                   aAttribute = this.ParseAttrib(aAttribute);
                   break;
                 case Token.Type.KClass:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers);
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KEnum:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.EnumList.Add(this.ParseEnum(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KInterface:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.InterfaceList.Add(this.ParseInterface(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KNamespace:
-                  flag = false;
+                  junkReported = false;
                   if (aModifiers.Count > 0)
                     this.compilationInfo.AddErrorMessage("UnexpectedNamespaceModifiers", (IList<string>) null, this.lex.PeekToken().Location);
                   // Unlike the top level, modifiers placed before a nested namespace are reported
@@ -793,20 +793,20 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   this.ParseNamespace(namespacesDecl1.ChildNamespaces);
                   break;
                 case Token.Type.KStruct:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers);
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KConst:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.GlobalConstants.Add(this.ParseConst(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KFunction:
                 case Token.Type.KSub:
-                  flag = false;
+                  junkReported = false;
                   bool aIsFunction2 = this.lex.PeekToken().TokenType == Token.Type.KFunction;
                   namespacesDecl1.GlobalMethods.Add((MethodDecl) this.ParseMethods(aAttribute, aModifiers, aIsFunction2, true, aLocation));
                   aAttribute = new List<AttribDecl>();
@@ -818,7 +818,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KDelegate:
-                  flag = false;
+                  junkReported = false;
                   namespacesDecl1.DelegateList.Add(this.ParseDelegate(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
@@ -836,12 +836,12 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   }
                   else
                   {
-                    if (!flag)
+                    if (!junkReported)
                     {
                       this.compilationInfo.AddErrorMessage("ExpectedNamespaceMember", (IList<string>) null, this.lex.PeekToken().Location);
                       this.RestoreSkiping();
                     }
-                    flag = true;
+                    junkReported = true;
                     this.ConsumeNextToken();
                   }
                   break;
@@ -879,10 +879,10 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         // the inner node for the whole block.
         namespacesDecl1 = this.ConvertQualifiedNamespaceToNestedNameSpaces(namespacesDecl1);
         namespaces.Add(namespacesDecl1);
-        ++num;
+        ++namespaceCount;
         this.lex.ReadNextToken();
       }
-      return num;
+      return namespaceCount;
     }
 
     /// <summary>
@@ -1093,7 +1093,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         currentClass.FieldList = new List<FieldDecl>();
         currentClass.PropertyList = new List<PropertyDecl>();
         currentClass.EventList = new List<EventDecl>();
-        bool flag = false;
+        bool junkReported = false;
         FileRange Location = new FileRange();
         while (!this.MatchTokenType(Token.Type.KEnd) && !this.MatchTokenType(Token.Type.Eof))
         {
@@ -1103,23 +1103,23 @@ namespace Dorlalix.Fore.SyntaxAnalysis
             switch (this.lex.PeekToken().TokenType)
             {
               case Token.Type.LSquare:
-                flag = false;
+                junkReported = false;
                 aAttr = this.ParseAttrib(aAttr);
                 break;
               case Token.Type.KConst:
-                flag = false;
+                junkReported = false;
                 currentClass.ConstantList.Add(this.ParseConst(aAttr, aModif));
                 aAttr = new List<AttribDecl>();
                 aModif = new List<ModifierDecl>();
                 break;
               case Token.Type.Ident:
-                flag = false;
+                junkReported = false;
                 currentClass.FieldList.Add(this.ParseField(aAttr, aModif, currentClass.IsStruct));
                 aAttr = new List<AttribDecl>();
                 aModif = new List<ModifierDecl>();
                 break;
               case Token.Type.KConstructor:
-                flag = false;
+                junkReported = false;
                 // Method bodies parse in MethodState. ClassState is put back afterwards so
                 // member-level recovery applies again.
                 this.currentRestoreState = Parser.RestoreStates.MethodState;
@@ -1130,7 +1130,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 break;
               case Token.Type.KFunction:
               case Token.Type.KSub:
-                flag = false;
+                junkReported = false;
                 this.currentRestoreState = Parser.RestoreStates.MethodState;
                 bool aIsFunction = this.lex.PeekToken().TokenType == Token.Type.KFunction;
                 currentClass.MethodList.Add((MethodDecl) this.ParseMethods(aAttr, aModif, aIsFunction, true, Location));
@@ -1139,14 +1139,14 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 aModif = new List<ModifierDecl>();
                 break;
               case Token.Type.KProperty:
-                flag = false;
+                junkReported = false;
                 currentClass.PropertyList.Add(this.ParseProperty(aAttr, aModif));
                 aAttr = new List<AttribDecl>();
                 aModif = new List<ModifierDecl>();
                 this.currentRestoreState = Parser.RestoreStates.ClassState;
                 break;
               case Token.Type.KEvent:
-                flag = false;
+                junkReported = false;
                 currentClass.EventList.Add(this.ParseEvent(aAttr, aModif));
                 aAttr = new List<AttribDecl>();
                 aModif = new List<ModifierDecl>();
@@ -1166,16 +1166,16 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 }
                 else
                 {
-                  if (!flag)
+                  if (!junkReported)
                   {
                     if (currentClass.IsClass)
                       this.compilationInfo.AddErrorMessage("ExpectedClassMember", (IList<string>) null, this.lex.PeekToken().Location);
                     else
                       this.compilationInfo.AddErrorMessage("ExpectedStructMember", (IList<string>) null, this.lex.PeekToken().Location);
                     this.RestoreSkiping();
-                    // Here flag is set only when the error is reported. This differs from the
-                    // namespace loop, which sets it on every junk token.
-                    flag = true;
+                    // Here junkReported is set only when the error is reported. This differs from
+                    // the namespace loop, which sets it on every junk token.
+                    junkReported = true;
                   }
                   this.ConsumeNextToken();
                   break;
@@ -1260,11 +1260,11 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.lex.ReadNextToken();
       }
       this.ReadExpectedToken(Token.Type.Colon);
-      // flag2 records that an accessor style was chosen. flag1 is true for the simple style (`get
-      // Field`) and false for the inline style (`get begin ... end get`). Mixing the two reports
-      // ShakedSimpleInline.
-      bool flag1 = false;
-      bool flag2 = false;
+      // styleChosen records that an accessor style was chosen. simpleStyle is true for the simple
+      // style (`get Field`) and false for the inline style (`get begin ... end get`). Mixing the
+      // two reports ShakedSimpleInline.
+      bool simpleStyle = false;
+      bool styleChosen = false;
       propertyDecl.RetType = new TypeDescriptor();
       propertyDecl.RetType = this.ParseTypeDescriptor();
       try
@@ -1278,30 +1278,30 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               break;
             case Token.Type.KGet:
             case Token.Type.KSet:
-              bool flag3 = this.lex.PeekToken().TokenType == Token.Type.KGet;
+              bool isGetter = this.lex.PeekToken().TokenType == Token.Type.KGet;
               this.ConsumeNextToken();
               FileRange location1 = this.lex.PeekToken().Location;
               // A second get or a second set is reported as AccessorDescribed.
-              if (flag3 && propertyDecl.GetBody == null || !flag3 && propertyDecl.SetBody == null)
+              if (isGetter && propertyDecl.GetBody == null || !isGetter && propertyDecl.SetBody == null)
               {
                 if (bodyRequired)
                 {
                   MethodDecl methodDecl = new MethodDecl();
-                  if (flag3)
+                  if (isGetter)
                     propertyDecl.GetMethod = methodDecl;
                   else
                     propertyDecl.SetMethod = methodDecl;
                   if (this.MatchTokenType(Token.Type.KBegin) || this.MatchTokenType(Token.Type.KVar))
                   {
-                    if (flag2)
+                    if (styleChosen)
                     {
-                      if (flag1)
+                      if (simpleStyle)
                         this.compilationInfo.AddErrorMessage("ShakedSimpleInline", this.lex.PeekToken().Location);
                     }
                     else
                     {
-                      flag1 = false;
-                      flag2 = true;
+                      simpleStyle = false;
+                      styleChosen = true;
                     }
                     VarDeclSection varDeclSection = null;
                     if (this.MatchTokenType(Token.Type.KVar))
@@ -1318,12 +1318,12 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                     this.SetIntelliLoc(inlineAccessor, inlineAccessor.Location);
                     if (varDeclSection != null)
                       this.SetIntelliLoc(varDeclSection, varDeclSection.Location);
-                    if (flag3)
+                    if (isGetter)
                       this.ReadExpectedToken(Token.Type.KGet);
                     else
                       this.ReadExpectedToken(Token.Type.KSet);
                     currentAttribs = new List<AttribDecl>();
-                    if (flag3)
+                    if (isGetter)
                     {
                       propertyDecl.GetBody = (Accessor) inlineAccessor;
                       break;
@@ -1336,20 +1336,20 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   }
                   else
                   {
-                    if (flag2)
+                    if (styleChosen)
                     {
-                      if (!flag1)
+                      if (!simpleStyle)
                         this.compilationInfo.AddErrorMessage("ShakedSimpleInline", this.lex.PeekToken().Location);
                     }
                     else
                     {
-                      flag1 = true;
-                      flag2 = true;
+                      simpleStyle = true;
+                      styleChosen = true;
                     }
                     SimpleAccessor simpleAccessor = new SimpleAccessor();
                     simpleAccessor.Location = location1;
                     simpleAccessor.Name = this.ReadExpectedIdentifier();
-                    if (flag3)
+                    if (isGetter)
                     {
                       propertyDecl.GetBody = (Accessor) simpleAccessor;
                       break;
@@ -1364,7 +1364,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 else
                 {
                   this.ReadExpectedToken(Token.Type.Semi);
-                  if (flag3)
+                  if (isGetter)
                   {
                     propertyDecl.GetBody = new AbstractAccessor();
                     break;
@@ -1389,7 +1389,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           }
           // The simple style ends at the first `;` and has no `end property`. Any other style
           // loops until `end` or Eof.
-          if ((flag1 || this.MatchTokenType(Token.Type.KEnd) || this.MatchTokenType(Token.Type.Eof)) && (!flag1 || this.MatchTokenType(Token.Type.Semi)))
+          if ((simpleStyle || this.MatchTokenType(Token.Type.KEnd) || this.MatchTokenType(Token.Type.Eof)) && (!simpleStyle || this.MatchTokenType(Token.Type.Semi)))
             break;
         }
       }
@@ -1402,7 +1402,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       this.currentRestoreState = Parser.RestoreStates.MethodState;
       // Only properties that are not in simple style need `end property`, with an optional name
       // that is compared ignoring case.
-      if (!flag1)
+      if (!simpleStyle)
       {
         this.ReadExpectedToken(Token.Type.KEnd);
         this.ReadExpectedToken(Token.Type.KProperty);
@@ -1482,13 +1482,13 @@ namespace Dorlalix.Fore.SyntaxAnalysis
 
     private static bool isAbstract(IList<ModifierDecl> modifiers)
     {
-      bool flag = false;
+      bool hasAbstract = false;
       foreach (ModifierDecl modifier in modifiers)
       {
         if (modifier.Modifiers == Modifers.Abstract)
-          flag = true;
+          hasAbstract = true;
       }
-      return flag;
+      return hasAbstract;
     }
 
     /// <summary>
@@ -1511,10 +1511,10 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           methodBase = new MethodDecl();
         methodBase.FullLocation = new FileRange();
         methodBase.Location = this.lex.PeekToken().Location;
-        // flag1 remains true if the body did not complete, which means `end` must still be read
-        // below. flag2 records that a `begin` was found.
-        bool flag1 = true;
-        bool flag2 = false;
+        // endStillToRead remains true if the body did not complete, which means `end` must still
+        // be read below. beginFound records that a `begin` was found.
+        bool endStillToRead = true;
+        bool beginFound = false;
         string aClassName = "";
         try
         {
@@ -1595,11 +1595,11 @@ namespace Dorlalix.Fore.SyntaxAnalysis
             methodBase.MethodStartLocation = token.TokenType != Token.Type.KBegin ? FileRange.Empty() : token.Location;
             if (this.MatchTokenType(Token.Type.KBegin))
             {
-              flag2 = true;
+              beginFound = true;
               this.currentRestoreState = Parser.RestoreStates.StatementState;
               methodBase.FullBody.Body = this.ParseStatementBlock();
               this.currentRestoreState = Parser.RestoreStates.MethodState;
-              flag1 = false;
+              endStillToRead = false;
             }
           }
         }
@@ -1609,10 +1609,10 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.currentRestoreState = Parser.RestoreStates.MethodState;
         if (bodyRequired)
         {
-          if (flag2)
+          if (beginFound)
           {
             // When the body parsed normally, ParseStatementBlock has already consumed `end`.
-            if (flag1)
+            if (endStillToRead)
               this.ReadExpectedToken(Token.Type.KEnd);
             this.currentRestoreState = Parser.RestoreStates.ClassState;
             if (isFunction)
@@ -1875,7 +1875,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           this.currentRestoreState = Parser.RestoreStates.ClassState;
           currentAttribs = new List<AttribDecl>();
           currentModif = new List<ModifierDecl>();
-          bool flag = false;
+          bool junkReported = false;
           if (this.MatchTokenType(Token.Type.Colon))
             interfaceDecl.BaseList = this.ParseBaseType();
           FileRange a = new FileRange();
@@ -1888,7 +1888,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
               switch (token.TokenType)
               {
                 case Token.Type.LSquare:
-                  flag = false;
+                  junkReported = false;
                   currentAttribs = this.ParseAttrib(currentAttribs);
                   break;
                 case Token.Type.KEnd:
@@ -1896,21 +1896,21 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   this.LastEndLocation = token.Location;
                   break;
                 case Token.Type.KEvent:
-                  flag = false;
+                  junkReported = false;
                   interfaceDecl.EventList.Add(this.ParseEvent(currentAttribs, currentModif));
                   currentAttribs = new List<AttribDecl>();
                   currentModif = new List<ModifierDecl>();
                   break;
                 case Token.Type.KFunction:
                 case Token.Type.KSub:
-                  flag = false;
+                  junkReported = false;
                   bool aIsFunction = this.lex.PeekToken().TokenType == Token.Type.KFunction;
                   interfaceDecl.MethodList.Add((MethodDecl) this.ParseMethods(currentAttribs, currentModif, aIsFunction, false, a));
                   currentAttribs = new List<AttribDecl>();
                   currentModif = new List<ModifierDecl>();
                   break;
                 case Token.Type.KProperty:
-                  flag = false;
+                  junkReported = false;
                   interfaceDecl.PropertyList.Add(this.ParseProperty(currentAttribs, currentModif, false));
                   currentAttribs = new List<AttribDecl>();
                   currentModif = new List<ModifierDecl>();
@@ -1929,11 +1929,11 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   }
                   else
                   {
-                    if (!flag)
+                    if (!junkReported)
                     {
                       this.compilationInfo.AddErrorMessage("ExpectedInterfaceMember", (IList<string>) null, this.lex.PeekToken().Location);
                       this.RestoreSkiping();
-                      flag = true;
+                      junkReported = true;
                     }
                     this.ConsumeNextToken();
                     break;
@@ -1990,12 +1990,12 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     private IList<Param> ParseParams()
     {
       IList<Param> aParametersListt = new List<Param>();
-      bool flag1 = false;
+      bool paramArraySeen = false;
       FileRange aLocation = this.lex.PeekToken().Location;
       do
       {
-        // flag1 was set by an earlier paramarray group, so any group after it is an error.
-        if (flag1)
+        // paramArraySeen was set by an earlier paramarray group, so any group after it is an error.
+        if (paramArraySeen)
           this.compilationInfo.AddErrorMessage("HaveParamArray", aLocation);
         Param param = new Param();
         List<Identifier> identifierList = new List<Identifier>();
@@ -2014,7 +2014,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         }
         else if (this.MatchTokenType(Token.Type.KParamArray))
         {
-          flag1 = true;
+          paramArraySeen = true;
           aLocation = this.lex.PeekToken().Location;
           this.ConsumeNextToken();
           param.Modifier = ParamModifier.ParamArray;
@@ -2248,19 +2248,19 @@ namespace Dorlalix.Fore.SyntaxAnalysis
 
     /// <summary>
     /// Parses one statement without its `;`. A RestoreStatementException restarts the parse at the
-    /// recovery token. Every `continue` below ends the loop because flag is false unless recovery
-    /// set it.
+    /// recovery token. Every `continue` below ends the loop because restarted is false unless
+    /// recovery set it.
     /// </summary>
     public Statement ReadStatement()
     {
       Token token1 = this.lex.PeekToken();
       Statement statement = null;
-      bool flag = true;
-      while (flag)
+      bool restarted = true;
+      while (restarted)
       {
         try
         {
-          flag = false;
+          restarted = false;
           if (Parser.IsStartOfExp(token1))
           {
             // A statement that starts with an expression is either an assignment (`=`, `+=`, `-=`)
@@ -2368,11 +2368,11 @@ namespace Dorlalix.Fore.SyntaxAnalysis
             case Token.Type.KUsing:
               this.ConsumeNextToken();
               // Placeholder name so a node exists if the identifier read throws. The statement is
-              // built only when the body parsed fully (flag1).
+              // built only when the body parsed fully (bodyParsed).
               Identifier varname = new Identifier("wrong", this.lex.PeekToken().Location);
               Expr init = null;
               BlockStmt body = new BlockStmt();
-              bool flag1 = false;
+              bool bodyParsed = false;
               try
               {
                 varname = this.ReadExpectedIdentifier();
@@ -2380,14 +2380,14 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 init = this.ParseExpr();
                 this.TryReadExpectedToken(Token.Type.KDo);
                 body = (BlockStmt) this.ReadStatementList(Token.Type.KEnd);
-                flag1 = true;
+                bodyParsed = true;
               }
               catch (FoundEndException )
               {
               }
               this.TryReadExpectedToken(Token.Type.KEnd);
               this.TryReadExpectedToken(Token.Type.KUsing);
-              if (!flag1)
+              if (!bodyParsed)
                 continue;
               statement = new UsingStmt(varname, init, body);
               continue;
@@ -2397,7 +2397,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         }
         catch (RestoreStatementException )
         {
-          flag = true;
+          restarted = true;
           token1 = this.lex.PeekToken();
           this.currentRestoreState = Parser.RestoreStates.StatementState;
         }
@@ -2510,14 +2510,14 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       List<bool> defaultArray = new List<bool>();
       FileLocation fileLocation1 = this.lex.PeekToken().Location.Begin;
       this.ConsumeNextToken();
-      bool flag = false;
+      bool defaultSize = false;
       bool aIsArray = true;
       Expr aExpr1 = new IntLiter((object) 0);
       Expr expr = this.ParseExpr();
       Expr aExpr2;
       if (expr == null)
       {
-        flag = true;
+        defaultSize = true;
         aExpr2 = aExpr1;
       }
       else
@@ -2535,19 +2535,19 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       sizes.Add(aExpr1);
       dims.Add(aExpr2);
       isArray.Add(aIsArray);
-      defaultArray.Add(flag);
+      defaultArray.Add(defaultSize);
       Token token;
       for (token = this.lex.PeekToken(); token.TokenType == Token.Type.Comma; token = this.lex.PeekToken())
       {
         this.ConsumeNextToken();
-        flag = false;
+        defaultSize = false;
         aIsArray = true;
         Expr aExpr3 = new IntLiter((object) 0);
         expr = this.ParseExpr();
         Expr aExpr4;
         if (expr == null)
         {
-          flag = true;
+          defaultSize = true;
           aExpr4 = aExpr3;
         }
         else
@@ -2565,7 +2565,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         sizes.Add(aExpr3);
         dims.Add(aExpr4);
         isArray.Add(aIsArray);
-        defaultArray.Add(flag);
+        defaultArray.Add(defaultSize);
       }
       this.ReadExpectedToken(Token.Type.RSquare);
       FileLocation fileLocation2 = this.lastReadToken.Location.End;
@@ -3270,10 +3270,10 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       ExprCommaList exprCommaList = null;
       IList<ArrayInitializerExpr> arrayInitializerExprList = null;
       Token token = this.lex.PeekToken();
-      bool flag = false;
+      bool nested = false;
       if (token.TokenType == Token.Type.LSquare)
-        flag = true;
-      if (!flag)
+        nested = true;
+      if (!nested)
       {
         exprCommaList = this.ParseExprCommaList(false);
       }
@@ -3291,7 +3291,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       }
       FileLocation fileLocation2 = this.lex.PeekToken().Location.Begin;
       this.ReadExpectedToken(Token.Type.RSquare);
-      if (flag)
+      if (nested)
         return new ArrayInitializerExpr(arrayInitializerExprList, new FileRange(token.Location.FileName, fileLocation1, fileLocation2));
       else
         return new ArrayInitializerExpr(exprCommaList.EList, new FileRange(token.Location.FileName, fileLocation1, fileLocation2));
@@ -3577,14 +3577,14 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private int PopSkipSym(int Pos)
     {
-      int num = 0;
+      int remaining = 0;
       if (Pos >= 0 && Pos < this.skipSet.Count)
       {
         for (int index = this.skipSet.Count - 1; index >= Pos; --index)
           this.skipSet.RemoveAt(index);
-        num = this.skipSet.Count;
+        remaining = this.skipSet.Count;
       }
-      return num;
+      return remaining;
     }
 
     private enum RestoreStates
