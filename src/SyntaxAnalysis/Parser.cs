@@ -236,27 +236,27 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private void RestoreSkiping()
     {
-      Token token1 = this.lex.PeekToken();
-      while (token1.TokenType != Token.Type.Eof)
+      Token token = this.lex.PeekToken();
+      while (token.TokenType != Token.Type.Eof)
       {
-        if (token1.TokenType == Token.Type.KBegin)
+        if (token.TokenType == Token.Type.KBegin)
           throw new FoundBeginException();
-        if (token1.TokenType == Token.Type.KEnd && this.currentRestoreState != Parser.RestoreStates.GlobalState)
+        if (token.TokenType == Token.Type.KEnd && this.currentRestoreState != Parser.RestoreStates.GlobalState)
           throw new FoundEndException();
         Parser.RestoreStates state = this.currentRestoreState;
-        if (state == Parser.RestoreStates.StatementState && Parser.IsStatementRestorePoint(token1))
+        if (state == Parser.RestoreStates.StatementState && Parser.IsStatementRestorePoint(token))
           throw new RestoreStatementException();
-        if ((state == Parser.RestoreStates.StatementState || state == Parser.RestoreStates.ClassState || state == Parser.RestoreStates.MethodState) && Parser.IsClassRestorePoint(token1))
+        if ((state == Parser.RestoreStates.StatementState || state == Parser.RestoreStates.ClassState || state == Parser.RestoreStates.MethodState) && Parser.IsClassRestorePoint(token))
           throw new RestoreClassException();
-        if (state != Parser.RestoreStates.GlobalState && Parser.IsNamespaceRestorePoint(token1))
+        if (state != Parser.RestoreStates.GlobalState && Parser.IsNamespaceRestorePoint(token))
           throw new RestoreNamespaceException();
-        if (Parser.IsGlobalRestorePoint(token1))
+        if (Parser.IsGlobalRestorePoint(token))
           throw new RestoreGlobalException();
         // At global level the `;` is left for the caller to consume. In statement state it is
         // consumed here, so the next statement starts cleanly.
-        if (token1.TokenType == Token.Type.Semi && this.currentRestoreState == Parser.RestoreStates.GlobalState)
+        if (token.TokenType == Token.Type.Semi && this.currentRestoreState == Parser.RestoreStates.GlobalState)
           throw new SemiException();
-        if (token1.TokenType == Token.Type.Semi && this.currentRestoreState == Parser.RestoreStates.StatementState)
+        if (token.TokenType == Token.Type.Semi && this.currentRestoreState == Parser.RestoreStates.StatementState)
         {
           this.lex.ReadNextToken();
           throw new SemiException();
@@ -264,10 +264,10 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         else
         {
           this.lex.ReadNextToken();
-          token1 = this.lex.PeekToken();
+          token = this.lex.PeekToken();
         }
       }
-      if (token1.TokenType != Token.Type.Eof)
+      if (token.TokenType != Token.Type.Eof)
         return;
       throw new EofException();
     }
@@ -296,7 +296,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       bool junkReported = false;
       this.currentRestoreState = Parser.RestoreStates.GlobalState;
       this.compilationInfo.IntelliChain.Clear();
-      for (int index1 = 0; index1 < this.codeSources.Count; ++index1)
+      for (int index = 0; index < this.codeSources.Count; ++index)
       {
         // Every unit gets an unnamed root namespace. If a default namespace is configured,
         // top-level members go into a second declaration, because namespacesDecl1 is reassigned
@@ -305,15 +305,15 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         namespacesDecl1.Name.Names.Add("");
         FileLocation fileLocation = new FileLocation();
         FileLocation beginLocation = new FileLocation();
-        this.compilationInfo.CurrentCodeSource = this.codeSources[index1];
-        ICodeSource currentCodeSource = this.codeSources[index1];
+        this.compilationInfo.CurrentCodeSource = this.codeSources[index];
+        ICodeSource currentCodeSource = this.codeSources[index];
         CompileUnit aCompileUnit = new CompileUnit(currentCodeSource.Name);
-        aCompileUnit.Num = index1;
+        aCompileUnit.Num = index;
         aCompileUnit.NamespacesList.Add(namespacesDecl1);
         bool aAddDefaultNamespace = false;
         // Sources of type ForeCompilerCodeSource never get the default namespace. A blank or
         // whitespace-only name also counts as not configured.
-        if (!(this.codeSources[index1] is ForeCompilerCodeSource) && this.compilationInfo.CompilationConfig.DefaultNamespace.Trim() != "")
+        if (!(this.codeSources[index] is ForeCompilerCodeSource) && this.compilationInfo.CompilationConfig.DefaultNamespace.Trim() != "")
         {
           namespacesDecl1 = new NamespacesDecl();
           namespacesDecl1.Name.Names.Add(this.compilationInfo.CompilationConfig.DefaultNamespace);
@@ -326,7 +326,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           this.lex = new TextLexer(currentCodeSource.Name, reader, this.compilationInfo);
           // Modifiers and attributes build up until a declaration uses them. Each declaration
           // branch then starts a new list.
-          IList<ModifierDecl> aModifiers1 = new List<ModifierDecl>();
+          IList<ModifierDecl> aModifiers = new List<ModifierDecl>();
           IList<AttribDecl> aAttribute;
           beginLocation = this.lex.PeekToken().Location.Begin;
           aAttribute = new List<AttribDecl>();
@@ -359,12 +359,12 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   junkReported = false;
                   // Modifiers followed by `[` are an error. RestoreSkiping always throws, so the
                   // attribute is only parsed in the loop pass after recovery.
-                  if (aModifiers1.Count > 0)
+                  if (aModifiers.Count > 0)
                   {
                     this.compilationInfo.AddErrorMessage("ExpectedNamespaceAttributeImport", (IList<string>) null, this.lex.PeekToken().Location);
                     this.RestoreSkiping();
                   }
-                  aModifiers1 = new List<ModifierDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   aAttribute = this.ParseAttrib(aAttribute);
                   IList<AttribDecl> attribDeclList = new List<AttribDecl>();
                   // Assembly and Module attributes belong to the unit. All other attributes stay
@@ -381,33 +381,33 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   break;
                 case Token.Type.KClass:
                   junkReported = false;
-                  namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers1);
+                  namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers);
                   aAttribute = new List<AttribDecl>();
-                  aModifiers1 = new List<ModifierDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KEnum:
                   junkReported = false;
-                  namespacesDecl1.EnumList.Add(this.ParseEnum(aAttribute, aModifiers1));
+                  namespacesDecl1.EnumList.Add(this.ParseEnum(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
-                  aModifiers1 = new List<ModifierDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KInterface:
                   junkReported = false;
-                  namespacesDecl1.InterfaceList.Add(this.ParseInterface(aAttribute, aModifiers1));
+                  namespacesDecl1.InterfaceList.Add(this.ParseInterface(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
-                  aModifiers1 = new List<ModifierDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KNamespace:
                   junkReported = false;
-                  if (aModifiers1.Count > 0)
+                  if (aModifiers.Count > 0)
                   {
                     this.compilationInfo.AddErrorMessage("UnexpectedNamespaceModifiers", (IList<string>) null, this.lex.PeekToken().Location);
-                    aModifiers1 = new List<ModifierDecl>();
+                    aModifiers = new List<ModifierDecl>();
                   }
-                  aModifiers1 = new List<ModifierDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   // With a default namespace active, explicit namespaces nest under it. A
                   // namespace with the same name as the default, compared case-insensitively, is
                   // merged into the default with a warning instead of being nested.
@@ -430,39 +430,39 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   break;
                 case Token.Type.KStruct:
                   junkReported = false;
-                  namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers1);
+                  namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers);
                   aAttribute = new List<AttribDecl>();
-                  aModifiers1 = new List<ModifierDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KConst:
                   junkReported = false;
-                  namespacesDecl1.GlobalConstants.Add(this.ParseConst(aAttribute, aModifiers1));
+                  namespacesDecl1.GlobalConstants.Add(this.ParseConst(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
-                  aModifiers1 = new List<ModifierDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KFunction:
                 case Token.Type.KSub:
                   junkReported = false;
                   bool aIsFunction1 = this.lex.PeekToken().TokenType == Token.Type.KFunction;
-                  namespacesDecl1.GlobalMethods.Add((MethodDecl) this.ParseMethods(aAttribute, aModifiers1, aIsFunction1, true, fileRange));
+                  namespacesDecl1.GlobalMethods.Add((MethodDecl) this.ParseMethods(aAttribute, aModifiers, aIsFunction1, true, fileRange));
                   aAttribute = new List<AttribDecl>();
-                  aModifiers1 = new List<ModifierDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 case Token.Type.KVar:
                   // `var` at top level takes pending modifiers but not pending attributes. Those
                   // attributes stay pending for the next declaration.
                   this.ConsumeNextToken();
-                  ((List<VarDecl>) namespacesDecl1.GlobalVars).AddRange(this.ParseVars(aModifiers1).Variables);
-                  aModifiers1 = new List<ModifierDecl>();
+                  ((List<VarDecl>) namespacesDecl1.GlobalVars).AddRange(this.ParseVars(aModifiers).Variables);
+                  aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KDelegate:
                   junkReported = false;
-                  namespacesDecl1.DelegateList.Add(this.ParseDelegate(aAttribute, aModifiers1));
+                  namespacesDecl1.DelegateList.Add(this.ParseDelegate(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
-                  aModifiers1 = new List<ModifierDecl>();
+                  aModifiers = new List<ModifierDecl>();
                   this.currentRestoreState = Parser.RestoreStates.GlobalState;
                   break;
                 default:
@@ -475,7 +475,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                     modifierDecl.OriginalValue = this.lex.PeekToken().OriginalValue;
                     modifierDecl.Location = this.lex.PeekToken().Location;
                     fileRange = modifierDecl.Location;
-                    aModifiers1.Add(modifierDecl);
+                    aModifiers.Add(modifierDecl);
                     this.lex.ReadNextToken();
                   }
                   else
@@ -588,11 +588,11 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private IList<ImportDecl> ParseImports(IList<ImportDecl> currentImports)
     {
-      IList<ImportDecl> importDeclList1 = new List<ImportDecl>();
+      IList<ImportDecl> importDeclList = new List<ImportDecl>();
       IList<LongName> longNameList = new List<LongName>();
       if (currentImports != null)
       {
-        ((List<ImportDecl>) importDeclList1).AddRange(currentImports);
+        ((List<ImportDecl>) importDeclList).AddRange(currentImports);
         foreach (ImportDecl current in currentImports)
           longNameList.Add(current.Name);
       }
@@ -616,7 +616,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         }
         if (!longNameList.Contains(importDecl.Name))
         {
-          importDeclList1.Add(importDecl);
+          importDeclList.Add(importDecl);
           longNameList.Add(importDecl.Name);
         }
         else
@@ -634,7 +634,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         }
         this.lex.ReadNextToken();
       }
-      return importDeclList1;
+      return importDeclList;
     }
 
     /// <summary>
@@ -643,9 +643,9 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private IList<AttribDecl> ParseAttrib(IList<AttribDecl> existAttrib)
     {
-      IList<AttribDecl> attribDeclList1 = new List<AttribDecl>();
+      IList<AttribDecl> attribDeclList = new List<AttribDecl>();
       if (existAttrib != null)
-        ((List<AttribDecl>) attribDeclList1).AddRange(existAttrib);
+        ((List<AttribDecl>) attribDeclList).AddRange(existAttrib);
       while (this.MatchTokenType(Token.Type.LSquare))
       {
         do
@@ -721,13 +721,13 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           }
           FileLocation fileLocation1 = this.lex.PeekToken().Location.End;
           attribDecl.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation, fileLocation1);
-          attribDeclList1.Add(attribDecl);
+          attribDeclList.Add(attribDecl);
         }
         while (this.MatchTokenType(Token.Type.Comma));
         this.PeekExpectedToken(Token.Type.RSquare);
         this.ConsumeNextToken();
       }
-      return attribDeclList1;
+      return attribDeclList;
     }
 
     /// <summary>
@@ -740,18 +740,18 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       int namespaceCount = 0;
       while (this.MatchTokenType(Token.Type.KNamespace))
       {
-        NamespacesDecl namespacesDecl1 = new NamespacesDecl();
+        NamespacesDecl namespacesDecl = new NamespacesDecl();
         try
         {
           this.currentRestoreState = Parser.RestoreStates.NamespaceState;
           this.lex.ReadNextToken();
-          namespacesDecl1.Location = this.lex.PeekToken().Location;
-          namespacesDecl1.Name = this.ParseLongName();
+          namespacesDecl.Location = this.lex.PeekToken().Location;
+          namespacesDecl.Name = this.ParseLongName();
           IList<AttribDecl> aAttribute = new List<AttribDecl>();
           IList<ModifierDecl> aModifiers = new List<ModifierDecl>();
           bool junkReported = false;
           if (this.MatchTokenType(Token.Type.KImports))
-            namespacesDecl1.ImportNames = this.ParseImports(namespacesDecl1.ImportNames);
+            namespacesDecl.ImportNames = this.ParseImports(namespacesDecl.ImportNames);
           FileRange aLocation = new FileRange();
           while (!this.MatchTokenType(Token.Type.KEnd) && !this.MatchTokenType(Token.Type.Eof))
           {
@@ -768,19 +768,19 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                   break;
                 case Token.Type.KClass:
                   junkReported = false;
-                  namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers);
+                  namespacesDecl.ClassList = this.ParseClass(namespacesDecl.ClassList, aAttribute, aModifiers);
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KEnum:
                   junkReported = false;
-                  namespacesDecl1.EnumList.Add(this.ParseEnum(aAttribute, aModifiers));
+                  namespacesDecl.EnumList.Add(this.ParseEnum(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KInterface:
                   junkReported = false;
-                  namespacesDecl1.InterfaceList.Add(this.ParseInterface(aAttribute, aModifiers));
+                  namespacesDecl.InterfaceList.Add(this.ParseInterface(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
@@ -790,17 +790,17 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                     this.compilationInfo.AddErrorMessage("UnexpectedNamespaceModifiers", (IList<string>) null, this.lex.PeekToken().Location);
                   // Unlike the top level, modifiers placed before a nested namespace are reported
                   // but stay pending for the next member.
-                  this.ParseNamespace(namespacesDecl1.ChildNamespaces);
+                  this.ParseNamespace(namespacesDecl.ChildNamespaces);
                   break;
                 case Token.Type.KStruct:
                   junkReported = false;
-                  namespacesDecl1.ClassList = this.ParseClass(namespacesDecl1.ClassList, aAttribute, aModifiers);
+                  namespacesDecl.ClassList = this.ParseClass(namespacesDecl.ClassList, aAttribute, aModifiers);
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KConst:
                   junkReported = false;
-                  namespacesDecl1.GlobalConstants.Add(this.ParseConst(aAttribute, aModifiers));
+                  namespacesDecl.GlobalConstants.Add(this.ParseConst(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
@@ -808,18 +808,18 @@ namespace Dorlalix.Fore.SyntaxAnalysis
                 case Token.Type.KSub:
                   junkReported = false;
                   bool aIsFunction2 = this.lex.PeekToken().TokenType == Token.Type.KFunction;
-                  namespacesDecl1.GlobalMethods.Add((MethodDecl) this.ParseMethods(aAttribute, aModifiers, aIsFunction2, true, aLocation));
+                  namespacesDecl.GlobalMethods.Add((MethodDecl) this.ParseMethods(aAttribute, aModifiers, aIsFunction2, true, aLocation));
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KVar:
                   this.ConsumeNextToken();
-                  ((List<VarDecl>) namespacesDecl1.GlobalVars).AddRange(this.ParseVars(aModifiers).Variables);
+                  ((List<VarDecl>) namespacesDecl.GlobalVars).AddRange(this.ParseVars(aModifiers).Variables);
                   aModifiers = new List<ModifierDecl>();
                   break;
                 case Token.Type.KDelegate:
                   junkReported = false;
-                  namespacesDecl1.DelegateList.Add(this.ParseDelegate(aAttribute, aModifiers));
+                  namespacesDecl.DelegateList.Add(this.ParseDelegate(aAttribute, aModifiers));
                   aAttribute = new List<AttribDecl>();
                   aModifiers = new List<ModifierDecl>();
                   break;
@@ -863,7 +863,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.currentRestoreState = Parser.RestoreStates.GlobalState;
         this.ReadExpectedToken(Token.Type.KEnd);
         this.ReadExpectedToken(Token.Type.KNamespace);
-        if (this.MatchTokenType(Token.Type.Ident) && string.Compare(this.ParseLongName().ToString(), namespacesDecl1.Name.ToString(), true, CultureInfo.InvariantCulture) != 0)
+        if (this.MatchTokenType(Token.Type.Ident) && string.Compare(this.ParseLongName().ToString(), namespacesDecl.Name.ToString(), true, CultureInfo.InvariantCulture) != 0)
         {
           this.compilationInfo.AddErrorMessage("ErrorStartEndName", (IList<string>) null, this.lex.PeekToken().Location);
           this.RestoreSkiping();
@@ -873,12 +873,12 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           this.compilationInfo.AddErrorMessage("ExpectedSemi", (IList<string>) null, this.lex.PeekToken().Location);
           this.RestoreSkiping();
         }
-        namespacesDecl1.Location = new FileRange(namespacesDecl1.Location.FileName, namespacesDecl1.Location.Begin, this.lex.PeekToken().Location.End);
-        this.SetIntelliLoc(namespacesDecl1, namespacesDecl1.Location);
+        namespacesDecl.Location = new FileRange(namespacesDecl.Location.FileName, namespacesDecl.Location.Begin, this.lex.PeekToken().Location.End);
+        this.SetIntelliLoc(namespacesDecl, namespacesDecl.Location);
         // Applied after the range and IntelliChain entry are recorded, so the cursor match uses
         // the inner node for the whole block.
-        namespacesDecl1 = this.ConvertQualifiedNamespaceToNestedNameSpaces(namespacesDecl1);
-        namespaces.Add(namespacesDecl1);
+        namespacesDecl = this.ConvertQualifiedNamespaceToNestedNameSpaces(namespacesDecl);
+        namespaces.Add(namespacesDecl);
         ++namespaceCount;
         this.lex.ReadNextToken();
       }
@@ -923,9 +923,9 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       DelegateDecl delegateDecl = new DelegateDecl();
       delegateDecl.Name = new LongName();
       delegateDecl.Location = this.lex.PeekToken().Location;
-      Token token1 = this.ConsumeAndPeekExpectedToken(Token.Type.Ident);
-      delegateDecl.Name.Names.Add(token1.ValueString);
-      delegateDecl.Name.OriginalValue = token1.OriginalValue;
+      Token token = this.ConsumeAndPeekExpectedToken(Token.Type.Ident);
+      delegateDecl.Name.Names.Add(token.ValueString);
+      delegateDecl.Name.OriginalValue = token.OriginalValue;
       this.lex.ReadNextToken();
       if (this.MatchTokenType(Token.Type.LParen))
       {
@@ -2886,13 +2886,13 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       FileRange aLocation = new FileRange();
       aLocation.FileName = this.lex.PeekToken().Location.FileName;
       aLocation.Begin = this.lex.PeekToken().Location.Begin;
-      Token token1 = this.lex.PeekToken();
-      if (token1.TokenType == Token.Type.GT || token1.TokenType == Token.Type.Gte || (token1.TokenType == Token.Type.LT || token1.TokenType == Token.Type.Lte))
+      Token token = this.lex.PeekToken();
+      if (token.TokenType == Token.Type.GT || token.TokenType == Token.Type.Gte || (token.TokenType == Token.Type.LT || token.TokenType == Token.Type.Lte))
       {
         this.ConsumeNextToken();
-        Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token1);
+        Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token);
         Expr right = this.ParseAdditiveExpr();
-        Expr left1 = new BinarExpr(left, right, prefix, token1.Location);
+        Expr left1 = new BinarExpr(left, right, prefix, token.Location);
         aLocation.End = this.lex.PeekToken().Location.Begin;
         left1.Location = aLocation;
         this.SetIntelliLoc(left1, left1.Location);
@@ -2902,7 +2902,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       {
         // `is`/`as` take a type, not an expression, and do not recurse. After `a is T`, any
         // further relational operator ends the expression.
-        if (token1.TokenType != Token.Type.KIs && token1.TokenType != Token.Type.KAs)
+        if (token.TokenType != Token.Type.KIs && token.TokenType != Token.Type.KAs)
           return left;
         this.ConsumeNextToken();
         TypeAccessExpr typeAccessExpr = null;
@@ -2918,8 +2918,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           typeAccessExpr.Location = aLocation;
           this.SetIntelliLoc(typeAccessExpr, typeAccessExpr.Location);
         }
-        Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token1);
-        return new BinarExpr(left, (Expr) typeAccessExpr, prefix, token1.Location);
+        Expr.BinaryOper prefix = Parser.ConvertToBinaryOp(token);
+        return new BinarExpr(left, (Expr) typeAccessExpr, prefix, token.Location);
       }
     }
 
@@ -3018,8 +3018,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       if (token.TokenType == Token.Type.KNot)
       {
         this.ConsumeNextToken();
-        Expr primaryExpr1 = this.ParsePrimaryExpr();
-        Expr expr = new UnarExpr(primaryExpr1, Expr.UnaryOP.Not);
+        Expr primaryExpr = this.ParsePrimaryExpr();
+        Expr expr = new UnarExpr(primaryExpr, Expr.UnaryOP.Not);
         FileRange fileRange2 = this.lex.PeekToken().Location;
         FileLocation fileLocation2 = fileRange2.End;
         expr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, fileLocation2);
@@ -3029,8 +3029,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       else if (token.TokenType == Token.Type.Minus)
       {
         this.ConsumeNextToken();
-        Expr primaryExpr1 = this.ParsePrimaryExpr();
-        Expr expr = new UnarExpr(primaryExpr1, Expr.UnaryOP.Negate);
+        Expr primaryExpr = this.ParsePrimaryExpr();
+        Expr expr = new UnarExpr(primaryExpr, Expr.UnaryOP.Negate);
         FileRange fileRange2 = this.lex.PeekToken().Location;
         FileLocation fileLocation2 = fileRange2.End;
         expr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, fileLocation2);
@@ -3040,8 +3040,8 @@ namespace Dorlalix.Fore.SyntaxAnalysis
       else if (token.TokenType == Token.Type.Plus)
       {
         this.ConsumeNextToken();
-        Expr primaryExpr1 = this.ParsePrimaryExpr();
-        Expr expr = new UnarExpr(primaryExpr1, Expr.UnaryOP.Plus);
+        Expr primaryExpr = this.ParsePrimaryExpr();
+        Expr expr = new UnarExpr(primaryExpr, Expr.UnaryOP.Plus);
         FileRange fileRange2 = this.lex.PeekToken().Location;
         FileLocation fileLocation2 = fileRange2.End;
         expr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, fileLocation2);
@@ -3068,14 +3068,14 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         {
           this.ConsumeNextToken();
           Identifier aMemberName = this.ReadExpectedIdentifier();
-          Expr expr1 = primExpr;
+          Expr expr = primExpr;
           primExpr = new DotExpr(primExpr, aMemberName);
           primExpr.Location = new FileRange(this.lex.PeekToken().Location.FileName, fileLocation1, this.lastReadToken.Location.End);
           this.SetIntelliLoc(primExpr, primExpr.Location);
           // The previous dotted node gets a link to the one that wraps it.
-          DotExpr dotExpr1 = expr1 as DotExpr;
-          if (dotExpr1 != null)
-            dotExpr1.RValue = primExpr;
+          DotExpr dotExpr = expr as DotExpr;
+          if (dotExpr != null)
+            dotExpr.RValue = primExpr;
         }
         else if (token.TokenType == Token.Type.LSquare)
         {
@@ -3303,14 +3303,14 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private Expr ParseExprAtom()
     {
-      Token token1 = this.lex.PeekToken();
-      if (token1.TokenType == Token.Type.LParen)
+      Token token = this.lex.PeekToken();
+      if (token.TokenType == Token.Type.LParen)
       {
         this.ConsumeNextToken();
         Expr expr = this.ParseExpr();
         if (expr == null)
         {
-          this.compilationInfo.AddErrorMessage("ExpectedExpression", token1.Location);
+          this.compilationInfo.AddErrorMessage("ExpectedExpression", token.Location);
           this.RestoreSkiping();
         }
         this.TryReadExpectedToken(Token.Type.RParen);
@@ -3330,7 +3330,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         else
           return expr;
       }
-      else if (token1.TokenType == Token.Type.KInherited)
+      else if (token.TokenType == Token.Type.KInherited)
       {
         FileRange fileRange1 = this.lex.PeekToken().Location;
         Expr hi = this.ParseInheritedExpr();
@@ -3339,7 +3339,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.SetIntelliLoc(hi, hi.Location);
         return hi;
       }
-      else if (token1.TokenType == Token.Type.KNew)
+      else if (token.TokenType == Token.Type.KNew)
       {
         FileRange fileRange1 = this.lex.PeekToken().Location;
         Expr ni = this.ParseNewExp();
@@ -3348,7 +3348,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.SetIntelliLoc(ni, ni.Location);
         return ni;
       }
-      else if (token1.TokenType == Token.Type.Ident)
+      else if (token.TokenType == Token.Type.Ident)
       {
         FileRange location = this.lex.PeekToken().Location;
         Identifier varName = this.ReadExpectedIdentifier();
@@ -3357,7 +3357,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
-      else if (token1.TokenType == Token.Type.KNull)
+      else if (token.TokenType == Token.Type.KNull)
       {
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
@@ -3366,59 +3366,59 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
-      else if (token1.TokenType == Token.Type.ValueString)
+      else if (token.TokenType == Token.Type.ValueString)
       {
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
-        Expr expr = new StringLiter(token1.ValueString);
+        Expr expr = new StringLiter(token.ValueString);
         expr.Location = location;
         this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
-      else if (token1.TokenType == Token.Type.ValueInt)
+      else if (token.TokenType == Token.Type.ValueInt)
       {
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
         // The integer value is converted to the literal type reported by the lexer.
-        Expr expr = new IntLiter(Convert.ChangeType((object) token1.ValueInt, token1.LiteralType));
+        Expr expr = new IntLiter(Convert.ChangeType((object) token.ValueInt, token.LiteralType));
         expr.Location = location;
         this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
-      else if (token1.TokenType == Token.Type.ValueChar)
+      else if (token.TokenType == Token.Type.ValueChar)
       {
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
-        Expr expr = new CharLiter(token1.ValueChar);
+        Expr expr = new CharLiter(token.ValueChar);
         expr.Location = location;
         this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
-      else if (token1.TokenType == Token.Type.ValueBool)
+      else if (token.TokenType == Token.Type.ValueBool)
       {
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
-        Expr expr = new BoolLiter(token1.ValueBool);
+        Expr expr = new BoolLiter(token.ValueBool);
         expr.Location = location;
         this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
-      else if (token1.TokenType == Token.Type.ValueDecimal)
+      else if (token.TokenType == Token.Type.ValueDecimal)
       {
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
-        Expr expr = new DecimalLiter(token1.ValueDecimal);
+        Expr expr = new DecimalLiter(token.ValueDecimal);
         expr.Location = location;
         this.SetIntelliLoc(expr, expr.Location);
         return expr;
       }
       else
       {
-        if (token1.TokenType != Token.Type.ValueDouble)
+        if (token.TokenType != Token.Type.ValueDouble)
           return null;
         FileRange location = this.lex.PeekToken().Location;
         this.ConsumeNextToken();
-        Expr expr = new DoubleLiter(token1.ValueDouble);
+        Expr expr = new DoubleLiter(token.ValueDouble);
         expr.Location = location;
         this.SetIntelliLoc(expr, expr.Location);
         return expr;
