@@ -1989,7 +1989,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
     /// </summary>
     private IList<Param> ParseParams()
     {
-      IList<Param> aParametersListt = new List<Param>();
+      IList<Param> aParametersList = new List<Param>();
       bool paramArraySeen = false;
       FileRange aLocation = this.lex.PeekToken().Location;
       do
@@ -2060,7 +2060,7 @@ namespace Dorlalix.Fore.SyntaxAnalysis
         {
           // An empty slot before `)` ends the list, which lets a trailing `;` pass.
           if (this.MatchTokenType(Token.Type.RParen))
-            return aParametersListt;
+            return aParametersList;
           this.compilationInfo.AddErrorMessage("ExpectedIdentifier", this.lex.PeekToken().Location, new string[1]
           {
             DummyTokens.ReplaseIdent(this.lex.PeekToken().TokenType)
@@ -2078,13 +2078,13 @@ namespace Dorlalix.Fore.SyntaxAnalysis
           aParam.Modifier = param.Modifier;
           aParam.ParamName = current;
           aParam.Type = param.Type;
-          aParametersListt.Add(aParam);
+          aParametersList.Add(aParam);
         }
         if (!this.MatchTokenType(Token.Type.RParen))
           this.ReadExpectedToken(Token.Type.Semi);
       }
       while (!this.MatchTokenType(Token.Type.RParen));
-      return aParametersListt;
+      return aParametersList;
     }
 
     /// <summary>
