@@ -135,5 +135,22 @@ End Enum Color;", "c: Color; t: Type;", @"        c := Color.Red;
             OneError("[Missing]\nClass K\nEnd Class K;\n", "3:2", "The attribute class 'Missing' is not found.");
             Runs("[Obsolete]\nClass K\nEnd Class K;", "x: K;", "        x := New K();\n        Console.WriteLine(\"ok\");", "ok\n");
         }
+
+        [Fact]
+        public void PrivateMembersAreSeenOnlyInTheirClass()
+        {
+            const string a = @"Class A
+    Private x: Integer;
+    Public Function Twice(o: A): Integer;
+    Begin
+        o.x := 3;
+        Return o.x + x;
+    End Function Twice;
+End Class A;
+";
+            Runs(a, "o: A;", "        o := New A();\n        Console.WriteLine(o.Twice(o));", "6\n");
+            OneError(a + "Class B\n    Public Function F(o: A): Integer;\n    Begin\n        Return o.x;\n    End Function F;\nEnd Class B;\n",
+                "14:18", "'x' is not found.");
+        }
     }
 }

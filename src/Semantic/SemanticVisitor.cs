@@ -73,7 +73,7 @@ namespace Dorlalix.Fore.Semantic
                 return true;
 
             foreach (Modifers item in Enum.GetValues(TypeManager.ModifersType))
-                if (((methodFlags & item) == item) && ((checkedFlags & item) == item))
+                if (item != Modifers.None && ((methodFlags & item) == item) && ((checkedFlags & item) == item))
                     return true;
 
             return false;
