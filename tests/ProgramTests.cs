@@ -183,5 +183,19 @@ End Class Seven;
 End Namespace Lib;
 " + Fore.Program("", "", "i: Integer;", "        Console.WriteLine(Seven.Value());")));
         }
+
+        [Fact]
+        public void AttributeArgumentsMayNameAFieldOfTheProgram()
+        {
+            const string types = @"Class Texts
+    Public Shared Msg: String = ""from a field"";
+End Class Texts;
+[System.Diagnostics.DebuggerDisplay(Texts.Msg, Name := Texts.Msg)]
+Class K
+End Class K;";
+            Assert.Equal("from a field/from a field\n", Run("d: System.Diagnostics.DebuggerDisplayAttribute;", @"
+        d := (New K()).GetType().GetCustomAttributes(False)[0] As System.Diagnostics.DebuggerDisplayAttribute;
+        Console.WriteLine(d.Value + ""/"" + d.Name);", types));
+        }
     }
 }

@@ -143,8 +143,9 @@ namespace Dorlalix.Fore.Ast
         }
 
         /// <summary>
-        /// Values come from literals, constants, or static fields read by reflection with a null
-        /// instance. Any other expression leaves null in its slot.
+        /// Values come from literals, constants, static CLR fields read by reflection with a null
+        /// instance, or the initializer of a field being compiled. Any other expression leaves
+        /// null in its slot.
         /// </summary>
         public object[] GetPosParamsValues()
         {
@@ -165,8 +166,9 @@ namespace Dorlalix.Fore.Ast
                             values[i] = (fa.FieldDescriptor.ClrField as FieldInfo).GetValue(null);
                             break;
                         case DescriptorType.Internal:
-                            // The value is read from the FieldBuilder of a field being compiled.
-                            values[i] = (fa.FieldDescriptor.ForeField.FieldBuilder as FieldInfo).GetValue(null);
+                            // A field being compiled has no value yet, so its initializer's
+                            // constant value is taken.
+                            values[i] = fa.FieldDescriptor.ForeField.FieldVar.Init?.ConstantValue;
                             break;
                     }
                 }
@@ -208,7 +210,7 @@ namespace Dorlalix.Fore.Ast
                             values[i] = (fa.FieldDescriptor.ClrField as FieldInfo).GetValue(null);
                             break;
                         case DescriptorType.Internal:
-                            values[i] = (fa.FieldDescriptor.ForeField.FieldBuilder as FieldInfo).GetValue(null);
+                            values[i] = fa.FieldDescriptor.ForeField.FieldVar.Init?.ConstantValue;
                             break;
                     }
                 }
