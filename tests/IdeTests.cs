@@ -69,7 +69,9 @@ End Namespace Demo;
         [Fact]
         public void CompletionAndHoverKnowATypeTheFileDoesNotUse()
         {
-            Assert.Contains("Abs", Complete("Math."));
+            var math = Complete("Math.");
+            Assert.Contains("Abs", math);
+            Assert.Contains("PI", math);
             var ast = Compile();
             Assert.Equal("System.String", ExprUtils.GetExpr("Environment.NewLine", ast, InRun, ast.configInfo.IntelisenceFileName).Descriptor.FullName);
         }

@@ -2871,7 +2871,7 @@ namespace Dorlalix.Fore.Ast
 
                     if (fi != null && (fi.Attributes & FieldAttributes.Private) != FieldAttributes.Private
                        && (fi.Attributes & FieldAttributes.Assembly) != FieldAttributes.Assembly
-                       && (fi.Attributes & FieldAttributes.Assembly) == FieldAttributes.Family)
+                       && (fi.Attributes & FieldAttributes.Family) == FieldAttributes.Family)
                     {
                         FieldDescriptor field = new FieldDescriptor(fi);
                         AddToMemberCache(fi.Name.ToUpper(System.Globalization.CultureInfo.InvariantCulture), field);
