@@ -3122,7 +3122,9 @@ namespace Dorlalix.Fore.Ast
                     if (curType == null)
                         return null;
                     BindingFlags BFlags = BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
-                    MemberInfo[] members = curType.GetMembers(BFlags);
+                    // The cache is this type's own, read by every later lookup whatever its
+                    // isInherited, so it is filled from this type and not from its base.
+                    MemberInfo[] members = clrType.GetMembers(BFlags);
 
 
                     // Type.GetMembers on an interface does not report members of the interfaces it
