@@ -197,5 +197,27 @@ End Class K;";
         d := (New K()).GetType().GetCustomAttributes(False)[0] As System.Diagnostics.DebuggerDisplayAttribute;
         Console.WriteLine(d.Value + ""/"" + d.Name);", types));
         }
+
+        [Fact]
+        public void UsingMayHoldItsResourceInAField()
+        {
+            const string types = @"Class R: IDisposable
+    Public Inner: R;
+    Public Sub Dispose();
+    Begin
+        Console.WriteLine(""disposed"");
+    End Sub Dispose;
+    Public Sub Nest();
+    Begin
+        Using Inner := New R() Do
+            Console.WriteLine(""inner"");
+        End Using;
+    End Sub Nest;
+End Class R;";
+            Assert.Equal("inner\ndisposed\ndisposed\n", Run("i: Integer;", @"
+        Using F := New R() Do
+            F.Nest();
+        End Using;", types, "    Shared F: R;"));
+        }
     }
 }

@@ -2319,12 +2319,16 @@ namespace Dorlalix.Fore.CodeGen
 			// The using variable is found by name in the current method's symbol table, and the
 			// last matching entry wins. It may be a local or a field.
 			object obj = GetVariableInfo(node.Id.Text);
-			generateAsRight(node.UsingExpr);
-			LocalBuilder local = (LocalBuilder)obj;
+			LocalBuilder local = obj as LocalBuilder;
 			FieldInfo field = obj as FieldInfo;
+			if (field != null && !field.IsStatic)
+			{
+				ilGen.Emit(OpCodes.Ldarg_0);
+			}
+			generateAsRight(node.UsingExpr);
 			if (field != null)
 			{
-				ilGen.Emit(OpCodes.Stfld, field);
+				ilGen.Emit(field.IsStatic ? OpCodes.Stsfld : OpCodes.Stfld, field);
 			}
 			else
 			{
@@ -2340,7 +2344,9 @@ namespace Dorlalix.Fore.CodeGen
 			Label endOfFinally = ilGen.DefineLabel();
 			if (field != null)
 			{
-				ilGen.Emit(OpCodes.Ldfld, field);
+				if (!field.IsStatic)
+					ilGen.Emit(OpCodes.Ldarg_0);
+				ilGen.Emit(field.IsStatic ? OpCodes.Ldsfld : OpCodes.Ldfld, field);
 			}
 			else
 			{
@@ -2360,7 +2366,9 @@ namespace Dorlalix.Fore.CodeGen
 
 			if (field != null)
 			{
-				ilGen.Emit(OpCodes.Ldfld, field);
+				if (!field.IsStatic)
+					ilGen.Emit(OpCodes.Ldarg_0);
+				ilGen.Emit(field.IsStatic ? OpCodes.Ldsfld : OpCodes.Ldfld, field);
 			}
 			else
 			{
