@@ -152,5 +152,21 @@ End Class A;
             OneError(a + "Class B\n    Public Function F(o: A): Integer;\n    Begin\n        Return o.x;\n    End Function F;\nEnd Class B;\n",
                 "14:18", "'x' is not found.");
         }
+
+        [Fact]
+        public void UsingNeedsALocalOrAField()
+        {
+            OneError(@"Class R: IDisposable
+    Public Sub Dispose();
+    Begin
+    End Sub Dispose;
+    Public Shared Sub Go(r: R);
+    Begin
+        Using r := New R() Do
+        End Using;
+    End Sub Go;
+End Class R;
+", "9:15", "The expression is not valid here.");
+        }
     }
 }

@@ -423,6 +423,12 @@ namespace Dorlalix.Fore.Semantic
                         targetType = TypeDescriptorManager.GetTypeDescriptor(field.ClrField.FieldType);
                     }
                 }
+                // Only a local or a field can hold the resource; any other symbol, such as a
+                // parameter, leaves no target type.
+                if (targetType == null)
+                {
+                    throw new ErrorMessageException("WrongExpr", node.Id.Location, node, new string[0]);
+                }
                 if ((targetType != null) && !CastUtil.IsCastAvailable(node.UsingExpr, targetType, true))
                 {
                     throw new ErrorMessageException("CastUnavailable", node.Location, node, new string[] { node.UsingExpr.Descriptor.Name.ToString(), targetType.Name.ToString() });
