@@ -101,6 +101,7 @@ End Namespace Demo;
             Assert.Equal(21, Watch("x * 10 + 1"));
             Assert.Equal(7, Watch("x + c.Count"));
             Assert.Equal(int.MaxValue - 2, Watch("Int32.MaxValue - x"));
+            Assert.Equal(10, Watch("x > 1 ? 10 : 100 Div (x - 2)"));
         }
     }
 }

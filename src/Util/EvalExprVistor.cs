@@ -220,22 +220,20 @@ namespace Dorlalix.Fore.Util
         public override void Visit(TernarExpr node)
         {
             CheckNodeNull(node);
-            // All three operands are evaluated before the condition is checked, so a failing
-            // branch throws even when it is not the one chosen.
+            // Only the branch that the condition chooses is evaluated, so the other one's calls
+            // and failures do not happen.
             node.BoolOper.Accept(this);
             node.BoolOper.ConstantValue = lastResoledObject;
-            node.ThenOper.Accept(this);
-            node.ThenOper.ConstantValue = lastResoledObject;
-            node.ElseOper.Accept(this);
-            node.ElseOper.ConstantValue = lastResoledObject;
             // The condition must unwrap to a bool, or the cast throws.
             if ((bool)((IValEvaluable)node.BoolOper.ConstantValue).GetValue())
             {
-                lastResoledObject = node.ThenOper.ConstantValue;
+                node.ThenOper.Accept(this);
+                node.ThenOper.ConstantValue = lastResoledObject;
             }
             else
             {
-                lastResoledObject = node.ElseOper.ConstantValue;
+                node.ElseOper.Accept(this);
+                node.ElseOper.ConstantValue = lastResoledObject;
             }
         }
 
