@@ -219,5 +219,24 @@ End Class R;";
             F.Nest();
         End Using;", types, "    Shared F: R;"));
         }
+
+        [Fact]
+        public void AClassTakesTheBaseInterfacesOfItsBaseClassInterfaces()
+        {
+            const string types = @"Interface IBase
+    Function F(): Integer;
+End Interface IBase;
+Interface IDerived: IBase
+End Interface IDerived;
+Class A: IDerived
+    Public Function F(): Integer;
+    Begin
+        Return 1;
+    End Function F;
+End Class A;
+Class B: A
+End Class B;";
+            Assert.Equal("1\n", Run("ib: IBase;", "        ib := New B();\n        Console.WriteLine(ib.F());", types));
+        }
     }
 }

@@ -757,11 +757,14 @@ namespace Dorlalix.Fore.Ast
             }
 
             Dictionary<String, Object> processed = new Dictionary<String, Object>();
-            if (interfaces != null && interfaces.Length != 0)
+            // The interfaces queued from the base classes are searched even when the type has no
+            // direct interfaces.
+            if (pending.Count != 0 || (interfaces != null && interfaces.Length != 0))
             {
                 // The direct interfaces are added a second time here. The breadth-first pass below
                 // removes repeats by upper-cased name.
-                pending.AddRange(interfaces);
+                if (interfaces != null)
+                    pending.AddRange(interfaces);
 
                 List<TypeDescriptor> nextLevel;
                 for (; pending != null && pending.Count != 0; pending = nextLevel)
