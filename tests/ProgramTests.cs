@@ -238,5 +238,12 @@ Class B: A
 End Class B;";
             Assert.Equal("1\n", Run("ib: IBase;", "        ib := New B();\n        Console.WriteLine(ib.F());", types));
         }
+
+        [Fact]
+        public void AParamArrayArgumentMayCallAnotherParamArrayMethod()
+        {
+            Assert.Equal("1-2345-6-7\n", Run("f: String = \"{0}-{1}-{2}-{3}\";",
+                "        Console.WriteLine(String.Format(f, 1, String.Format(\"{0}{1}{2}{3}\", 2, 3, 4, 5), 6, 7));"));
+        }
     }
 }

@@ -302,13 +302,13 @@ namespace Dorlalix.Fore.CodeGen
 		private bool ArrayFlush;
 
 		/// <summary>
-		/// The params array is built in a pooled temp local, keyed by type, rather than left on the
-		/// stack. The caller loads it back with ldloc. Two nested calls that need the same array
-		/// type share this local.
+		/// The params array is built in a temp local of its own rather than left on the stack, so a
+		/// nested call that needs the same array type does not overwrite it. The caller loads it
+		/// back with ldloc.
 		/// </summary>
 		private LocalBuilder CreateAndFillArray(System.Type arrayType, Expr[] exprs)
 		{
-			LocalBuilder ArrayLocal = GetTmpArray(arrayType);
+			LocalBuilder ArrayLocal = ilGen.DeclareLocal(arrayType.MakeArrayType());
 
 			IntLiter count = new IntLiter(exprs.Length);
 			generateAsRight(count);
