@@ -121,7 +121,7 @@ namespace Dorlalix.Fore.Semantic
         /// Resolution order: built-in keyword, then each import as a declared symbol or CLR type,
         /// then a nested type of an imported type or its bases, then one retry against the
         /// enclosing namespaces of currentName. Exactly one candidate succeeds; two or more is an
-        /// ambiguity error. Every failure is cached as not found.
+        /// ambiguity error. Every reported failure is cached as not found.
         /// </summary>
         public bool ResolveType(IList<ImportDecl> currentImports, TypeDescriptor typeSig, bool mustExist, LongName currentName)
         {
@@ -344,9 +344,11 @@ namespace Dorlalix.Fore.Semantic
                                 id = "TypeNotFound";
 
                             compilationInfo.AddErrorMessage(id, parameters, typeSig.Name.Location, typeSig);
+                            // Only a reported miss is cached, so a name first looked up silently
+                            // is still reported where it must exist.
+                            AddNotType(typeSig.Name.ToString());
                         }
 
-                        AddNotType(typeSig.Name.ToString());
                         return false;
                     }
                 }
