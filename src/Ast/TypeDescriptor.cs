@@ -245,7 +245,8 @@ namespace Dorlalix.Fore.Ast
         static Dictionary<Type, string> defaultTypesNames = initDefaultTypesnames();
 
         /// <summary>
-        /// For a script type this returns the name as written in the source.
+        /// For a script type this returns the name as written in the source, and for a descriptor
+        /// that is not resolved yet its name.
         /// </summary>
         public override string ToString()
         {
@@ -257,8 +258,10 @@ namespace Dorlalix.Fore.Ast
                 else
                     return clrType.ToString();
             }
-            else
+            else if (foreType != null)
                 return foreType.Name.OriginalValue;
+            else
+                return Name.ToString();
         }
 
         /// <summary>
