@@ -245,5 +245,17 @@ End Class B;";
             Assert.Equal("1-2345-6-7\n", Run("f: String = \"{0}-{1}-{2}-{3}\";",
                 "        Console.WriteLine(String.Format(f, 1, String.Format(\"{0}{1}{2}{3}\", 2, 3, 4, 5), 6, 7));"));
         }
+
+        [Fact]
+        public void AVarArrayElementIsWrittenBackWhenAFieldIsAnotherArgument()
+        {
+            const string addTo = @"    Public Shared Sub AddTo(Var x: Integer; n: Integer);
+    Begin
+        x := x + n;
+    End Sub AddTo;";
+            Assert.Equal("6\n", Run("a: Array Of Integer = [1, 2]; b: Box;",
+                "        b := New Box();\n        b.F := 5;\n        AddTo(Var a[0], b.F);\n        Console.WriteLine(a[0]);",
+                "Class Box\n    Public F: Integer;\nEnd Class Box;", addTo));
+        }
     }
 }

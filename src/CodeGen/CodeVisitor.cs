@@ -3042,10 +3042,18 @@ namespace Dorlalix.Fore.CodeGen
 					}
 					else
 					{
+						// The receiver gets write-back lists of its own, so those of an enclosing
+						// call, with the array elements it passed by reference, are kept.
+						List<LocalBuilder> oldAddrArreyVar = addrArreyVar;
+						List<ArrayAccessExpr> oldTempArrExpr = tempArrExpr;
+						int oldIdxTmpArray = idxTmpArray;
 						addrArreyVar = new List<LocalBuilder>();
 						tempArrExpr = new List<ArrayAccessExpr>();
 						idxTmpArray = -1;
 						generateAs(node.Left, leftExprMode);
+						addrArreyVar = oldAddrArreyVar;
+						tempArrExpr = oldTempArrExpr;
+						idxTmpArray = oldIdxTmpArray;
 						if ((node.FieldDescriptor.Attributes & Modifers.Volatile) == Modifers.Volatile)
 						{
 							ilGen.Emit(OpCodes.Volatile);
