@@ -73,6 +73,8 @@ End Class Base;
 Class Child: Base, INotify
     Public New Event OnChanged: EventHandler;
 End Class Child;", "c: Child;", "        c := New Child();\n        Console.WriteLine(\"ok\");", "ok\n");
+            Runs(i + "Class Sq: Progress<Integer>, INotify\n    Public Event OnChanged: EventHandler;\nEnd Class Sq;",
+                "s: Sq;", "        s := New Sq();\n        Console.WriteLine(\"ok\");", "ok\n");
             OneError(i + "Class Child: INotify\n    Public Event OnOther: EventHandler;\nEnd Class Child;\n",
                 "6:1", "The interface event 'OnChanged' is not implemented.");
         }

@@ -72,9 +72,12 @@ namespace Dorlalix.Fore.Semantic.Rules
                 // only ends when the event list is empty.
                 if (!currentClass.IsInterfaceType())
                 {
+                    // A .NET base's events have no declaration to compare, so only script events
+                    // are added.
                     foreach (var item in currentClass.EventList)
                     {
-                        eventdeclForeClass.Add(item.ForeEvent);
+                        if (item.ForeEvent != null)
+                            eventdeclForeClass.Add(item.ForeEvent);
                     }
                     currentClass = currentClass.BaseType;
                 }
