@@ -257,5 +257,15 @@ End Class B;";
                 "        b := New Box();\n        b.F := 5;\n        AddTo(Var a[0], b.F);\n        Console.WriteLine(a[0]);",
                 "Class Box\n    Public F: Integer;\nEnd Class Box;", addTo));
         }
+
+        [Fact]
+        public void ConstantFieldsOfDotNetTypesOfEveryKind()
+        {
+            Assert.Equal("4294967295 -128 18446744073709551615\nTrue\nTrue\nTrue\n", Run("c: Char;", @"
+        Console.WriteLine(UInt32.MaxValue.ToString() + "" "" + SByte.MinValue.ToString() + "" "" + UInt64.MaxValue.ToString());
+        Console.WriteLine(Single.MaxValue > 1);
+        Console.WriteLine(Char.MinValue = c);
+        Console.WriteLine(System.Security.Claims.ClaimTypes.CookiePath.Length > 0);"));
+        }
     }
 }

@@ -3091,13 +3091,13 @@ namespace Dorlalix.Fore.CodeGen
 					else if (node.FieldDescriptor.IsSystem && node.FieldDescriptor.ClrField.IsLiteral)
 					{
 						// Constant fields of CLR types are inlined by the runtime type of their
-						// value. Doubles, ints, bools, enums converted to int, and the listed
-						// integer types become literals. Any other type leaves expr null.
+						// value: floating-point numbers, ints, bools, enums converted to int, the
+						// other integer types, chars and strings become literals.
 						object val = node.FieldDescriptor.ClrField.GetValue(null);
 						LiteralExpr expr = null;
 						System.Type t = val.GetType();
 
-						if (t == TypeManager.DoubleType)
+						if (t == TypeManager.DoubleType || t == TypeManager.FloatType)
 						{
 							expr = new DoubleLiter(val);
 						}
@@ -3126,9 +3126,17 @@ namespace Dorlalix.Fore.CodeGen
 						{
 							expr = new IntLiter(val);
 						}
-						else if (t == TypeManager.UshortType)
+						else if (t == TypeManager.UshortType || t == TypeManager.UintType || t == TypeManager.SByteType || t == TypeManager.UlongType)
 						{
 							expr = new IntLiter(val);
+						}
+						else if (t == TypeManager.CharType)
+						{
+							expr = new CharLiter((char)val);
+						}
+						else if (t == TypeManager.StringType)
+						{
+							expr = new StringLiter((string)val);
 						}
 						generateAsRight(expr);
 					}
@@ -3141,6 +3149,16 @@ namespace Dorlalix.Fore.CodeGen
 					ilGen.Emit(OpCodes.Stsfld, node.FieldDescriptor.FieldInfo);
 					break;
 				case ExprGenerateMode.Addr:
+					// A CLR constant has no storage, so its value is put in a temp whose address
+					// is taken.
+					if (node.FieldDescriptor.IsSystem && node.FieldDescriptor.ClrField.IsLiteral)
+					{
+						generateAsRight(node);
+						LocalBuilder local = GetTmpVar(node.FieldDescriptor.ClrField.FieldType);
+						ilGen.Emit(OpCodes.Stloc, local);
+						ilGen.Emit(OpCodes.Ldloca, local);
+						break;
+					}
 					ilGen.Emit(OpCodes.Ldsflda, node.FieldDescriptor.FieldInfo);
 					break;
 			}
