@@ -40,5 +40,15 @@ End Namespace Demo;
             Assert.NotEqual(0, stop.Code);
             Assert.Single(stop.Output.Trim().Split('\n'));
         }
+
+        [Fact]
+        public void CompilesUnderATurkishLocale()
+        {
+            var fore = Fore.With("prog.fore", Fore.Program("", "", "e: Exception;", "        e := New Exception(\"boom\");\n        Console.WriteLine(e.Message);"));
+            fore.Locale = "tr_TR.UTF-8";
+            var compiled = fore.Compile("/out:prog.exe", "prog.fore");
+            Assert.True(compiled.Code == 0, compiled.Output);
+            Assert.Equal("boom\n", fore.Run("prog.exe").Output);
+        }
     }
 }

@@ -12,6 +12,9 @@ namespace Dorlalix.Fore.Tests
     {
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "foretest-" + Guid.NewGuid().ToString("N"));
 
+        /// <summary>The locale (LC_ALL) that the compiler and the program run under, if set.</summary>
+        public string Locale;
+
         public Fore()
         {
             Directory.CreateDirectory(Dir);
@@ -73,6 +76,8 @@ namespace Dorlalix.Fore.Tests
                 RedirectStandardError = true,
             };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (Locale != null)
+                info.EnvironmentVariables["LC_ALL"] = Locale;
             using (var process = Process.Start(info))
             {
                 var error = process.StandardError.ReadToEndAsync();

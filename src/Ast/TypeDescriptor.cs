@@ -2347,9 +2347,9 @@ namespace Dorlalix.Fore.Ast
             }
             if (IsSystem)
             {
-                // This upper-cases with the installed UI culture, while the requested name below
-                // is upper-cased with the invariant culture.
-                String nameSimple = clrType.Name.ToUpper(System.Globalization.CultureInfo.InstalledUICulture);
+                // Both this and the requested name below are upper-cased with the invariant
+                // culture, so they compare alike under any UI culture.
+                String nameSimple = clrType.Name.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
 
                 if(clrType.IsGenericType)
                 {
