@@ -67,5 +67,24 @@ End Namespace Demo;
             Assert.Contains("System.Exception: boom", run.Output);
             Assert.Contains("dbg.fore:11", run.Output.Replace("\n", " "));
         }
+
+        [Fact]
+        public void AReferencedLibraryMayHaveShortLowerCaseMethodNames()
+        {
+            var fore = Fore.With("lib.fore", @"Namespace Lib
+Public Class Tools
+    Public Shared Function add(a: Integer; b: Integer): Integer;
+    Begin
+        Return a + b;
+    End Function add;
+End Class Tools;
+End Namespace Lib;
+");
+            Assert.Equal(0, fore.Compile("/target:library", "/out:lib.dll", "lib.fore").Code);
+            File.WriteAllText(Path.Combine(fore.Dir, "use.fore"), Fore.Program("Imports Lib;", "", "i: Integer;", "        Console.WriteLine(Tools.add(2, 3));"));
+            var compiled = fore.Compile("/r:lib.dll", "/out:use.exe", "use.fore");
+            Assert.True(compiled.Code == 0, compiled.Output);
+            Assert.Equal("5\n", fore.Run("use.exe").Output);
+        }
     }
 }

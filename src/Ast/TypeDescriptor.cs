@@ -2140,16 +2140,16 @@ namespace Dorlalix.Fore.Ast
             switch (str[0])
             {
                 case 'a':
-                    if (str[1] == 'd' && str[2] == 'd' && str[3] == '_') return true;
+                    if (str.StartsWith("add_", StringComparison.Ordinal)) return true;
                     break;
                 case 'g':
-                    if (str[1] == 'e' && str[2] == 't' && str[3] == '_') return true;
+                    if (str.StartsWith("get_", StringComparison.Ordinal)) return true;
                     break;
                 case 's':
-                    if (str[1] == 'e' && str[2] == 't' && str[3] == '_') return true;
+                    if (str.StartsWith("set_", StringComparison.Ordinal)) return true;
                     break;
                 case 'r':
-                    if (str[1] == 'e' && str[2] == 'm' && str[3] == 'o' && str[4] == 'v' && str[5] == 'e' && str[6] == '_') return true;
+                    if (str.StartsWith("remove_", StringComparison.Ordinal)) return true;
                     break;
                 default:
                     return false;
