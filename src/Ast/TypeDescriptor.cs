@@ -2000,10 +2000,12 @@ namespace Dorlalix.Fore.Ast
             {
                 if (!tMethodBaseCache.TryGetValue(name, out found))
                     found = new List<MethodDescriptor>();
+                else
+                    found = new List<MethodDescriptor>(found);
 
-                // The list comes straight from the base-method dictionary, so removing entries
-                // here also changes what that dictionary holds for this name. Walking from the end
-                // keeps the remaining indices valid while items are removed. Methods marked
+                // The list is a copy, so removing entries here leaves the base-method dictionary,
+                // which may be the base type's own cache, as it was. Walking from the end keeps
+                // the remaining indices valid while items are removed. Methods marked
                 // IsInInterface are always kept. When isInherited is set, a script-declared type
                 // drops every other entry.
                 for (int i = found.Count - 1; i >= 0; --i)
