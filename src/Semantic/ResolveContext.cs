@@ -20,11 +20,13 @@ namespace Dorlalix.Fore.Semantic
 	internal class ResolveContext : List<ResolveContextItem>
 	{
 		/// <summary>
-		/// Builds an item for the node but does not append it to this list.
+		/// Pushes an item for the node onto this list and returns it.
 		/// </summary>
 		public ResolveContextItem Add(Node nd)
 		{
-			return new ResolveContextItem(nd);
+			ResolveContextItem item = new ResolveContextItem(nd);
+			base.Add(item);
+			return item;
 		}
 	}
 }
