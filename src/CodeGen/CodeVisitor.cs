@@ -154,15 +154,6 @@ namespace Dorlalix.Fore.CodeGen
 		int idxTmpArray = -1;
 
 		/// <summary>
-		/// Returns local var for tmp arrays.
-		/// Var declared only once and return again after second request.
-		/// </summary>
-		private LocalBuilder GetTmpArray(System.Type type)
-		{
-			return GetTmpVar(type.MakeArrayType());
-		}
-
-		/// <summary>
 		/// Returns local vars type of TMP.
 		/// </summary>
 		private LocalBuilder GetTmpVar(System.Type type)
