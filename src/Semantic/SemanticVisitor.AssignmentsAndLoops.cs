@@ -429,7 +429,7 @@ namespace Dorlalix.Fore.Semantic
                 {
                     throw new ErrorMessageException("WrongExpr", node.Id.Location, node, new string[0]);
                 }
-                if ((targetType != null) && !CastUtil.IsCastAvailable(node.UsingExpr, targetType, true))
+                if (!CastUtil.IsCastAvailable(node.UsingExpr, targetType, true))
                 {
                     throw new ErrorMessageException("CastUnavailable", node.Location, node, new string[] { node.UsingExpr.Descriptor.Name.ToString(), targetType.Name.ToString() });
                 }
